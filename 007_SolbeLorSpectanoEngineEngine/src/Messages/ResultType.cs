@@ -1,0 +1,11 @@
+using SolbeLor.NET_Tools_Classes;
+
+namespace SolbeLor.SpectanoEngine.Engine.Messages
+{
+    //  Enums
+    public enum ResultType
+    {
+        SendNext = 0,
+        SendFromStart = 1,
+    }
+}

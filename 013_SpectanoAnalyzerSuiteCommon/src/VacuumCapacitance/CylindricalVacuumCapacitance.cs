@@ -1,0 +1,39 @@
+namespace SpectanoAnalyzerSuite.Common.VacuumCapacitance {
+
+  /// <summary>
+  /// Vacuum capacitance for a cylindrical test cell, holding a plain nullable value without any
+  /// validation.
+  /// </summary>
+  public class CylindricalVacuumCapacitance : VacuumCapacitanceBase {
+    private double? hc;
+
+    public override double? VacuumCapacity {
+      get => this.hc;
+      set {
+        // Skips the change notification when the value is unchanged; the base handler would
+        // otherwise re-run validation.
+        if (Equals(this.hc, value))
+          return;
+
+        this.hc = value;
+
+        this.OnPropertyChanged("VacuumCapacity");
+      }
+    }
+
+    public override VacuumCapacitanceBase Clone() {
+      var result = new CylindricalVacuumCapacitance() {
+        VacuumCapacity = this.VacuumCapacity,
+        RelatedTestCellSettingsId = this.RelatedTestCellSettingsId
+      };
+
+      // Initialize must run after the id is set so the clone binds to the same test cell.
+      result.Initialize(this.TestCellsManager);
+
+      return result;
+    }
+
+    public override void Validate(string propertyName) {
+    }
+  }
+}

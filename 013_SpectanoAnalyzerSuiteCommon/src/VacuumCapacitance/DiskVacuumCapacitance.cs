@@ -1,0 +1,37 @@
+namespace SpectanoAnalyzerSuite.Common.VacuumCapacitance {
+
+  /// <summary>
+  /// Vacuum capacitance for a disk test cell, holding a plain nullable value without any
+  /// validation.
+  /// </summary>
+  public class DiskVacuumCapacitance : VacuumCapacitanceBase {
+    private double? hd;
+
+    public override double? VacuumCapacity {
+      get => this.hd;
+      set {
+        if (Equals(this.hd, value))
+          return;
+
+        this.hd = value;
+
+        this.OnPropertyChanged("VacuumCapacity");
+      }
+    }
+
+    public override VacuumCapacitanceBase Clone() {
+      var result = new DiskVacuumCapacitance() {
+        VacuumCapacity = VacuumCapacity,
+        RelatedTestCellSettingsId = RelatedTestCellSettingsId
+      };
+
+      // Binds the clone to the same manager and test cell as the source.
+      result.Initialize(this.TestCellsManager);
+
+      return result;
+    }
+
+    public override void Validate(string propertyName) {
+    }
+  }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Markup;
+using SpectanoAnalyzerSuite.Common.Enumerations;
+
+namespace SpectanoAnalyzerSuite.GuiComponents.Helper
+{
+    public partial class TestModeToVisibilityConverter : MarkupExtension, IValueConverter
+    {
+        private readonly TestMode visibleMode;
+
+        /// <summary>
+        /// Stores the mode passed as the markup argument.
+        /// </summary>
+        public TestModeToVisibilityConverter(TestMode modeToBeVisible)
+        {
+            this.visibleMode = modeToBeVisible;
+        }
+
+        #region IValueConverter members
+
+        /// <summary>
+        /// The converter is one-way; a binding that writes back gets NotSupportedException.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
+
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return this;
+        }
+    }
+}
