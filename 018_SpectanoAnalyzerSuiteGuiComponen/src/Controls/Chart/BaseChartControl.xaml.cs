@@ -14,7 +14,6 @@ using Arction.Wpf.Charting.Axes;
 using Arction.Wpf.Charting.SeriesXY;
 using Arction.Wpf.Charting.Views;
 using Arction.Wpf.Charting.Views.ViewXY;
-using MahApps.Metro.Controls;
 using SolbeLor.Tools.Chart.TicksGeneration;
 using SolbeLor.Tools.Common.DataManagement;
 using SolbeLor.Tools.Common.EventManagement;
