@@ -1,0 +1,65 @@
+using System;
+
+namespace SolbeLor.Tools.Common.EventManagement
+{
+    /// <summary>
+    /// A subscription to a <see cref="GlobalEvent{T}"/>: the handler, its owner (for the event tree)
+    /// and its priority. Handlers with a lower priority value run first; the default is 100.
+    /// </summary>
+    public class GlobalEventHandler<T>
+    {
+        public const int DefaultPriority = 100;
+
+        private readonly Action<object, T> handler;
+
+        /// <param name="owner">The object the handler belongs to; may be null.</param>
+        /// <param name="handler">Called with the sender and the event's value.</param>
+        /// <param name="priority">Handlers run in ascending order of priority.</param>
+        /// <param name="removeAfterCall">Removes the handler from the event once it has run.</param>
+        public GlobalEventHandler(object owner, Action<object, T> handler, int priority = DefaultPriority, bool removeAfterCall = false)
+            : this(owner, handler, handler, priority, removeAfterCall)
+        {
+        }
+
+        internal GlobalEventHandler(object owner, Action<object, T> handler, Delegate target, int priority, bool removeAfterCall)
+        {
+            this.handler = handler ?? throw new ArgumentNullException(nameof(handler));
+            Owner = owner;
+            Target = target;
+            Priority = priority;
+            RemoveAfterCall = removeAfterCall;
+        }
+
+        public object Owner { get; }
+
+        public int Priority { get; }
+
+        public bool RemoveAfterCall { get; }
+
+        /// <summary>
+        /// The delegate the caller gave, described in the event tree.
+        /// </summary>
+        internal Delegate Target { get; }
+
+        internal void Invoke(object sender, T args)
+        {
+            handler(sender, args);
+        }
+
+        public override string ToString()
+        {
+            return $"{Priority,8}  {Owner?.GetType().Name ?? "(no owner)"}: {Target.Method.DeclaringType?.Name}.{Target.Method.Name}";
+        }
+    }
+
+    /// <summary>
+    /// A subscription to a <see cref="GlobalEvent"/>; the handler receives the sender only.
+    /// </summary>
+    public class GlobalEventHandler : GlobalEventHandler<EventArgs>
+    {
+        public GlobalEventHandler(object owner, Action<object> handler, int priority = DefaultPriority, bool removeAfterCall = false)
+            : base(owner, (sender, e) => handler(sender), handler, priority, removeAfterCall)
+        {
+        }
+    }
+}
