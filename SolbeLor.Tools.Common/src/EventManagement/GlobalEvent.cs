@@ -83,8 +83,6 @@ namespace SolbeLor.Tools.Common.EventManagement
                 {
                     if (!handlers.Contains(handler))
                         continue;
-                    if (handler.RemoveAfterCall)
-                        handlers.Remove(handler);
                 }
 
                 handler.Invoke(sender, args);

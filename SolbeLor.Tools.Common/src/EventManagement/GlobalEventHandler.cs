@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 
 namespace SolbeLor.Tools.Common.EventManagement
 {
@@ -11,30 +12,31 @@ namespace SolbeLor.Tools.Common.EventManagement
         public const int DefaultPriority = 100;
 
         private readonly Action<object, T> handler;
+        private readonly SynchronizationContext context;
 
         /// <param name="owner">The object the handler belongs to; may be null.</param>
         /// <param name="handler">Called with the sender and the event's value.</param>
         /// <param name="priority">Handlers run in ascending order of priority.</param>
-        /// <param name="removeAfterCall">Removes the handler from the event once it has run.</param>
-        public GlobalEventHandler(object owner, Action<object, T> handler, int priority = DefaultPriority, bool removeAfterCall = false)
-            : this(owner, handler, handler, priority, removeAfterCall)
+        /// <param name="synchronized">Runs the handler on the synchronization context (the UI thread)
+        /// the handler was created on when the event is raised elsewhere.</param>
+        public GlobalEventHandler(object owner, Action<object, T> handler, int priority = DefaultPriority, bool synchronized = false)
+            : this(owner, handler, handler, priority, synchronized)
         {
         }
 
-        internal GlobalEventHandler(object owner, Action<object, T> handler, Delegate target, int priority, bool removeAfterCall)
+        internal GlobalEventHandler(object owner, Action<object, T> handler, Delegate target, int priority, bool synchronized)
         {
             this.handler = handler ?? throw new ArgumentNullException(nameof(handler));
             Owner = owner;
             Target = target;
             Priority = priority;
-            RemoveAfterCall = removeAfterCall;
+            if (synchronized)
+                context = SynchronizationContext.Current;
         }
 
         public object Owner { get; }
 
         public int Priority { get; }
-
-        public bool RemoveAfterCall { get; }
 
         /// <summary>
         /// The delegate the caller gave, described in the event tree.
@@ -43,7 +45,10 @@ namespace SolbeLor.Tools.Common.EventManagement
 
         internal void Invoke(object sender, T args)
         {
-            handler(sender, args);
+            if (context != null && SynchronizationContext.Current != context)
+                context.Send(_ => handler(sender, args), null);
+            else
+                handler(sender, args);
         }
 
         public override string ToString()
@@ -57,8 +62,8 @@ namespace SolbeLor.Tools.Common.EventManagement
     /// </summary>
     public class GlobalEventHandler : GlobalEventHandler<EventArgs>
     {
-        public GlobalEventHandler(object owner, Action<object> handler, int priority = DefaultPriority, bool removeAfterCall = false)
-            : base(owner, (sender, e) => handler(sender), handler, priority, removeAfterCall)
+        public GlobalEventHandler(object owner, Action<object> handler, int priority = DefaultPriority, bool synchronized = false)
+            : base(owner, (sender, e) => handler(sender), handler, priority, synchronized)
         {
         }
     }

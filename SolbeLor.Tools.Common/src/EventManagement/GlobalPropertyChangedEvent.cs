@@ -31,8 +31,8 @@ namespace SolbeLor.Tools.Common.EventManagement
     public class GlobalPropertyChangedEventHandler : GlobalEventHandler<PropertyChangedEventArgs>
     {
         public GlobalPropertyChangedEventHandler(object owner, System.Action<object, PropertyChangedEventArgs> handler,
-            int priority = DefaultPriority, bool removeAfterCall = false)
-            : base(owner, handler, priority, removeAfterCall)
+            int priority = DefaultPriority, bool synchronized = false)
+            : base(owner, handler, priority, synchronized)
         {
         }
     }
