@@ -33,6 +33,11 @@ namespace SolbeLor.Tools.CommonGUI.Enumerations
 		/// The line with small dot pattern.
 		/// </summary>
 		[Display(ResourceType = typeof(ControlLabels), Name = nameof(ControlLabels.SmallDot))]
-		SmallDot = 1431655765
+		SmallDot = 1431655765,
+
+		/// <summary>
+		/// The line with dash-dot-dot-dash-dot pattern: 7px on, 7px off, 2px on, 1px off, 2px on, 1px off, 7px on, rest off.
+		/// </summary>
+		Dash_Dot_Dot_Dash_Dot_7px_7px_2px_1px_2px_1px_7px = 133611647
 	}
 }

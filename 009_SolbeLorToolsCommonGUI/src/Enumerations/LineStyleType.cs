@@ -13,5 +13,17 @@ namespace SolbeLor.Tools.CommonGUI.Enumerations
 		/// Cursor type
 		/// </summary>
 		Cursor,
+		/// <summary>
+		/// Solid trace of a measurement
+		/// </summary>
+		Solid,
+		/// <summary>
+		/// Reference trace type
+		/// </summary>
+		NotStippled,
+		/// <summary>
+		/// Default type, used when nothing else fits
+		/// </summary>
+		Default,
 	}
 }

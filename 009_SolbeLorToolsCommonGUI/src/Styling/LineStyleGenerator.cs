@@ -12,6 +12,19 @@ namespace SolbeLor.Tools.CommonGUI.Styling
 	public static class LineStyleGenerator
 	{
 		/// <summary>
+		/// Determines the style of a line of the given type with the given width. With <paramref name="applyLineColor"/> or
+		/// <paramref name="applyPointColor"/> the first colour not used in <paramref name="styleList"/> is taken (the style has
+		/// one colour for line and points); otherwise the first colour of the type.
+		/// </summary>
+		public static LineStyle GetStyle(LineStyleType type, int widthLine, bool applyLineColor, bool applyPointColor, List<LineStyle> styleList)
+		{
+			var style = GetStyle<LineStyle>(type, 1, true, true, applyLineColor || applyPointColor ? styleList : null);
+			style.Weight = widthLine;
+			style.SaveDefault();
+			return style;
+		}
+
+		/// <summary>
 		/// Determines the style of the trace in the chart.
 		/// </summary>
 		/// <param name="type">The trace type, <see cref="LineStyleType"/>.</param>
