@@ -16,7 +16,7 @@ namespace SolbeLor.Tools.Common
             if (exception == null)
                 return;
 
-            Log.Write(() => $"Unhandled exception: {exception}", Categories.Generic, LogLevel.Error, sender, exception);
+            Log.Write(() => $"Unhandled exception: {exception.Message}", Categories.Generic, LogLevel.Error, sender, exception);
         }
     }
 }

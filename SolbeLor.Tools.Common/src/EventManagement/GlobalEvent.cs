@@ -22,7 +22,7 @@ namespace SolbeLor.Tools.Common.EventManagement
         {
         }
 
-        protected GlobalEvent(object owner, string name, GlobalEventManager manager)
+        protected internal GlobalEvent(object owner, string name, GlobalEventManager manager)
         {
             Owner = owner;
             Name = name;

@@ -22,7 +22,7 @@ namespace SolbeLor.Tools.Common.Logging
 
         public static void Write(Exception exception, LogLevel level)
         {
-            StandardLogger.Write(() => exception?.ToString(), Categories.Generic, level, null, exception);
+            StandardLogger.Write(() => exception?.Message, Categories.Generic, level, null, exception);
         }
     }
 }
