@@ -1,5 +1,4 @@
 using SolbeLor.Tools.Common.DataManagement;
-using SolbeLor.Tools.Common.Errors;
 using SolbeLor.Tools.Common.EventManagement;
 using SolbeLor.Tools.Common.Helper;
 using SolbeLor.Tools.FileManagement.Interfaces;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SolbeLor.Tools.Common.DataManagement;
 using SolbeLor.Tools.Common.EventManagement;
-using SolbeLor.Tools.Common.EventManagement.Interfaces;
 using SolbeLor.Tools.FileManagement.Interfaces;
 using SpectanoAnalyzerSuite.Common.DataManagement.Helper;
 using SpectanoAnalyzerSuite.Common.Helper;

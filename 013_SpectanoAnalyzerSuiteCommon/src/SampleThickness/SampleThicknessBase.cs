@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Xml.Serialization;
-using SolbeLor.Tools.Common.Extension;
 using SolbeLor.Tools.Common.Helper;
 using SolbeLor.Tools.FileManagement.FileContent;
 using SolbeLor.Tools.GUI.Helper;

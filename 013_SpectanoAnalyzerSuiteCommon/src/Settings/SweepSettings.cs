@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using SolbeLor.SpectanoEngine.Common.Units;
 using SolbeLor.SpectanoEngine.Data;
 using SolbeLor.Tools.Common.Collections;
-using SolbeLor.Tools.Common.Extensions;
 using SolbeLor.Tools.Common.Helper;
 using SolbeLor.Tools.FileManagement.FileContent;
 using SpectanoAnalyzerSuite.Common.DataManagement.Chart;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using SolbeLor.Tools.Common.Collections;
-using SolbeLor.Tools.Common.Extensions;
 using SolbeLor.Tools.FileManagement.FileContent;
 using SpectanoAnalyzerSuite.Common.Enumerations;
 using SpectanoAnalyzerSuite.Common.Helper;
