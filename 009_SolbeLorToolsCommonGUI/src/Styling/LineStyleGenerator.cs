@@ -79,7 +79,8 @@ namespace SolbeLor.Tools.CommonGUI.Styling
 
 				} while (sColor == default(Color));
 
-				var newNumber = extraMulNumber * colorTable.Count + LineColorRepository.GetColorIndex(type, sColor, useEasedColors) + 1;
+				// The loop counted one past the level where the free colour was found.
+				var newNumber = (extraMulNumber - 1) * colorTable.Count + LineColorRepository.GetColorIndex(type, sColor, useEasedColors) + 1;
 				return GetStyle<TStyle>(type, newNumber, useEasedColors, usePointShapes, null);
 			}
 
