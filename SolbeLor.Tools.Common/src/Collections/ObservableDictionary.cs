@@ -196,7 +196,7 @@ namespace SolbeLor.Tools.Common.Collections
             return entries.GetEnumerator();
         }
 
-        void ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> item)
+        public void Add(KeyValuePair<TKey, TValue> item)
         {
             Add(item.Key, item.Value);
         }

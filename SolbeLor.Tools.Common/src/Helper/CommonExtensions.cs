@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
@@ -51,6 +52,31 @@ namespace SolbeLor.Tools.Common.Helper
 
             if (field != null)
                 field.PropertyChanged += childHandler;
+        }
+
+        /// <summary>
+        /// Hands a collection property over like <see cref="UpdateProperty{T}(object, T, ref T, PropertyChangedEventHandler)"/>:
+        /// <paramref name="collectionHandler"/> moves from the old collection to the new one, and
+        /// <paramref name="itemHandler"/> from the items of the old collection to those of the new one.
+        /// </summary>
+        public static void UpdateProperty<T>(this object owner, ObservableCollection<T> newValue, ref ObservableCollection<T> field,
+            NotifyCollectionChangedEventHandler collectionHandler, PropertyChangedEventHandler itemHandler)
+        {
+            if (field != null)
+            {
+                field.CollectionChanged -= collectionHandler;
+                foreach (var item in field.OfType<INotifyPropertyChanged>())
+                    item.PropertyChanged -= itemHandler;
+            }
+
+            field = newValue;
+
+            if (field != null)
+            {
+                field.CollectionChanged += collectionHandler;
+                foreach (var item in field.OfType<INotifyPropertyChanged>())
+                    item.PropertyChanged += itemHandler;
+            }
         }
 
         /// <summary>
