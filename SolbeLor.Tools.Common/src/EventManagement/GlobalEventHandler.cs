@@ -13,6 +13,7 @@ namespace SolbeLor.Tools.Common.EventManagement
 
         private readonly Action<object, T> handler;
         private readonly SynchronizationContext context;
+        private readonly int creatorThreadId;
 
         /// <param name="owner">The object the handler belongs to; may be null.</param>
         /// <param name="handler">Called with the sender and the event's value.</param>
@@ -31,7 +32,10 @@ namespace SolbeLor.Tools.Common.EventManagement
             Target = target;
             Priority = priority;
             if (synchronized)
+            {
                 context = SynchronizationContext.Current;
+                creatorThreadId = Thread.CurrentThread.ManagedThreadId;
+            }
         }
 
         public object Owner { get; }
@@ -45,7 +49,7 @@ namespace SolbeLor.Tools.Common.EventManagement
 
         internal void Invoke(object sender, T args)
         {
-            if (context != null && SynchronizationContext.Current != context)
+            if (context != null && Thread.CurrentThread.ManagedThreadId != creatorThreadId)
                 context.Send(_ => handler(sender, args), null);
             else
                 handler(sender, args);
