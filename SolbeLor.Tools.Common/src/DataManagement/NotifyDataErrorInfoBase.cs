@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Xml.Serialization;
 
 namespace SolbeLor.Tools.Common.DataManagement
 {
@@ -19,6 +20,10 @@ namespace SolbeLor.Tools.Common.DataManagement
 
         public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
 
+        /// <summary>
+        /// Whether the content changed since it was loaded or saved; not part of the saved content.
+        /// </summary>
+        [XmlIgnore]
         public bool HasContentChanged
         {
             get => hasContentChanged;
