@@ -1,4 +1,3 @@
-using SolbeLor.SpectanoEngine.FtdiDriver.DeviceObjectModel;
 using System;
 
 namespace SolbeLor.SpectanoEngine.Engine

@@ -1,9 +1,7 @@
 using SolbeLor.SpectanoEngine.Common;
-using SolbeLor.SpectanoEngine.Common.Attributes;
 using SolbeLor.SpectanoEngine.Engine.CalibrationData;
 using SolbeLor.SpectanoEngine.Engine.Messages;
 using SolbeLor.SpectanoEngine.FtdiDriver;
-using SolbeLor.SpectanoEngine.FtdiDriver.DeviceObjectModel;
 using System.IO.Ports;
 
 namespace SolbeLor.SpectanoEngine.Engine
@@ -22,7 +20,8 @@ namespace SolbeLor.SpectanoEngine.Engine
         WrongFrame,
         WrongDevice,
         FTDI_Driver,
-        LoggingNotSupported
+        LoggingNotSupported,
+        DownloadCancelled
 
     }
 }

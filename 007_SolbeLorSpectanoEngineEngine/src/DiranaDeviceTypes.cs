@@ -23,6 +23,15 @@ namespace SolbeLor.SpectanoEngine.Engine
         Fds = 0,
         Polarization = 1,
         Depolarization = 2,
+        LogFDS = Fds,
+        LogPol = Polarization,
+        LogDepol = Depolarization,
+        FDS = Fds,
+        PC = Polarization,
+        DPC = Depolarization,
+        BeforeExecution = 3,
+        AfterExecution = 4,
+        FullFillState = 5,
     }
 
     /// <summary>

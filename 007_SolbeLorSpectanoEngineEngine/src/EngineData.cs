@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using SolbeLor.SpectanoEngine.Engine.Status;
+using static SolbeLor.SpectanoEngine.Engine.Status;
 
 namespace SolbeLor.SpectanoEngine.Engine
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Engine.Messages;
-using SolbeLor.SpectanoEngine.Engine.Status;
+using static SolbeLor.SpectanoEngine.Engine.Status;
 
 namespace SolbeLor.SpectanoEngine.Engine
 {
@@ -103,7 +103,7 @@ namespace SolbeLor.SpectanoEngine.Engine
             return new byte[] { byteArray[index], byteArray[index + 1], byteArray[index + 2], byteArray[index + 3] };
         }
 
-        public static byte[] GetStructureBytes(ValueType structure)
+        public static byte[] GetStructureBytes(object structure)
         {
             int rawsize = Marshal.SizeOf(structure);
             byte[] rawdatas = new byte[rawsize];

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml;
-using SolbeLor.NET_Tools_Classes;
 using System.Xml.Schema;
 using SolbeLor.SpectanoEngine.Engine.Messages;
 using SolbeLor.SpectanoEngine.Engine.Messages.Old;

@@ -1,4 +1,3 @@
-using SolbeLor.NET_Tools_Classes;
 using SolbeLor.SpectanoEngine.Engine.CalibrationData;
 
 namespace SolbeLor.SpectanoEngine.Engine

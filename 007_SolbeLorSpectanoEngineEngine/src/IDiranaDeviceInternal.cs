@@ -1,5 +1,4 @@
 using SolbeLor.SpectanoEngine.Engine.Messages;
-using SolbeLor.NET_Tools_Classes;
 using SolbeLor.SpectanoEngine.Engine.CalibrationData;
 
 namespace SolbeLor.SpectanoEngine.Engine

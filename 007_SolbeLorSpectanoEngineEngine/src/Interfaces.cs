@@ -1,6 +1,5 @@
 using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Engine.Messages;
-using SolbeLor.SpectanoEngine.FtdiDriver.DeviceObjectModel;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

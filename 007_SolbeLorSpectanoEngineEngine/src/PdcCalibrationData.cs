@@ -1,4 +1,4 @@
-using Calibration = SolbeLor.SpectanoEngine.Engine.CalibrationData;
+using SolbeLor.SpectanoEngine.Engine.CalibrationData;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms.Design;
@@ -18,14 +18,14 @@ namespace SolbeLor.SpectanoEngine.Engine
     {
         #region private fields.
         private DateTime pdcCalDate;
-        private Calibration.PDC_Calibration pdcCal_Ch1_20mA;
-        private Calibration.PDC_Calibration pdcCal_Ch1_100uA;
-        private Calibration.PDC_Calibration pdcCal_Ch1_1uA;
-        private Calibration.PDC_Calibration pdcCal_Ch1_10nA;
-        private Calibration.PDC_Calibration pdcCal_Ch2_20mA;
-        private Calibration.PDC_Calibration pdcCal_Ch2_100uA;
-        private Calibration.PDC_Calibration pdcCal_Ch2_1uA;
-        private Calibration.PDC_Calibration pdcCal_Ch2_10nA;
+        private CalibrationData.PDC_Calibration pdcCal_Ch1_20mA;
+        private CalibrationData.PDC_Calibration pdcCal_Ch1_100uA;
+        private CalibrationData.PDC_Calibration pdcCal_Ch1_1uA;
+        private CalibrationData.PDC_Calibration pdcCal_Ch1_10nA;
+        private CalibrationData.PDC_Calibration pdcCal_Ch2_20mA;
+        private CalibrationData.PDC_Calibration pdcCal_Ch2_100uA;
+        private CalibrationData.PDC_Calibration pdcCal_Ch2_1uA;
+        private CalibrationData.PDC_Calibration pdcCal_Ch2_10nA;
         #endregion
 
         public PdcCalibrationData ()
@@ -35,28 +35,28 @@ namespace SolbeLor.SpectanoEngine.Engine
             
             // Every set is created and subscribed here, so inner edits are forwarded from the
             // start.
-            pdcCal_Ch1_20mA = new Calibration.PDC_Calibration();
+            pdcCal_Ch1_20mA = new CalibrationData.PDC_Calibration();
             pdcCal_Ch1_20mA.PropertyChanged += pdcCalibration_PropertyChanged;
             
-            pdcCal_Ch1_100uA = new Calibration.PDC_Calibration();
+            pdcCal_Ch1_100uA = new CalibrationData.PDC_Calibration();
             pdcCal_Ch1_100uA.PropertyChanged += pdcCalibration_PropertyChanged;
 
-            pdcCal_Ch1_1uA = new Calibration.PDC_Calibration();
+            pdcCal_Ch1_1uA = new CalibrationData.PDC_Calibration();
             pdcCal_Ch1_1uA.PropertyChanged += pdcCalibration_PropertyChanged;
 
-            pdcCal_Ch1_10nA = new Calibration.PDC_Calibration();
+            pdcCal_Ch1_10nA = new CalibrationData.PDC_Calibration();
             pdcCal_Ch1_10nA.PropertyChanged += pdcCalibration_PropertyChanged;
 
-            pdcCal_Ch2_20mA = new Calibration.PDC_Calibration();
+            pdcCal_Ch2_20mA = new CalibrationData.PDC_Calibration();
             pdcCal_Ch2_20mA.PropertyChanged += pdcCalibration_PropertyChanged;
 
-            pdcCal_Ch2_100uA = new Calibration.PDC_Calibration();
+            pdcCal_Ch2_100uA = new CalibrationData.PDC_Calibration();
             pdcCal_Ch2_100uA.PropertyChanged += pdcCalibration_PropertyChanged;
 
-            pdcCal_Ch2_1uA = new Calibration.PDC_Calibration();
+            pdcCal_Ch2_1uA = new CalibrationData.PDC_Calibration();
             pdcCal_Ch2_1uA.PropertyChanged += pdcCalibration_PropertyChanged;
 
-            pdcCal_Ch2_10nA = new Calibration.PDC_Calibration();
+            pdcCal_Ch2_10nA = new CalibrationData.PDC_Calibration();
             pdcCal_Ch2_10nA.PropertyChanged += pdcCalibration_PropertyChanged;
         }
 
@@ -65,7 +65,7 @@ namespace SolbeLor.SpectanoEngine.Engine
             // Re-raises a change inside a calibration set as a dotted name: the set's ToString()
             // text, a dot, then the inner property name. Listeners of this object thus learn about
             // nested edits without subscribing to each set.
-            NotifyPropertyChanged((sender  as Calibration.PDC_Calibration).ToString() + "." + e.PropertyName);
+            NotifyPropertyChanged((sender  as CalibrationData.PDC_Calibration).ToString() + "." + e.PropertyName);
         }
 
         #region public properties.
@@ -79,7 +79,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         }
 
         [Description("PDC measurement calibration 0 (Channel 1 - 20mA).")]
-        public Calibration.PDC_Calibration PdcCal_Ch1_20mA
+        public CalibrationData.PDC_Calibration PdcCal_Ch1_20mA
         {
             get { return pdcCal_Ch1_20mA; }
             set
@@ -97,7 +97,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         }
 
         [Description("PDC measurement calibration 1 (Channel 1 - 100uA).")]
-        public Calibration.PDC_Calibration PdcCal_Ch1_100uA
+        public CalibrationData.PDC_Calibration PdcCal_Ch1_100uA
         {
             get { return pdcCal_Ch1_100uA; }
             set
@@ -112,7 +112,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         }
 
         [Description("PDC measurement calibration 2 (Channel 1 - 1uA).")]
-        public Calibration.PDC_Calibration PdcCal_Ch1_1uA
+        public CalibrationData.PDC_Calibration PdcCal_Ch1_1uA
         {
             get { return pdcCal_Ch1_1uA; }
             set
@@ -127,7 +127,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         }
 
         [Description("PDC measurement calibration 3 (Channel 1 - 10nA).")]
-        public Calibration.PDC_Calibration PdcCal_Ch1_10nA
+        public CalibrationData.PDC_Calibration PdcCal_Ch1_10nA
         {
             get { return pdcCal_Ch1_10nA; }
             set
@@ -142,7 +142,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         }
 
         [Description("PDC measurement calibration 0 (Channel 2 - 20mA).")]
-        public Calibration.PDC_Calibration PdcCal_Ch2_20mA
+        public CalibrationData.PDC_Calibration PdcCal_Ch2_20mA
         {
             get { return pdcCal_Ch2_20mA; }
             set
@@ -157,7 +157,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         }
 
         [Description("PDC measurement calibration 1 (Channel 2 - 100uA).")]
-        public Calibration.PDC_Calibration PdcCal_Ch2_100uA
+        public CalibrationData.PDC_Calibration PdcCal_Ch2_100uA
         {
             get { return pdcCal_Ch2_100uA; }
             set
@@ -172,7 +172,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         }
 
         [Description("PDC measurement calibration 2 (Channel 2 - 1uA).")]
-        public Calibration.PDC_Calibration PdcCal_Ch2_1uA
+        public CalibrationData.PDC_Calibration PdcCal_Ch2_1uA
         {
             get { return pdcCal_Ch2_1uA; }
             set
@@ -187,7 +187,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         }
 
         [Description("PDC measurement calibration 3 (Channel 2 - 10nA).")]
-        public Calibration.PDC_Calibration PdcCal_Ch2_10nA
+        public CalibrationData.PDC_Calibration PdcCal_Ch2_10nA
         {
             get { return pdcCal_Ch2_10nA; }
             set

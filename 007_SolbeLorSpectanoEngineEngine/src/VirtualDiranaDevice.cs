@@ -105,7 +105,7 @@ namespace SolbeLor.SpectanoEngine.Engine
                 // on a watcher thread with a null sender.
                 if (VirtualDeviceNotify != null)
                     VirtualDeviceNotify(null, new VirtualDeviceNotifyEventArgs(ToSerialNumber(e.Name), e.FullPath,
-                        e.ChangeType == WatcherChangeTypes.Created ? EventType.DeviceArrival : EventType.DeviceRemoveComplete));
+                        e.ChangeType == WatcherChangeTypes.Created ? EventType.DeviceAdded : EventType.DeviceRemoved));
             }
         }
 
@@ -448,7 +448,7 @@ namespace SolbeLor.SpectanoEngine.Engine
                         if (!createdNew)
                             throw new TimeoutException("Timeout waiting for exclusive read access!");
 
-                        DiranaDeviceConfigFile deviceConfigFile = DiranaDeviceConfigFile.ReadDeviceConfiguration(fileName);
+                        DiranaDeviceConfig deviceConfigFile = DiranaDeviceConfigFile.ReadDeviceConfiguration(fileName);
                         // A TimeoutException thrown above is not an IOException, so it propagates
                         // out of Load.
                         deviceConfigFile.CopyTo(this, false, false);

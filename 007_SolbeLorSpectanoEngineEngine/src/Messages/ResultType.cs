@@ -1,4 +1,3 @@
-using SolbeLor.NET_Tools_Classes;
 
 namespace SolbeLor.SpectanoEngine.Engine.Messages
 {

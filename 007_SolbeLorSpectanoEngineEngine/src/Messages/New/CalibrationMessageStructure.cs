@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using SolbeLor.NET_Tools_Classes.Extensions;
 using SolbeLor.SpectanoEngine.Engine.CalibrationData;
 
 namespace SolbeLor.SpectanoEngine.Engine.Messages.New

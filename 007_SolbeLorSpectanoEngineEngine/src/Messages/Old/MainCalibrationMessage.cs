@@ -20,7 +20,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.Old
 		/// <summary>
 		/// The main device ID
 		/// </summary>
-		public ushort DeviceID;
+		public byte DeviceID;
 
 		/// <summary>
 		/// The data length
@@ -115,6 +115,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.Old
 		/// <summary>
 		/// Reserved for future use
 		/// </summary>
+		[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 49)]
 		public ushort[] Reserved;
 
 		/// <summary>

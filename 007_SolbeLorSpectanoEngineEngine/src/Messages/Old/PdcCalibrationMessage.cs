@@ -22,7 +22,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.Old
 		/// <summary>
 		/// The main device ID
 		/// </summary>
-		public ushort DeviceID;
+		public byte DeviceID;
 
 		/// <summary>
 		/// The data length
@@ -71,6 +71,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.Old
 		/// <summary>
 		/// Reserved for future use
 		/// </summary>
+		[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 123)]
 		public ushort[] Reserved;
 
 		/// <summary>

@@ -1,0 +1,9 @@
+namespace SolbeLor.SpectanoEngine.Engine.Messages
+{
+    /// <summary>
+    /// Marks a fixed-layout wire structure of a device message.
+    /// </summary>
+    internal interface IMessageStructure
+    {
+    }
+}

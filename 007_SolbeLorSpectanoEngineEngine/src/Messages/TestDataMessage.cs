@@ -1,0 +1,9 @@
+namespace SolbeLor.SpectanoEngine.Engine.Messages
+{
+    /// <summary>
+    /// The device's test values ('T').
+    /// </summary>
+    internal class TestDataMessage : MessageBase<TestDataMessageStructure>
+    {
+    }
+}
