@@ -68,9 +68,16 @@ namespace SolbeLor.Tools.PluginManagement.Management
             plugins = new List<PluginVersion>();
             if (File.Exists(StoreFilePath))
             {
-                using (var stream = File.OpenRead(StoreFilePath))
+                try
                 {
-                    plugins = (List<PluginVersion>)Serializer.Deserialize(stream);
+                    using (var stream = File.OpenRead(StoreFilePath))
+                    {
+                        plugins = (List<PluginVersion>)Serializer.Deserialize(stream);
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // An unreadable store is taken as empty: the plugins are installed again.
                 }
             }
 
