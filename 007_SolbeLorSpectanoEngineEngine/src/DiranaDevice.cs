@@ -52,6 +52,15 @@ namespace SolbeLor.SpectanoEngine.Engine
         }
 
         /// <summary>
+        /// A device on the given transport, already connected.
+        /// </summary>
+        internal DiranaDevice(IDeviceCommand command)
+            : this()
+        {
+            this.command = command;
+        }
+
+        /// <summary>
         /// The device the manager drives.
         /// </summary>
         public static DiranaDevice Instance()

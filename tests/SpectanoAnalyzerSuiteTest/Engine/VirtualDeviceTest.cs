@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using SolbeLor.SpectanoEngine.Engine;
+using Xunit;
+
+namespace SpectanoAnalyzerSuiteTest.Engine
+{
+    /// <summary>
+    /// The device manager and the engine's simulated device, defined by the sample
+    /// VirtualDirana000.ddconf in a folder of the test's own.
+    /// </summary>
+    [Collection(VirtualDeviceCollection.Name)]
+    public class VirtualDeviceTest : IDisposable
+    {
+        private readonly string folder;
+        private readonly DiranaDeviceManager manager;
+
+        public VirtualDeviceTest()
+        {
+            folder = Path.Combine(Path.GetTempPath(), "EngineTest" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddconf"),
+                Path.Combine(folder, "VirtualDirana000.ddconf"));
+            DiranaDeviceManager.VirtualDiranaDevicePath = folder;
+            manager = new DiranaDeviceManager();
+            manager.StatusPollingTimer = 100;
+        }
+
+        public void Dispose()
+        {
+            manager.Disconnect(true);
+            SpinWait.SpinUntil(() => !manager.ActiveDevice.IsStatusPollingWorkerBusy, 5000);
+            try
+            {
+                Directory.Delete(folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [Fact]
+        public void ManagerListsTheVirtualDevice()
+        {
+            var devices = DiranaDeviceManager.EnumerateDevices();
+
+            Assert.Equal(new[] { "VirtualDirana0" }, devices.Select(d => d.SerialNumber));
+        }
+
+        [Fact]
+        public void SerialNotPresentFailsToConnect()
+        {
+            Assert.False(manager.ConnectToDevice("VirtualDirana7", false));
+            Assert.Equal(new[] { "VirtualDirana0" }, manager.SerialNumbers);
+        }
+
+        [Fact]
+        public void ConnectsAndTakesTheConfiguration()
+        {
+            IDiranaDevice device = ConnectAndWaitOnline();
+            Assert.True(device.IsVirtualDevice);
+
+            device.MeasurementSettings = Settings(500f, 50f);
+            Assert.True(device.DownloadConfiguration());
+            manager.Disconnect(true);
+
+            // A second device on the same serial reads what the first one sent.
+            var other = new DiranaDevice();
+            Assert.True(other.Connect("VirtualDirana0", false));
+            Assert.True(other.UploadConfiguration());
+            other.Disconnect(true);
+
+            Assert.Equal(new[] { 500f, 50f }, other.MeasurementSettings.MeasurementPoints.Select(p => p.Frequency));
+        }
+
+        [Fact]
+        public void MeasurementReportsStatusAndEndsWithFdsResultPerFrequency()
+        {
+            IDiranaDevice device = ConnectAndWaitOnline();
+            var running = new List<bool>();
+            var ended = new ManualResetEventSlim();
+            StatusChanged onStatus = status =>
+            {
+                lock (running)
+                {
+                    running.Add(status.Runtime.MeasurementRunning);
+                    if (running.Contains(true) && !status.Runtime.MeasurementRunning)
+                    {
+                        ended.Set();
+                    }
+                }
+            };
+            var loaded = new List<bool>();
+            ResultsLoaded onResults = (results, complete) => { lock (loaded) loaded.Add(complete); };
+            device.StatusChanged += onStatus;
+            device.ResultsLoaded += onResults;
+            try
+            {
+                device.IOConfiguration = new IOConfiguration();
+                device.IOConfiguration.Input1.Activate = true;
+                device.IOConfiguration.Input2.Activate = false;
+                device.MeasurementSettings = Settings(1000f, 100f);
+                Assert.True(device.DownloadConfiguration());
+
+                Assert.True(device.Start());
+
+                Assert.True(ended.Wait(30000));
+            }
+            finally
+            {
+                device.StatusChanged -= onStatus;
+                device.ResultsLoaded -= onResults;
+            }
+            Assert.Contains(true, loaded);
+            Assert.Equal(new[] { 1000.0, 100.0 }, device.Results.FDS_Ch1.Select(p => p.Frequency));
+            Assert.Empty(device.Results.FDS_Ch2);
+        }
+
+        /// <summary>
+        /// Connects and waits until the device reported online (it has read its configuration then).
+        /// </summary>
+        private IDiranaDevice ConnectAndWaitOnline()
+        {
+            IDiranaDevice device = manager.ActiveDevice;
+            var online = new ManualResetEventSlim();
+            OnlineStateChanged onOnline = isOnline => { if (isOnline) online.Set(); };
+            device.OnlineStateChanged += onOnline;
+            try
+            {
+                Assert.True(manager.ConnectToDevice("VirtualDirana0", false));
+                Assert.True(online.Wait(10000));
+            }
+            finally
+            {
+                device.OnlineStateChanged -= onOnline;
+            }
+            return device;
+        }
+
+        private static MeasurementSettings Settings(params float[] frequencies)
+        {
+            var settings = new MeasurementSettings { FDS_EndFrequency = 1f, FDS_Amplitude = 200f };
+            foreach (float frequency in frequencies)
+            {
+                settings.MeasurementPoints.Add(new MeasurementPoint(frequency, 1));
+            }
+            return settings;
+        }
+    }
+
+    /// <summary>
+    /// Tests that set the simulated device's folder run one after the other.
+    /// </summary>
+    [CollectionDefinition(Name)]
+    public class VirtualDeviceCollection
+    {
+        public const string Name = "VirtualDevice";
+    }
+}
