@@ -19,6 +19,19 @@ namespace SolbeLor.SpectanoEngine.Common
             Write(LogLevel.Debug, message, sender, null);
         }
 
+        /// <summary>
+        /// The message is built only when debug entries are written.
+        /// </summary>
+        public static void WriteDebug(Func<string> message, object sender = null)
+        {
+            Log.Write(message, Categories.Engine, LogLevel.Debug, sender);
+        }
+
+        public static void WriteVerbose(Func<string> message, object sender = null)
+        {
+            Log.Write(message, Categories.Engine, LogLevel.Verbose, sender);
+        }
+
         public static void WriteInformation(string message, object sender = null)
         {
             Write(LogLevel.Info, message, sender, null);

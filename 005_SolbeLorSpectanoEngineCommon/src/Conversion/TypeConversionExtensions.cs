@@ -33,11 +33,12 @@ namespace SolbeLor.SpectanoEngine.Common.Conversion
         }
 
         /// <summary>
-        /// Writes a number in invariant form that <see cref="ToDouble(string)"/> reads back unchanged.
+        /// Writes a number in invariant form with digits and a dot only, no exponent ("0.025"), which
+        /// <see cref="ToDouble(string)"/> reads back.
         /// </summary>
         public static string ToString(double value)
         {
-            return value.ToString("R", CultureInfo.InvariantCulture);
+            return value.ToString("0.###############", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

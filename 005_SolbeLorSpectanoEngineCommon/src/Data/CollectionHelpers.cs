@@ -12,5 +12,13 @@ namespace SolbeLor.SpectanoEngine.Common.Data
         {
             return dictionary.OrderBy(entry => entry.Key).ToDictionary(entry => entry.Key, entry => entry.Value);
         }
+
+        /// <summary>
+        /// A dictionary of the pairs; a key given twice throws.
+        /// </summary>
+        public static Dictionary<TKey, TValue> ToDictionary<TKey, TValue>(this IEnumerable<KeyValuePair<TKey, TValue>> pairs)
+        {
+            return pairs.ToDictionary(pair => pair.Key, pair => pair.Value);
+        }
     }
 }

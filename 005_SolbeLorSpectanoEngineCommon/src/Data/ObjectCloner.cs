@@ -16,7 +16,7 @@ namespace SolbeLor.SpectanoEngine.Common.Data
         /// <typeparam name="T"> The generic object type to be copied </typeparam>
         /// <param name="original"> The object to clone </param>
         /// <returns> The cloned object </returns>
-        public static T Clone<T>(T original)
+        public static T Clone<T>(this T original)
         {
             // Null is returned unchanged; boxed or reference non-null values are serialized.
             if(ReferenceEquals(original, null))

@@ -210,7 +210,7 @@ namespace SolbeLor.SpectanoEngine.Common.Data
             return null;
         }
 
-        public static TValue GetSingleValue<TValue, TEnum>(IEnumerable<TEnum> collection, string fieldName, TValue defaultValue)
+        public static TValue GetSingleValue<TValue, TEnum>(this IEnumerable<TEnum> collection, string fieldName, TValue defaultValue)
         {
             IEnumerable<TValue> values = collection.Select(m => ObjectHelpers.GetValue<TValue>(m, fieldName)).Distinct();
             return (values.Count() == 1)
