@@ -1,5 +1,5 @@
 using SolbeLor.SpectanoEngine.Common.Data;
-using SolbeLor.SpectanoEngine.Engine.IOConfiguration;
+using static SolbeLor.SpectanoEngine.Engine.IOConfiguration;
 using System;
 
 namespace SolbeLor.SpectanoEngine.Data

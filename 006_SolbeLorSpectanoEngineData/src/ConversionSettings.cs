@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using SolbeLor.SpectanoEngine.Common;
-using SolbeLor.SpectanoEngine.Common.MathHelpers;
 using SolbeLor.SpectanoEngine.Common.Types;
 using SolbeLor.SpectanoEngine.Data.Properties;
 using SolbeLor.SpectanoEngine.Engine;
@@ -45,7 +44,8 @@ namespace SolbeLor.SpectanoEngine.Data
             Full,
             Next,
             Stable,
-            FixedList
+            FixedList,
+            Complete = Full
         }
 
         public enum ApplyFilterCorrection

@@ -48,7 +48,8 @@ namespace SolbeLor.SpectanoEngine.Data {
 			MoistureUpper,
 			Oil,
 			Geometry,
-			MoistureLower
+			MoistureLower,
+			NotRelevant
 		}
 
 		private static double epsilonDB;
@@ -172,7 +173,7 @@ namespace SolbeLor.SpectanoEngine.Data {
 			List<CurvePart> returnParts=new List<CurvePart>();
 
 			double lastFrequenyFromPreviousPart=double.NaN;
-			double[] originalCurveFrequencies=originalCurve.GetFrequencyList();
+			double[] originalCurveFrequencies=originalCurve.GetFrequencyList().ToArray();
 			foreach(KeyValuePair<PartType,Interval> part in parts) {
 				CurvePart newPart=new CurvePart() { partType=part.Key };
 				newPart.curveSection=new FdsCurve();

@@ -405,7 +405,11 @@ namespace SolbeLor.SpectanoEngine.Data
 			/// <summary>
 			/// bezogene Messung entsprechend ohne C0 bzw C0 = 1
 			/// </summary>
-			Epsilon = 1 }
+			Epsilon = 1,
+			/// <summary>
+			/// raw values, neither referred to C0 nor epsilon
+			/// </summary>
+			None = 2 }
 		#endregion
 	}
 }

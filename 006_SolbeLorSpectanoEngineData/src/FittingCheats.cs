@@ -4,8 +4,6 @@ using System.Linq;
 using System.Reflection;
 using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Common.Assemblies;
-using SolbeLor.SpectanoEngine.Data.Xml;
-using SolbeLor.SpectanoEngine.Data.Xml.Exception;
 namespace SolbeLor.SpectanoEngine.Data
 {
     [System.AttributeUsage(AttributeTargets.Assembly, AllowMultiple = false)]

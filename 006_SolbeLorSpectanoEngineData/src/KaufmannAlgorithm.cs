@@ -137,6 +137,14 @@ namespace SolbeLor.SpectanoEngine.Data {
 			}
 		}
 
+		public static bool ReConvert(this Measurement measurement,ConversionSettings.LookAhead lookAhead) {
+			if(measurement.ConversionSettings==null) {
+				return ReConvert(measurement,lookAhead,(int)ConversionSettings.DefaultFdsFilterValue,false);
+			} else {
+				return ReConvert(measurement,lookAhead,(int)measurement.ConversionSettings.FdsFilterValue,false);
+			}
+		}
+
 		public static bool ReConvert(this Measurement measurement,int fdsFilterValue,bool async) {
 			if(measurement.ConversionSettings==null) {
 				return ReConvert(measurement,ConversionSettings.DefaultLookAhead,fdsFilterValue,async);
@@ -225,7 +233,7 @@ namespace SolbeLor.SpectanoEngine.Data {
 			}
 			// Rebuilt on every call because GetMinStableFrequency depends on descending order.
 			frequenciesDescending=new List<double>(values.Keys);
-			frequenciesDescending.Sort(new Common.Data.ObjectComparer<double>(Common.Data.ObjectComparer.SortDirection.descending));
+			frequenciesDescending.Sort(new Common.Data.ObjectComparer<double>(Common.Data.ObjectComparer.SortDirection.Descending));
 		}
 
 		public double GetMinStableFrequency() {

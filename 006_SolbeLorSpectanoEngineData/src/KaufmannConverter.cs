@@ -4,7 +4,6 @@ using System.Linq;
 
 using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Common.Types;
-using SolbeLor.SpectanoEngine.Common.Commands;
 using SolbeLor.SpectanoEngine.Common.Calculation;
 
 namespace SolbeLor.SpectanoEngine.Data

@@ -5,7 +5,7 @@ using System.Linq;
 using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Common.Types;
 using SolbeLor.SpectanoEngine.Data.Properties;
-using DoubleList = SolbeLor.SpectanoEngine.Common.Data.List<double>;
+using DoubleList = SolbeLor.SpectanoEngine.Common.Data.List1<double>;
 using ObjectCloner = SolbeLor.SpectanoEngine.Common.Data.ObjectCloner;
 using Timer = System.Windows.Forms.Timer;
 
@@ -368,7 +368,7 @@ namespace SolbeLor.SpectanoEngine.Data
             double i0Factor = 1.0;
             // The I0 correction needs a tanδ at 1 Hz from an earlier conversion. On a first run I0
             // is simply the current at EndTime.
-            if (measurement.CurveData != null && measurement.CurveData.Count > 0 && measurement.CurveData.GetValueAtFrequency(1.0, allowInterpolation: true) != null)
+            if (measurement.CurveData != null && measurement.CurveData.Count > 0 && measurement.CurveData.GetValueAtFrequency(1.0, returnNullOutsideValidRange: true) != null)
             {
                 i0Factor = CalculateFactorForI0(measurement.PolData.EndTime, measurement.CurveData.GetValueAtFrequency(1.0).TangentDelta);
             }

@@ -7,7 +7,6 @@ using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Common.Assemblies;
 using SolbeLor.SpectanoEngine.Common.Data;
 using SolbeLor.SpectanoEngine.Common.Units;
-using SolbeLor.SpectanoEngine.Engine.Exceptions;
 
 namespace SolbeLor.SpectanoEngine.Data {
     /// <summary>

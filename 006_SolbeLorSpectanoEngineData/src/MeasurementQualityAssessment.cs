@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Common.Calculation;
-using SolbeLor.SpectanoEngine.Data.Xml;
 namespace SolbeLor.SpectanoEngine.Data
 {
     /// <summary>
@@ -116,6 +115,8 @@ namespace SolbeLor.SpectanoEngine.Data
         /// </summary>
         public enum Completeness
         {
+            /// <summary>Not assessed yet.</summary>
+            Undefined = -1,
             Unknown = 0,
             PossibleError = 1,
             Insufficient = 2,

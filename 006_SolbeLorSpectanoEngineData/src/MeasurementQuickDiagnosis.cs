@@ -1,5 +1,3 @@
-using SolbeLor.SpectanoEngine.Data.Xml.Exception;
-using SolbeLor.SpectanoEngine.Data.Xml;
 using SolbeLor.SpectanoEngine.Common;
 namespace SolbeLor.SpectanoEngine.Data
 {

@@ -274,7 +274,11 @@ namespace SolbeLor.SpectanoEngine.Data
             PolMeasurement = 5,
             DepolMeasurement = 6,
             AbortingMeasurement = 7,
-            Stopping = 8
+            Stopping = 8,
+            InputStableCheck = 9,
+            CountdownFds = 10,
+            CountdownPol = 11,
+            CountdownDepol = 12
         }
 
         /// <summary>

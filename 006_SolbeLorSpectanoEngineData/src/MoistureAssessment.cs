@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using SolbeLor.SpectanoEngine.Data.Xml.Exception;
-using SolbeLor.SpectanoEngine.Data.Xml;
 namespace SolbeLor.SpectanoEngine.Data
 {
     public static class MoistureAssessment

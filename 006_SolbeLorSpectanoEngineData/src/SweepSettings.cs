@@ -1,6 +1,5 @@
 using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Common.Calculation;
-using SolbeLor.SpectanoEngine.Common.Result;
 using SolbeLor.SpectanoEngine.Common.Types;
 using SolbeLor.SpectanoEngine.Common.Units;
 using SolbeLor.SpectanoEngine.Data.Properties;
@@ -47,10 +46,18 @@ namespace SolbeLor.SpectanoEngine.Data
       static SweepSettings() {
         // Runs once before the type is first used. The reference curves are unlocked first if
         // locked, then the frequencies of the first curve become the shared default table.
-        if (ReferenceCurves.Locked) ReferenceCurves.Unlock();
-        FdsCurves fdsCurves = ReferenceCurves.Get();
+        // Without a readable curve database (locked or not supplied) the table is built from the
+        // default range and density instead, so that sweeps can still be set up.
         defaultSamplingPoints = new List<ValueWithUnit>();
-        double[] frequencyList = fdsCurves[0].GetFrequencyList(true);
+        double[] frequencyList;
+        try {
+          if (ReferenceCurves.Locked) ReferenceCurves.Unlock();
+          FdsCurves fdsCurves = ReferenceCurves.Get();
+          frequencyList = fdsCurves[0].GetFrequencyList(true).ToArray();
+        } catch (Exception x) {
+          EngineLogging.WriteWarning("Reference curves not available, default frequencies are calculated: " + x.Message);
+          frequencyList = CreateFrequencyArray(defaultStartPoint, defaultStopPoint, defaultPointsPerDecade, true);
+        }
         foreach (double f in frequencyList)
           defaultSamplingPoints.Add(new ValueWithUnit(f, "Hz"));
       }

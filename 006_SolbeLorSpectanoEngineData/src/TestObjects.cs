@@ -204,5 +204,127 @@ namespace SolbeLor.SpectanoEngine.Data
         #endregion Clone
     }
     #endregion TestObjectGroup
+    #region TestObjectTransformer
+    /// <summary>
+    /// A transformer under test
+    /// </summary>
+    [Serializable]
+    public class TestObjectTransformer: TestObject {
+        #region .ctor
+        public TestObjectTransformer()
+            : base(null, TestObject.Type.Transformer, null) {
+        }
+        public TestObjectTransformer(string name)
+            : base(name, TestObject.Type.Transformer, null) {
+        }
+        #endregion
+
+        #region Clone
+        public override object Clone() {
+            TestObjectTransformer clone = new TestObjectTransformer();
+            base.CopyBaseData(clone);
+            return clone;
+        }
+        #endregion Clone
+    }
+    #endregion TestObjectTransformer
+    #region TestObjectBushing
+    /// <summary>
+    /// A bushing under test
+    /// </summary>
+    [Serializable]
+    public class TestObjectBushing: TestObject {
+        #region .ctor
+        public TestObjectBushing()
+            : base(null, TestObject.Type.Bushing, null) {
+        }
+        public TestObjectBushing(string name)
+            : base(name, TestObject.Type.Bushing, null) {
+        }
+        #endregion
+
+        #region Clone
+        public override object Clone() {
+            TestObjectBushing clone = new TestObjectBushing();
+            base.CopyBaseData(clone);
+            return clone;
+        }
+        #endregion Clone
+    }
+    #endregion TestObjectBushing
+    #region TestObjectCable
+    /// <summary>
+    /// A cable under test
+    /// </summary>
+    [Serializable]
+    public class TestObjectCable: TestObject {
+        #region .ctor
+        public TestObjectCable()
+            : base(null, TestObject.Type.Cable, null) {
+        }
+        public TestObjectCable(string name)
+            : base(name, TestObject.Type.Cable, null) {
+        }
+        #endregion
+
+        #region Clone
+        public override object Clone() {
+            TestObjectCable clone = new TestObjectCable();
+            base.CopyBaseData(clone);
+            return clone;
+        }
+        #endregion Clone
+    }
+    #endregion TestObjectCable
+    #region TestObjectOther
+    /// <summary>
+    /// Any other insulation under test
+    /// </summary>
+    [Serializable]
+    public class TestObjectOther: TestObject {
+        #region .ctor
+        public TestObjectOther()
+            : base(null, TestObject.Type.Other, null) {
+        }
+        public TestObjectOther(string name)
+            : base(name, TestObject.Type.Other, null) {
+        }
+        #endregion
+
+        #region Clone
+        public override object Clone() {
+            TestObjectOther clone = new TestObjectOther();
+            base.CopyBaseData(clone);
+            return clone;
+        }
+        #endregion Clone
+    }
+    #endregion TestObjectOther
     #endregion Specialized TestObjects
+
+    /// <summary>
+    /// The child test objects of a test object. An object added here knows this collection and,
+    /// through it, its parent.
+    /// </summary>
+    [Serializable]
+    public class TestObjects: System.Collections.ObjectModel.Collection<TestObject> {
+        private readonly TestObject parentTestObject;
+
+        public TestObjects(TestObject parentTestObject) {
+            this.parentTestObject = parentTestObject;
+        }
+
+        public TestObject GetParentTestObject() { return parentTestObject; }
+
+        public TestObject Add(string name, TestObject.Type typeOfObject) {
+            TestObject testObject = TestObject.CreateTestObject(name, typeOfObject, this);
+            Add(testObject);
+            return testObject;
+        }
+
+        protected override void InsertItem(int index, TestObject item) {
+            base.InsertItem(index, item);
+            item.SetTestObjectCollection(this);
+        }
+    }
 }
