@@ -457,7 +457,7 @@ namespace SolbeLor.SpectanoEngine.Engine
             return SendCommand(new SimpleMessage(EngineCommonDefs.AbortMeasurementID));
         }
 
-        public bool Action(Messages.Action type, int data)
+        public bool Action(Messages.Action type, int data = 0)
         {
             if (IsVirtualDevice)
             {

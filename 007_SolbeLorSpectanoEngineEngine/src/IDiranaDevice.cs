@@ -50,7 +50,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         bool Disconnect(bool stopPolling);
         bool Start();
         bool Stop();
-        bool Action(Messages.Action type, int data);
+        bool Action(Messages.Action type, int data = 0);
 
         //  IDiranaDeviceDataRequest
         bool DownloadConfiguration();

@@ -20,6 +20,14 @@ namespace SolbeLor.SpectanoEngine.Common.Calculation
         /// <summary>
         /// Each result divides an element by the one before it, so n values give n - 1 ratios.
         /// </summary>
+        /// <summary>
+        /// The value limited to [min, max].
+        /// </summary>
+        public static int LimitTo( this int value, int min, int max )
+        {
+            return Math.Max( min, Math.Min( max, value ) );
+        }
+
         public static IEnumerable<double> CalculateRatios( this IEnumerable<double> values )
         {
             return Calculate( values, ( d1, d2 ) => d1 / d2 );

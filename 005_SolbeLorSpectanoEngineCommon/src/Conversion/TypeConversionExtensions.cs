@@ -57,14 +57,6 @@ namespace SolbeLor.SpectanoEngine.Common.Conversion
             return 20.0 * Math.Log10(value);
         }
 
-        /// <summary>
-        /// Limits the value to [min, max].
-        /// </summary>
-        public static int LimitTo(this int value, int min, int max)
-        {
-            return Math.Max(min, Math.Min(max, value));
-        }
-
         public static T ConvertTo<T>(this object value)
         {
             return (T)ConvertTo(value, value, typeof(T), CultureInfo.InvariantCulture);
