@@ -382,6 +382,11 @@ namespace SolbeLor.SpectanoEngine.Engine
 
         public bool StartStatusPollingWorker()
         {
+            // A worker that was just told to stop is let finish, so that polling starts again.
+            if (statusPollingWorker.IsBusy && statusPollingWorker.CancellationPending)
+            {
+                SpinWait.SpinUntil(() => !statusPollingWorker.IsBusy, TryReconnectTimer + StatusPollingTimer + 1000);
+            }
             if (statusPollingWorker.IsBusy)
             {
                 return false;
