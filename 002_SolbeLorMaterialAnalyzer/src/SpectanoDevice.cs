@@ -198,7 +198,7 @@ namespace SolbeLor.MaterialAnalyzer
 
         private static void DiranaDeviceManager_VirtualDeviceNotify(object sender, VirtualDeviceNotifyEventArgs e)
         {
-            if (e.EventType == SolbeLor.SpectanoEngine.Engine.EventType.Added)
+            if (e.EventType == SolbeLor.SpectanoEngine.Engine.EventType.DeviceAdded)
             {
                 DeviceAdded.Raise(null, new DeviceAddedEventArgs(e.VendorId, e.ProductId, e.SerialNumber));
             }
@@ -269,7 +269,7 @@ namespace SolbeLor.MaterialAnalyzer
             {
                 // Events from other USB vendors or products are ignored. Exceptions are routed to
                 // the central error handler so they do not escape the notifier callback.
-                if (e.Device.IdVendor != DiranaDeviceManager.VendorIdVelteto ||
+                if (e.Device.IdVendor != DiranaDeviceManager.VendorIdOmicron ||
                     !DiranaDeviceManager.DeviceIdDirana.Contains((ushort)e.Device.IdProduct))
                 {
                     return;
@@ -281,9 +281,9 @@ namespace SolbeLor.MaterialAnalyzer
                 }
                 else if (e.EventType == EventType.DeviceRemoveComplete || e.EventType == EventType.DeviceRemovePending)
                 {
-                    // A pending removal is reported as Replugged and a completed removal as
+                    // A pending removal is reported as Removing and a completed removal as
                     // Removed.
-                    DeviceRemoved.Raise(null, new DeviceRemovedEventArgs(e.Device.IdVendor, e.Device.IdProduct, e.Device.SerialNumber, e.EventType == EventType.DeviceRemoveComplete ? RemoveType.Removed : RemoveType.Replugged));
+                    DeviceRemoved.Raise(null, new DeviceRemovedEventArgs(e.Device.IdVendor, e.Device.IdProduct, e.Device.SerialNumber, e.EventType == EventType.DeviceRemoveComplete ? RemoveType.Removed : RemoveType.Removing));
                 }   
             }
             catch (Exception ex)

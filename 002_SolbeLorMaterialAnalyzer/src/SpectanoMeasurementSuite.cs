@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using SolbeLor.SpectanoEngine.Engine;
 
+using Test = SolbeLor.MaterialAnalyzer.MidLayer.Test;
 namespace SolbeLor.MaterialAnalyzer {
     /// <summary>
     /// Wraps a measurement task handler, forwarding its result and test-start events and holding

@@ -27,6 +27,8 @@ using SolbeLor.MaterialAnalyzer.MidLayer;
 using SolbeLor.MaterialAnalyzer.MidLayer.Interfaces;
 using SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements;
 
+using Test = SolbeLor.MaterialAnalyzer.MidLayer.Test;
+using Measurement = SolbeLor.SpectanoEngine.Data.Measurement;
 namespace SolbeLor.MaterialAnalyzer
 {
     /// <summary>
@@ -254,7 +256,7 @@ namespace SolbeLor.MaterialAnalyzer
 
             if (monitor == null)
             {
-                monitor = new SpectanoDeviceMonitor(this, pollIntervalInMs: 100, pollTimeOutInMs: 20);
+                monitor = new SpectanoDeviceMonitor(this, 100, 20);
             }
 
             return monitor;

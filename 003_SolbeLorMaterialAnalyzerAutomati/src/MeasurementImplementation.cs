@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using SolbeLor.MaterialAnalyzer.AutomationInterface.Enumerations;
 using SolbeLor.MaterialAnalyzer.AutomationInterface.EventHelper;
-using SolbeLor.MaterialAnalyzer.AutomationInterface.Exceptions;
 using SolbeLor.MaterialAnalyzer.AutomationInterface.Extensions;
 using SolbeLor.MaterialAnalyzer.AutomationInterface.Interfaces;
 using SolbeLor.MaterialAnalyzer.AutomationInterface.Interfaces.MeasurementModes.Sweep.FrequencySweep;
@@ -27,6 +26,7 @@ using SolbeLor.Tools.Common.Helper;
 using SolbeLor.Tools.Common.Logging;
 using ConversionSettings = SolbeLor.SpectanoEngine.Data.ConversionSettings;
 using MeasurementMode = SolbeLor.SpectanoEngine.Data.MeasurementMode;
+using LogLevel = SolbeLor.Tools.Common.Logging.LogLevel;
 using MeasurementSettings = SolbeLor.MaterialAnalyzer.AutomationInterface.Interfaces.MeasurementModes.Sweep.FrequencySweep.Settings.MeasurementSettings;
 using Test = SolbeLor.MaterialAnalyzer.MidLayer.Test;
 using TestCell = SolbeLor.MaterialAnalyzer.AutomationInterface.Interfaces.TestCells.TestCell;
@@ -94,7 +94,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
             FrequencySweepSettings = new FrequencySweepSettingsFactory(this);
             testCellImplementation = new TestCellImplementation(this);
             testCellSampleImplementation = new TestCellSampleImplementation(this);
-            ResultsImplementation = new ResultImplementation(this);
+            ResultsImplementation = new ResultImplementation(this, null);
             ReferenceMeasurements = new ReferenceMeasurementsImplementation(this);
             CorrectedResultsImplementation = new ResultImplementation(this, (ReferenceMeasurementsImplementation)ReferenceMeasurements);
             PreMeasurementImplementation = new PreMeasurementImplementation(this);
@@ -308,7 +308,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
             manualResetEvent?.WaitOne();
             manualResetEvent?.Reset();
             ReleaseUploadResultsFromDeviceListeners(referenceMeasurement);
-            return state ? UploadState.Ok : UploadState.DownloadFailed;
+            return state ? UploadState.Ok : UploadState.UploadFromDeviceFailed;
         }
 
         private Task<bool> PerformUploadFromDeviceAsync(ReferenceMeasurementImplementation referenceMeasurement)
@@ -615,7 +615,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
                 Log.Write(exp, LogLevel.Warning);
             }
 
-            return IsMeasurementRunning() ? ReconnectionState.Ok : ReconnectionState.NoRunningMeasurement;
+            return IsMeasurementRunning() ? ReconnectionState.Ok : ReconnectionState.NoMeasurementRunning;
         }
 
         private bool IsDataAvailable()

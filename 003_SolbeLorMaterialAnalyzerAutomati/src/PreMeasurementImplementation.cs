@@ -132,7 +132,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
       {
          // The third argument is the total number of quality checks, so a client can report
          // progress as a fraction.
-         this.QualityCheckerState?.Invoke(args.Name, args.ResultStatus,
+         this.QualityCheckerState?.Invoke(args.Name, (QualityCheckState)args.ResultStatus,
             this.MeasurementImplementation.MeasurementTaskHandler.PreMeasurement.QualityChecker.ChecksToBePerformed
                .NumberOfQualityChecks);
       }
@@ -146,19 +146,19 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
          if(args.Current != null)
          {
             // The value and the threshold are passed together so the client can compare them.
-            this.TimeDelayAndCurrentCheckerState?.Invoke(args.Status, args.Current.Value,
+            this.TimeDelayAndCurrentCheckerState?.Invoke(args.Status.ToPreMeasurementState(), args.Current.Value,
                this.DelayCurrentThreshold, PreMeasurementDelayType.CurrentCheck);
          }
          else if(args.TimeDelay != null && args.TotalTimeDelay != null)
          {
-            this.TimeDelayAndCurrentCheckerState?.Invoke(args.Status, args.TimeDelay.Value, args.TotalTimeDelay.Value,
+            this.TimeDelayAndCurrentCheckerState?.Invoke(args.Status.ToPreMeasurementState(), args.TimeDelay.Value, args.TotalTimeDelay.Value,
                PreMeasurementDelayType.TimeDelay);
          }
          else if(args.Status.WorkDone())
          {
             // A finished state with neither value present is still reported, with NaN in both
             // slots, so the client always sees completion.
-            this.TimeDelayAndCurrentCheckerState?.Invoke(args.Status, double.NaN, double.NaN,
+            this.TimeDelayAndCurrentCheckerState?.Invoke(args.Status.ToPreMeasurementState(), double.NaN, double.NaN,
                PreMeasurementDelayType.UndefinedValues);
          }
       }

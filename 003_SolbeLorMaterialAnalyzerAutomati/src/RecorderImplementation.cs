@@ -12,6 +12,7 @@ using SolbeLor.MaterialAnalyzer.AutomationInterface.Properties;
 using SolbeLor.MaterialAnalyzer.DeviceMonitor;
 using SolbeLor.Tools.Common.Helper;
 using SolbeLor.Tools.Common.Logging;
+using LogLevel = SolbeLor.Tools.Common.Logging.LogLevel;
 using SolbeLor.Spectano.Common;
 using SolbeLor.SpectanoEngine.Common.Calculation;
 using SolbeLor.Tools.Common.Units;

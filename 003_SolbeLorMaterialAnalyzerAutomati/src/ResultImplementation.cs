@@ -5,12 +5,12 @@ using SolbeLor.MaterialAnalyzer.AutomationInterface.Interfaces.MeasurementModes.
 using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Data;
 using SolbeLor.Spectano.Common;
-using SolbeLor.SpectanoEngine.Common.Extensions;
 using SolbeLor.MaterialAnalyzer.AutomationInterface.Properties;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using MeasurementMode = SolbeLor.MaterialAnalyzer.AutomationInterface.Enumerations.MeasurementMode;
 
 namespace SolbeLor.MaterialAnalyzer.AutomationInterface
 {

@@ -24,7 +24,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
   [ClassInterface(ClassInterfaceType.None)]
   [ComSourceInterfaces(typeof(DeviceEvents))]
   [ComVisible(true)]
-  public class Spectano100 : SpectanoDevice, IDisposable
+  public class Spectano100 : Interfaces.SpectanoDevice, IDisposable
   {
     static Spectano100()
     {
@@ -114,7 +114,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
       executingAssemblyPath = Path.GetDirectoryName(Uri.UnescapeDataString(new UriBuilder(GetType().Assembly.CodeBase).Path));
       // This blocks until the device is opened, so COM callers get a connected object. The handler
       // must exist before the suite and Init subscribe to it.
-      measurementTaskHandler = AsyncPump.Run(() => OpenAsync(FirmwareFilePath, true, null, true));
+      measurementTaskHandler = AsyncPump.Run(() => MaterialAnalyzer.SpectanoDevice.OpenAsync(FirmwareFilePath, true, null, true));
       MeasurementSuite = new SpectanoMeasurementSuite(measurementTaskHandler);
       // Init runs last, so the factory receives a fully set up instance.
       Init();
@@ -215,7 +215,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
     [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
     public void SetLogToFile(string path, SolbeLor.MaterialAnalyzer.AutomationInterface.Enumerations.LogLevel logLevel)
     {
-      StandardLogger.AttachFileLogger(path, logLevel);
+      StandardLogger.AttachFileLogger(path, (LogLevel)(int)logLevel);
     }
 
     public void Dispose()
@@ -227,7 +227,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
     [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
     public void SetLogToStream(ushort port, SolbeLor.MaterialAnalyzer.AutomationInterface.Enumerations.LogLevel logLevel)
     {
-      StandardLogger.AttachNLogLogger(logLevel, null, port);
+      StandardLogger.AttachNLogLogger((LogLevel)(int)logLevel, null, port);
     }
 
     internal async Task<bool> IsMeasurementRunningDelayedAsync(int delayTime, bool invertedState)

@@ -28,6 +28,14 @@ namespace SolbeLor.Spectano.Common
             where T : class
             => target == null ? default : getValue(target);
 
+        /// <summary>
+        /// True when the value equals one of the given values.
+        /// </summary>
+        public static bool IsOneOf<T>(this T value, params T[] values)
+        {
+            return Array.IndexOf(values, value) >= 0;
+        }
+
         public static string ConvertToDisplayName(this string parameter)
         {
             return CultureInfo.InvariantCulture.TextInfo.ToTitleCase(parameter);

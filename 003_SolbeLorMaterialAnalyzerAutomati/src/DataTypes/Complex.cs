@@ -3,6 +3,7 @@ using System.Numerics;
 using System.Runtime.InteropServices;
 using SolbeLor.MaterialAnalyzer.AutomationInterface.DataTypes.Interfaces;
 using SolbeLor.SpectanoEngine.Common.Calculation;
+using SolbeLor.SpectanoEngine.Common.Conversion;
 
 namespace SolbeLor.MaterialAnalyzer.AutomationInterface.DataTypes
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using SolbeLor.SpectanoEngine.Data.TrendAnalysis;
 
 namespace SolbeLor.MaterialAnalyzer.AutomationInterface.Enumerations
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using SolbeLor.SpectanoEngine.Data.Meta;
 
 namespace SolbeLor.MaterialAnalyzer.AutomationInterface.Enumerations
 {

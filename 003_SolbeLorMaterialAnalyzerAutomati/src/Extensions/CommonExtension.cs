@@ -6,7 +6,7 @@ using SolbeLor.MaterialAnalyzer.AutomationInterface.Enumerations;
 using SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements.Enumerations;
 using SolbeLor.SpectanoEngine.Data;
 using SolbeLor.SpectanoEngine.Common.Calculation;
-using SolbeLor.SpectanoEngine.Data.ConversionSettings;
+using static SolbeLor.SpectanoEngine.Data.ConversionSettings;
 using EngineTrend = SolbeLor.SpectanoEngine.Data.TrendAnalysis.Trend;
 using SpectanoDeviceState = SolbeLor.MaterialAnalyzer.MidLayer.Enumerations.DeviceStatus;
 using RecorderApplicationState = SolbeLor.MaterialAnalyzer.DeviceMonitor.MonitorStatus;
@@ -30,13 +30,13 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface.Extensions
          // Any value not matched below falls through to default(LookAhead), so a new
          // FdsPdcConversionTime member silently gets that default instead of failing.
          if (conversionPeriod == FdsPdcConversionTime.One_Divided_t)
-            return LookAhead.One_Divided_By_t;
+            return LookAhead.Next;
 
          if (conversionPeriod == FdsPdcConversionTime.LastFrequencyPoint)
-            return LookAhead.Last_Point_Of_Sweep_C_Inf;
+            return LookAhead.Full;
 
          if (conversionPeriod == FdsPdcConversionTime.OneTenth_Divided_t)
-            return LookAhead.One_Tenth_Divided_By_t;
+            return LookAhead.OneDecade;
 
          return default(LookAhead);
       }
@@ -202,14 +202,32 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface.Extensions
       {
          switch (state)
          {
-            case RecorderApplicationState.Idle:
+            case RecorderApplicationState.Done:
                return RecorderState.Idle;
             case RecorderApplicationState.Initializing:
                return RecorderState.Initializing;
-            case RecorderApplicationState.Recording:
+            case RecorderApplicationState.Processing:
                return RecorderState.Recording;
             default:
                return RecorderState.Idle;
+         }
+      }
+
+      /// <summary>
+      /// The automation state of a current and delay check: a failed check counts as aborted, any
+      /// other finished one as completed.
+      /// </summary>
+      public static PreMeasurementState ToPreMeasurementState(this PreMeasurementStatus state)
+      {
+         switch (state)
+         {
+            case PreMeasurementStatus.Running:
+               return PreMeasurementState.Running;
+            case PreMeasurementStatus.Aborted:
+            case PreMeasurementStatus.Failed:
+               return PreMeasurementState.Aborted;
+            default:
+               return PreMeasurementState.Completed;
          }
       }
 

@@ -304,7 +304,7 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements
                         // Runs on every exit, including break, return and exceptions, so the
                         // device is stopped and powered off after each run.
                         Device.Stop();
-                        Device.Action(SolbeLor.SpectanoEngine.Engine.Messages.Action.OperationPowerOff);
+                        Device.Action(SolbeLor.SpectanoEngine.Engine.Messages.Action.OperationPowerOff, 0);
                         CheckRunning = false;
                         aborting = false;
                         EngineLogging.WriteInformation("RunChecksAsync: Performing check done!");

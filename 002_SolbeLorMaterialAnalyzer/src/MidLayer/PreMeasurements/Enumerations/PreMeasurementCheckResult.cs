@@ -23,6 +23,11 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements.Enumerations
         /// <summary>
         ///     Measurment could not be completed.
         /// </summary>
-        Failed
+        Failed,
+
+        /// <summary>
+        ///     Same as Passed.
+        /// </summary>
+        Successful = Passed
     }
 }

@@ -23,6 +23,31 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements.Enumerations
         /// <summary>
         ///     Measurement is currently running.
         /// </summary>
-        Running
+        Running,
+
+        /// <summary>
+        ///     Outcome not known.
+        /// </summary>
+        Unknown,
+
+        /// <summary>
+        ///     Check ended and passed.
+        /// </summary>
+        Passed,
+
+        /// <summary>
+        ///     Check ended with remarks.
+        /// </summary>
+        Warning,
+
+        /// <summary>
+        ///     Check ended and failed.
+        /// </summary>
+        Failed,
+
+        /// <summary>
+        ///     Same as Passed.
+        /// </summary>
+        Successful = Passed
     }
 }
