@@ -45,7 +45,43 @@ namespace SolbeLor.SpectanoEngine.Data
             Next,
             Stable,
             FixedList,
-            Complete = Full
+            // The names the task handler (Complete), the GUI (Standard, TenthOfFrequency,
+            // LastFrequencyPoint, Automatic) and the automation interface (One_Divided_By_t,
+            // One_Tenth_Divided_By_t, Last_Point_Of_Sweep_C_Inf) use. Each is read as the member
+            // above that it stands for (Canonical); own values keep ToString unambiguous.
+            Complete,
+            Standard,
+            TenthOfFrequency,
+            LastFrequencyPoint,
+            Automatic,
+            One_Divided_By_t,
+            One_Tenth_Divided_By_t,
+            Last_Point_Of_Sweep_C_Inf
+        }
+
+        /// <summary>
+        /// Full: down to the last sweep point; Next: down to 1/t; OneDecade: down to 0.1/t;
+        /// Default: the stored default.
+        /// </summary>
+        private static LookAhead Canonical(LookAhead lookAhead)
+        {
+            switch (lookAhead)
+            {
+                case LookAhead.Complete:
+                case LookAhead.LastFrequencyPoint:
+                case LookAhead.Last_Point_Of_Sweep_C_Inf:
+                    return LookAhead.Full;
+                case LookAhead.Standard:
+                case LookAhead.One_Divided_By_t:
+                    return LookAhead.Next;
+                case LookAhead.TenthOfFrequency:
+                case LookAhead.One_Tenth_Divided_By_t:
+                    return LookAhead.OneDecade;
+                case LookAhead.Automatic:
+                    return LookAhead.Default;
+                default:
+                    return lookAhead;
+            }
         }
 
         public enum ApplyFilterCorrection
@@ -136,6 +172,7 @@ namespace SolbeLor.SpectanoEngine.Data
         {
             double maxFrequency;
             double preferredMinFrequency;
+            lookAhead = Canonical(lookAhead);
 
             // Fewer than 20 polarization points give an empty list, the same 20-point floor
             // LimitUsedCurrentValues enforces.
@@ -244,7 +281,7 @@ namespace SolbeLor.SpectanoEngine.Data
             // Enum.Parse throws if the stored string is not a LookAhead name; unlike the other
             // setters, this one does not call Save.
             get { return (LookAhead)Enum.Parse(typeof(LookAhead), Settings.Default.ConverterLookAhead); }
-            set { Settings.Default.ConverterLookAhead = value.ToString(); }
+            set { Settings.Default.ConverterLookAhead = Canonical(value).ToString(); }
         }
 
         public static Algorithm DefaultAlgorithm
