@@ -73,5 +73,24 @@ namespace SpectanoAnalyzerSuiteTest.EngineData
                 Assert.InRange(actual.Imag / expected.Imag, 0.999, 1.001);
             }
         }
+
+        [Fact]
+        public void LookAheadNamesOfTheOtherLayersConvertLikeTheMemberTheyStandFor()
+        {
+            var setup = new MeasurementSetup();
+            setup.SweepSettings.StopFrequencyValue = 0.0001;
+            var measurement = new Measurement("PDC") { MeasurementSetup = setup };
+            measurement.PolData = new PdcCurve(PolarizationCurrents(1000, 5), 0) { U0 = U0 };
+
+            Func<ConversionSettings.LookAhead, double[]> frequencies =
+                lookAhead => ConversionSettings.GetFrequencyListForConversion(measurement, lookAhead, false);
+
+            // Full reaches the last sweep point, Next only 1/t of the 1000 s of currents.
+            Assert.NotEqual(frequencies(ConversionSettings.LookAhead.Full), frequencies(ConversionSettings.LookAhead.Next));
+            Assert.Equal(frequencies(ConversionSettings.LookAhead.Full), frequencies(ConversionSettings.LookAhead.Complete));
+            Assert.Equal(frequencies(ConversionSettings.LookAhead.Full), frequencies(ConversionSettings.LookAhead.Last_Point_Of_Sweep_C_Inf));
+            Assert.Equal(frequencies(ConversionSettings.LookAhead.Next), frequencies(ConversionSettings.LookAhead.Standard));
+            Assert.Equal(frequencies(ConversionSettings.LookAhead.OneDecade), frequencies(ConversionSettings.LookAhead.TenthOfFrequency));
+        }
     }
 }
