@@ -89,7 +89,9 @@ namespace SolbeLor.SpectanoEngine.Data
             {
                 if (measurementSettings.MeasurementPoints.Count > 0)
                     sweepSettings = new SweepSettings(measurementSettings.MeasurementPoints, measurementSettings.FDS_EndFrequency);
-                sweepSettings.FDSEndFrequency = new ValueWithUnit(measurementSettings.FDS_EndFrequency, "Hz");
+                // Rounded like the points (7 decimals), so that a point at the end frequency stays
+                // an FDS point although the device holds both as float.
+                sweepSettings.FDSEndFrequency = new ValueWithUnit(Math.Round(measurementSettings.FDS_EndFrequency, 7), "Hz");
                 // The PDC part reaches down to the frequency whose period is the polarization time.
                 if (measurementSettings.PolarizationTime > 0)
                     sweepSettings.StopFrequencyValue = 1.0 / measurementSettings.PolarizationTime;

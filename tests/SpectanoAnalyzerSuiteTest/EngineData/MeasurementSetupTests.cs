@@ -70,6 +70,37 @@ namespace SpectanoAnalyzerSuiteTest.EngineData
         }
 
         [Fact]
+        public void SetupReadBackFromTheDeviceRunsTheSameSweep()
+        {
+            var setup = CombinedSetup();
+
+            // As SpectanoMeasurementTaskHandler.DownloadConfiguration fills the device settings ...
+            var settings = new MeasurementSettings
+            {
+                FDS_EndFrequency = (float)setup.SweepSettings.FDSEndFrequency,
+                FDS_IntegrationTime = setup.IntegrationTime,
+                FDS_StopbandFrequency = setup.StopbandFrequency,
+                FDS_Amplitude = (float)setup.OutputVoltageFds,
+                PDC_Amplitude = (float)setup.OutputVoltagePdc,
+                MeasurementPoints = setup.SweepSettings.FDSMeasurementPointsList,
+                PolarizationTime = setup.SweepSettings.PolarizationTime,
+                DepolarizationTime = setup.SweepSettings.DepolarizationTime,
+            };
+
+            // ... and CreateNewMeasurement reads them back for the measured data.
+            var readBack = new MeasurementSetup(setup.DeviceIOConfiguration, settings);
+
+            Assert.Equal(setup.SweepSettings.FDSFrequenciesList.Select(f => f.Value),
+                readBack.SweepSettings.FDSFrequenciesList.Select(f => Math.Round(f.Value, 6)));
+            Assert.Equal(setup.SweepSettings.PolarizationTime, readBack.SweepSettings.PolarizationTime);
+            Assert.Equal(setup.SweepSettings.DepolarizationTime, readBack.SweepSettings.DepolarizationTime);
+            Assert.Equal(SweepSettings.MeasurementMode.Both, readBack.SweepSettings.Mode);
+            Assert.Equal(setup.StopbandFrequency, readBack.StopbandFrequency);
+            Assert.True(readBack.Channel2.Mode != MeasurementMode.None && readBack.Channel1.Mode != MeasurementMode.None);
+            Assert.Equal(new MeasurementTimes(setup).FrequencyList, new MeasurementTimes(readBack).FrequencyList.Select(f => Math.Round(f, 6)));
+        }
+
+        [Fact]
         public void SetupSurvivesTheCloneOfTheTaskHandler()
         {
             var setup = CombinedSetup();
