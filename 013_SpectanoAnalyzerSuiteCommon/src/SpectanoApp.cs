@@ -1,4 +1,3 @@
-using SolbeLor.Spectano.Common.MEFCommon;
 using SolbeLor.Tools.Common.EventManagement;
 using SolbeLor.Tools.Common.Helper;
 using SolbeLor.Tools.Common.Logging;

@@ -17,7 +17,7 @@ namespace SpectanoAnalyzerSuite.TestCells.Common
         public bool IsToolTip { get; private set; }
         public string ToolTipBindingPath { get; private set; }
 
-        public DescriptionAttribute(string infoTextBindingPath, string infoVisibilityBindingPath, string warningTextBindingPath, string warningVisibilityBindingPath)
+        public DescriptionAttribute(string infoTextBindingPath, string infoVisibilityBindingPath, string warningTextBindingPath = null, string warningVisibilityBindingPath = null)
         {
             IsToolTip = false;
             InfoTextBindingPath = infoTextBindingPath;

@@ -4,7 +4,6 @@ using SpectanoAnalyzerSuite.Common.DataManagement;
 using SpectanoAnalyzerSuite.Common.Enumerations;
 using SpectanoAnalyzerSuite.Common.Interfaces;
 using SpectanoAnalyzerSuite.Common.Manager;
-using SpectanoAnalyzerSuite.Common.Presenters;
 using SpectanoAnalyzerSuite.Common.Settings;
 using SpectanoAnalyzerSuite.ResourceLibrary;
 using System.Windows;

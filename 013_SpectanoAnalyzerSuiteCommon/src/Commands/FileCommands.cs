@@ -22,6 +22,9 @@ using SpectanoAnalyzerSuite.Common.Telemetry;
 using SpectanoAnalyzerSuite.ResourceLibrary;
 
 namespace SpectanoAnalyzerSuite.Common.Commands {
+    // Inside the namespace, so that Settings names the settings class and not the Settings namespace.
+    using Settings = SpectanoAnalyzerSuite.Common.Properties.Settings;
+
     /// <summary>
     ///   Defines all commands for the file menu.
     /// </summary>

@@ -353,8 +353,8 @@ namespace SpectanoAnalyzerSuite.Common.Commands
                 validateFunc = () => spectanoApp.GlobalDataManager.Get<MeasurementsManager>().AirReferenceMeasurements?.HasErrors == false;
             }
 
-            if (!measurement.CheckForValidExecutionState(executionStateShouldBeValid: !isValidLoadedAirReferenceMeasurement,
-                                                         validityFunc:                validateFunc))
+            if (!measurement.CheckForValidExecutionState(ignoreVacuumCapacitance: !isValidLoadedAirReferenceMeasurement,
+                                                         additionalCheckForValidity: validateFunc))
             {
                 // A detailed reason is appended only for the second reference; the thickness error
                 // wins when both thickness and capacitance have errors.

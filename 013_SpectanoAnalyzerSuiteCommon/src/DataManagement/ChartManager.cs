@@ -5,7 +5,6 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
     using System.Linq;
     using SolbeLor.Tools.Common.DataManagement;
     using SolbeLor.Tools.Common.EventManagement;
-    using SpectanoAnalyzerSuite.Common.Plot2DManagement;
     using Traces;
     using Arction.Wpf.Charting;
 

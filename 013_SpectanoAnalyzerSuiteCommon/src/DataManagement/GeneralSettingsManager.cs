@@ -225,7 +225,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             // Results are cleared only while settings are unlocked; when locked, sweep changes
             // leave existing results untouched.
             if (GeneralSettings.UnlockSettings)
-                MeasurementCommands.ClearAllResultsSilent.Execute();
+                MeasurementCommands.ClearAllResultsSilent.Execute(null);
         }
 
         #endregion

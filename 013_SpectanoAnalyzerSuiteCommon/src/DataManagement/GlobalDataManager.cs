@@ -8,6 +8,7 @@ using SolbeLor.Tools.FileManagement.Interfaces;
 using SolbeLor.Tools.GUI.Controls;
 using SpectanoAnalyzerSuite.Common.Commands;
 using SpectanoAnalyzerSuite.Common.DataManagement.Traces;
+using SpectanoAnalyzerSuite.Common.Manager;
 using SpectanoAnalyzerSuite.Common.Settings;
 using SpectanoAnalyzerSuite.ResourceLibrary;
 using System;

@@ -19,7 +19,6 @@ using SpectanoAnalyzerSuite.Common.Enumerations;
 using SpectanoAnalyzerSuite.Common.Extensions;
 using SpectanoAnalyzerSuite.Common.Helper;
 using SpectanoAnalyzerSuite.Common.Plugins.Interfaces;
-using SpectanoAnalyzerSuite.Common.Services;
 using SpectanoAnalyzerSuite.Common.Settings;
 using SpectanoAnalyzerSuite.Common.Telemetry;
 using SpectanoAnalyzerSuite.Common.VacuumCapacitance;
@@ -808,8 +807,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             // free style.
             var trace = measurement.Trace ?? new DataTrace { TraceName = measurement.MeasurementName, Style = Measurements.CalculateNextStyle() };
             ((DataTrace)trace).MeasurementType = this.ChartSettings.DataResultView == ResultView.PdcIpol
-                ? MeasurementType.PDCIpol
-                : MeasurementType.FDS;
+                ? MeasurementType.Pdc
+                : MeasurementType.Fds;
 
             measurement.Trace = trace;
         }
@@ -885,15 +884,15 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
         private void UpdateMeasurementType(ChartSettings chartSettings) {
             foreach (var measurement in Measurements.MeasurementCollection) {
                 ((DataTrace)measurement.Trace).MeasurementType = chartSettings.DataResultView == ResultView.PdcIpol
-                    ? MeasurementType.PDCIpol
-                    : MeasurementType.FDS;
+                    ? MeasurementType.Pdc
+                    : MeasurementType.Fds;
             }
             foreach (var measurement in AirReferenceMeasurements.Measurements) {
                 var trace = ((DataTrace)measurement.Trace);
                 // Air reference traces follow the same result view as the measurement traces.
                 trace.MeasurementType = chartSettings.DataResultView == ResultView.PdcIpol
-                    ? MeasurementType.PDCIpol
-                    : MeasurementType.FDS;
+                    ? MeasurementType.Pdc
+                    : MeasurementType.Fds;
             }
         }
 
@@ -944,7 +943,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
 
         private void Measurements_PropertyChanged(Object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(Measurements.SampleThickness))
+            if (e.PropertyName == nameof(MeasurementSettings.SampleThickness))
             {
                 this.Validate();
             }

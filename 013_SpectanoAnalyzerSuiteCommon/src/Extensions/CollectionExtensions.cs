@@ -16,6 +16,9 @@ namespace SpectanoAnalyzerSuite.Common.Extensions
 		{
 			if (dictionary.ContainsKey(key))
 			{
+				// Putting a value in its own place changes nothing: an air reference's corrected
+				// values are its raw values, and the replace would call the calibration back.
+				if (ReferenceEquals(dictionary[key], value)) return;
 				dictionary[key] = value;
 			}
 			else

@@ -164,7 +164,7 @@ namespace SpectanoAnalyzerSuite.Common.Extensions
         /// <param name="includingLower">Specifies if the lower boundary should be includedValue in check.</param>
         /// <param name="includingUpper">Specifies if the upper boundary should be included in check..</param>
         /// <returns>True if value lays between specified boundaries.</returns>
-        public static bool IsBetween(this double? value, double? lowerBoundary, double? upperBoundary, bool includingLower, bool includingUpper)
+        public static bool IsBetween(this double? value, double? lowerBoundary, double? upperBoundary, bool includingLower = true, bool includingUpper = true)
         {
             // Any missing value or boundary makes the result false rather than throwing.
             if (!value.HasValue || !lowerBoundary.HasValue || !upperBoundary.HasValue)
@@ -183,6 +183,22 @@ namespace SpectanoAnalyzerSuite.Common.Extensions
             // An expected value of zero gives infinity or NaN instead of an exception.
             return Math.Abs(((actualValue - expectedValue) / expectedValue));
 
+        }
+
+        /// <summary>
+        /// Converts an angle from radians to degrees.
+        /// </summary>
+        public static double ToDegree(this double radians)
+        {
+            return radians * 180.0 / Math.PI;
+        }
+
+        /// <summary>
+        /// The absolute value.
+        /// </summary>
+        public static double Abs(this double value)
+        {
+            return Math.Abs(value);
         }
     }
 }

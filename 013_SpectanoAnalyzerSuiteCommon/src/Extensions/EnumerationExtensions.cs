@@ -6,7 +6,7 @@ using SpectanoAnalyzerSuite.Common.Settings;
 using SpectanoAnalyzerSuite.ResourceLibrary;
 using SolbeLor.Tools.CommonGUI.Enumerations;
 using SolbeLor.Tools.CommonGUI.Styling;
-using SolbeLor.SpectanoEngine.Data.ConversionSettings;
+using static SolbeLor.SpectanoEngine.Data.ConversionSettings;
 using SolbeLor.MaterialAnalyzer.MidLayer.Enumerations;
 using Convert = System.Convert;
 using DeviceStatus = SpectanoAnalyzerSuite.Common.Enumerations.DeviceStatus;
@@ -80,14 +80,12 @@ namespace SpectanoAnalyzerSuite.Common.Extensions
         {
             switch (conversionPeriod)
             {
-                case FdsToPdcConversionPeriod.Standard:
+                case FdsToPdcConversionPeriod.Frequency:
                     return LookAhead.Standard;
                 case FdsToPdcConversionPeriod.TenthOfFrequency:
                     return LookAhead.TenthOfFrequency;
                 case FdsToPdcConversionPeriod.LastFrequencyPoint:
                     return LookAhead.LastFrequencyPoint;
-                case FdsToPdcConversionPeriod.Automatic:
-                    return LookAhead.Automatic;
                 // Unlisted conversion periods fall back to Standard, so a new engine value
                 // silently behaves like Standard in the GUI.
                 default:
@@ -218,7 +216,7 @@ namespace SpectanoAnalyzerSuite.Common.Extensions
         }
 
         /// <summary>
-        /// Nyquist views plot one quantity against another, and power factor and Z angle have one
+        /// Nyquist views plot one quantity against another, and power factor and tan delta have one
         /// axis only; all remaining views may show a second y-axis.
         /// </summary>
         public static bool SupportsTwoAxes(this ResultView resultView)
@@ -226,7 +224,7 @@ namespace SpectanoAnalyzerSuite.Common.Extensions
             if (IsOfTypeNyquist(resultView))
                 return false;
 
-            if (resultView == ResultView.BodePowerFactor || resultView == ResultView.BodeZAngle)
+            if (resultView == ResultView.BodePowerFactor || resultView == ResultView.BodeTangDelta)
                 return false;
 
             return true;

@@ -147,7 +147,7 @@ namespace SpectanoAnalyzerSuite.Common.Extensions
                     // would overlap the left.
                     if (takeLast + i > parts.Length)
                         takeLast--;
-                    var rightPart = string.Join(" ", parts.Reverse().Take(takeLast).Reverse().ToArray());
+                    var rightPart = string.Join(" ", parts.AsEnumerable().Reverse().Take(takeLast).Reverse().ToArray());
                     if ((leftPart + " " + rightPart).Length > maxLength)
                         return CutCenteredString(leftPart, rightPart, maxLength, truncString, prevConcatenation);
                     prevConcatenation = leftPart + truncString + rightPart;

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Arction.Wpf.Charting;
+using SolbeLor.Tools.CommonGUI.Enumerations;
 
 namespace SpectanoAnalyzerSuite.Common.Helper
 {

@@ -48,7 +48,7 @@ namespace SpectanoAnalyzerSuite.Common.Helper
             }
 
             string resourceKey = "Icons.{0}.New.Calibration.Small";
-            if (type == ChartView.MaterialAnalysis)
+            if (type == ChartView.Measurement)
             {
                 resourceKey = "Icons.{0}.MaterialAnalysis.Small";
             }

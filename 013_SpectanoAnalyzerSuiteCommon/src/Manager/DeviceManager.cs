@@ -13,6 +13,9 @@ using SolbeLor.Tools.Common.Logging;
 
 namespace SpectanoAnalyzerSuite.Common.Manager
 {
+	// Inside the namespace, so that Settings names the settings class and not the Settings namespace.
+	using Settings = SpectanoAnalyzerSuite.Common.Properties.Settings;
+
 	/// <remarks>This class should be the only point of communication between the GUI and hardware related classes.</remarks>
 	/// <seealso cref="System.ComponentModel.INotifyPropertyChanged" />
 	public class DeviceManager : INotifyPropertyChanged
@@ -150,7 +153,7 @@ namespace SpectanoAnalyzerSuite.Common.Manager
 				// call back into this method.
 				if (updatingFirmware) return;
 				updatingFirmware = true;
-				if (MeasurementTaskHandler.IsConnected())
+				if (SpectanoDevice.IsConnected(MeasurementTaskHandler))
 				{
 					MeasurementTaskHandler?.UpdateFirmwareIfNeeded(FirmwareFilePath);
 				}

@@ -1,7 +1,6 @@
 using SolbeLor.Tools.GUI.Helper;
-using SolbeLor.SpectanoEngine.Data.EIS.Settings;
 using SpectanoAnalyzerSuite.Common.DataManagement;
-using SpectanoAnalyzerSuite.Common.EventArgs;
+using SpectanoAnalyzerSuite.Common.Extensions;
 using SpectanoAnalyzerSuite.ResourceLibrary;
 using SpectanoAnalyzerSuite.TestCells.Common;
 using System;

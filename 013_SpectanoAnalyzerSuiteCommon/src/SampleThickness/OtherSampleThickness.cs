@@ -1,5 +1,4 @@
 using SolbeLor.Tools.GUI.Helper;
-using SolbeLor.SpectanoEngine.Data.EIS.Settings;
 using SpectanoAnalyzerSuite.Common.DataManagement;
 using System.ComponentModel.DataAnnotations;
 using ValidationResult = System.ComponentModel.DataAnnotations.ValidationResult;

@@ -331,7 +331,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness
         /// </summary>
         public static SampleThicknessBase CreateSampleThickness(this TestCellSettingsBase testCellSettings, TestCellsManager testCellManager)
         {
-            if (testCellSettings.SampleThicknessType == SpectanoAnalyzerSuite.TestCells.Common.Enumerations.SampleThicknessType.Disc)
+            if (testCellSettings.SampleThicknessType == SpectanoAnalyzerSuite.TestCells.Common.Enumerations.SampleThicknessType.Disk)
             {
                 var sampleThickness = new DiskSampleThickness();
                 sampleThickness.Initialize(testCellManager);
@@ -339,7 +339,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness
                 return sampleThickness;
             }
 
-            if (testCellSettings.SampleThicknessType == SpectanoAnalyzerSuite.TestCells.Common.Enumerations.SampleThicknessType.Other)
+            if (testCellSettings.SampleThicknessType == SpectanoAnalyzerSuite.TestCells.Common.Enumerations.SampleThicknessType.Others)
             {
                 var plain = new OtherSampleThickness();
                 plain.Initialize(testCellManager);

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using SolbeLor.Tools.Common.Collections;
 using SolbeLor.Tools.FileManagement.FileContent;
-using SpectanoAnalyzerSuite.Common.Data;
 using SpectanoAnalyzerSuite.Common.DataManagement.Chart;
 using SpectanoAnalyzerSuite.Common.DataManagement.Traces;
 using SpectanoAnalyzerSuite.Common.Enumerations;
@@ -14,6 +13,9 @@ using SpectanoAnalyzerSuite.Common.Properties;
 
 namespace SpectanoAnalyzerSuite.Common.Settings
 {
+    // Inside the namespace, so that Settings names the settings class and not the Settings namespace.
+    using Settings = SpectanoAnalyzerSuite.Common.Properties.Settings;
+
     /// <summary>
     /// Holds chart view selection and per-view axis ranges. Only members without XmlIgnore are
     /// persisted, so the available entries, auto-optimize state and current axis settings are
@@ -241,7 +243,7 @@ namespace SpectanoAnalyzerSuite.Common.Settings
             {
                 CreateAirReferenceList(sweepSettings, list);
             }
-            else if (chartView == ChartView.Measurements)
+            else if (chartView == ChartView.Measurement)
             {
                 CreateMeasurementList(sweepSettings, list);
             }
@@ -322,7 +324,7 @@ namespace SpectanoAnalyzerSuite.Common.Settings
         {
             switch (chartView)
             {
-                case ChartView.Measurements: return ResultView.BodeEe;
+                case ChartView.Measurement: return ResultView.BodeEe;
                 case ChartView.AirReference: return ResultView.BodeCc;
             }
 
@@ -335,11 +337,11 @@ namespace SpectanoAnalyzerSuite.Common.Settings
         private static bool IsAmbiguous(ResultView value, out ResultView counterPart)
         {
             counterPart = value == ResultView.BodePowerFactor
-                ? ResultView.BodeTangensDelta
+                ? ResultView.BodeTangDelta
                 : ResultView.BodePowerFactor;
 
             if (value == ResultView.BodePowerFactor
-                || value == ResultView.BodeTangensDelta)
+                || value == ResultView.BodeTangDelta)
                 return true;
 
             return false;
@@ -354,7 +356,7 @@ namespace SpectanoAnalyzerSuite.Common.Settings
             list.Add(
                 Settings.Default.ConfigLossAngleResult == LossAngleResult.PowerFactor
                     ? ResultView.BodePowerFactor
-                    : ResultView.BodeTangensDelta);
+                    : ResultView.BodeTangDelta);
         }
 
         private static void ApplyPolarizationEntry(SweepSettings sweepSettings,

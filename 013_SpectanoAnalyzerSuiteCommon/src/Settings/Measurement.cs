@@ -1,7 +1,6 @@
 using SolbeLor.Tools.Common.Collections;
 using SolbeLor.Tools.Common.Helper;
 using SolbeLor.Tools.FileManagement.FileContent;
-using SolbeLor.Tools.GUI.Common;
 using SpectanoAnalyzerSuite.Common.DataManagement.Traces;
 using SpectanoAnalyzerSuite.Common.Interfaces;
 using SpectanoAnalyzerSuite.ResourceLibrary;

@@ -8,7 +8,6 @@ using SolbeLor.Tools.FileManagement.FileContent;
 using SolbeLor.Tools.Common.Helper;
 using SpectanoAnalyzerSuite.Common.Extensions;
 using SpectanoAnalyzerSuite.Common.Helper;
-using SpectanoAnalyzerSuite.Common.StdObjects;
 using SpectanoAnalyzerSuite.ResourceLibrary;
 
 namespace SpectanoAnalyzerSuite.Common.Settings

@@ -554,9 +554,9 @@ namespace SpectanoAnalyzerSuite.Common.Settings
         /// <param name="recordDepolarizationCurrent">if set to <c>true</c> the depolarization current should be recorded; otherwise, <c>false</c>.</param>
         /// <param name="improvedNoiseSuppression">if set to <c>true</c> the noise suppression will be improved.</param>
         /// <returns>the measurement</returns>
-        public Measurement Convert(double depolarizationTime, bool recordDepolarizationCurrent, bool improvedNoiseSuppression)
+        public SolbeLor.SpectanoEngine.Data.Measurement Convert(double depolarizationTime, bool recordDepolarizationCurrent, bool improvedNoiseSuppression)
         {
-            Measurement measurement = new Measurement { MeasurementSetup = new MeasurementSetup() };
+            SolbeLor.SpectanoEngine.Data.Measurement measurement = new SolbeLor.SpectanoEngine.Data.Measurement { MeasurementSetup = new MeasurementSetup() };
             // Sweep settings are applied first; depolarization then writes into the same
             // SweepSettings object and sets FDSEndFrequency.
             ApplySweepSettings(measurement, improvedNoiseSuppression);
@@ -760,7 +760,7 @@ namespace SpectanoAnalyzerSuite.Common.Settings
         /// </summary>
         /// <param name="measurement">The measurement.</param>
         /// <param name="improvedNoiseSuppression">if set to <c>true</c> the noise suppression will be improved.</param>
-        private void ApplySweepSettings(Measurement measurement, bool improvedNoiseSuppression)
+        private void ApplySweepSettings(SolbeLor.SpectanoEngine.Data.Measurement measurement, bool improvedNoiseSuppression)
         {
             // A null start or stop frequency leaves the setup's default untouched instead of
             // writing a value.
@@ -786,7 +786,7 @@ namespace SpectanoAnalyzerSuite.Common.Settings
         /// <param name="measurement">The measurement.</param>
         /// <param name="depolarizationTime">The depolarization time.</param>
         /// <param name="recordDepolarizationCurrent">if set to <c>true</c> the depolarization current should be recorded.</param>
-        private void ApplyDepolarizationSettings(Measurement measurement, double depolarizationTime, bool recordDepolarizationCurrent)
+        private void ApplyDepolarizationSettings(SolbeLor.SpectanoEngine.Data.Measurement measurement, double depolarizationTime, bool recordDepolarizationCurrent)
         {
             measurement.MeasurementSetup.RecordDepolarizationData = recordDepolarizationCurrent;
             // Zero or negative time disables depolarization recording, regardless of

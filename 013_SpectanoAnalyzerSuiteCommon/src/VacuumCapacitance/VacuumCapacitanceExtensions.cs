@@ -29,7 +29,7 @@ namespace SpectanoAnalyzerSuite.Common.VacuumCapacitance
 
             return result;
           }
-        case SampleThicknessType.Custom: {
+        case SampleThicknessType.Others: {
             var result = new OtherVacuumCapacitance() { RelatedTestCellSettingsId = testCellSettings.Id };
             result.Initialize(testCellsManager);
             result.RelatedTestCellSettingsId = testCellSettings.Id;

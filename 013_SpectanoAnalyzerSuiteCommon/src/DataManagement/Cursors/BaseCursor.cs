@@ -571,7 +571,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Cursors
             {
                 measurement.Trace.RawValues.PropertyChanged += (sender, args) =>
                 {
-                    if (args.PropertyName == nameof(RawSpectanoMeasurement.PolarizationIndex))
+                    if (args.PropertyName == nameof(TraceValues.PolarizationIndex))
                     {
                         // update the polarization index
                         PolarizationIndex = measurement.Trace?.RawValues?.PolarizationIndex;

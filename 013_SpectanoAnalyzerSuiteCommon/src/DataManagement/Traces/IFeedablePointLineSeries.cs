@@ -26,7 +26,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Traces
         /// </summary>
         /// <param name="points">The points.</param>
         /// <param name="invalidate">if set to <c>true</c> [invalidate].</param>
-        void InsertData(SeriesPoint[] points, bool invalidate);
+        void InsertData(SeriesPoint[] points, bool invalidate = true);
 
         /// <summary>
         /// Inserts the data.
@@ -36,7 +36,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Traces
         /// <param name="y">The y.</param>
         /// <param name="tag">The tag.</param>
         /// <param name="invalidate">if set to <c>true</c> [invalidate].</param>
-        void InsertData(int index, double x, double y, object tag, bool invalidate);
+        void InsertData(int index, double x, double y, object tag, bool invalidate = true);
 
         /// <summary>
         /// Updates the data.
@@ -45,13 +45,13 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Traces
         /// <param name="x">The x.</param>
         /// <param name="y">The y.</param>
         /// <param name="invalidate">if set to <c>true</c> [invalidate].</param>
-        void UpdateData(int index, double x, double y, bool invalidate);
+        void UpdateData(int index, double x, double y, bool invalidate = true);
 
         /// <summary>
         /// Clears the data.
         /// </summary>
         /// <param name="invalidate">if set to <c>true</c> [invalidate].</param>
-        void ClearData(bool invalidate);
+        void ClearData(bool invalidate = true);
 
         /// <summary>
         /// Gets or sets the tag.

@@ -5,7 +5,6 @@ using JetBrains.Annotations;
 using SolbeLor.Tools.Common.Helper;
 using SolbeLor.Tools.CommonGUI.Styling;
 using SolbeLor.Tools.FileManagement.FileContent;
-using SolbeLor.Tools.GUI.Chart;
 using SpectanoAnalyzerSuite.Common.Interfaces;
 using SolbeLor.SpectanoEngine.Common;
 
