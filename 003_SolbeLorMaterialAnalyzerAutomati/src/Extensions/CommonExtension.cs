@@ -30,13 +30,13 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface.Extensions
          // Any value not matched below falls through to default(LookAhead), so a new
          // FdsPdcConversionTime member silently gets that default instead of failing.
          if (conversionPeriod == FdsPdcConversionTime.One_Divided_t)
-            return LookAhead.Next;
+            return LookAhead.One_Divided_By_t;
 
          if (conversionPeriod == FdsPdcConversionTime.LastFrequencyPoint)
-            return LookAhead.Full;
+            return LookAhead.Last_Point_Of_Sweep_C_Inf;
 
          if (conversionPeriod == FdsPdcConversionTime.OneTenth_Divided_t)
-            return LookAhead.OneDecade;
+            return LookAhead.One_Tenth_Divided_By_t;
 
          return default(LookAhead);
       }
