@@ -7,7 +7,6 @@ using SpectanoAnalyzerSuite.GuiComponents.Helper;
 using SpectanoAnalyzerSuite.TestCells.Common;
 using SolbeLor.Tools.FileManagement.Interfaces;
 using System.Windows.Controls;
-using SpectanoAnalyzerSuite.Common.Interfaces.Settings;
 
 namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 {
@@ -58,7 +57,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 
         private void UpdateDataContext(ISpectanoApp spectanoApp, AirReferenceMeasurements measurements, IFileContainer file)
         {
-            var testCellSettings = spectanoApp.GlobalDataManager.File.GetFile<TestCellSettings>();
+            var testCellSettings = spectanoApp.GlobalDataManager.File.GetFile<Common.Settings.TestCellSettings>();
             var dataContext = new AirReferenceMeasurementDataContext(MeasurementsManager.SweepSettings, measurements, testCellSettings, file, spectanoApp);
             // Re-applies editability whenever EnableGeneralSettings is toggled on the
             // measurements.

@@ -3,7 +3,9 @@ using SolbeLor.Tools.CursorGrid.Interfaces;
 using SpectanoAnalyzerSuite.Common.DataManagement;
 using SpectanoAnalyzerSuite.Common.DataManagement.Cursors;
 using SpectanoAnalyzerSuite.Common.Enumerations;
+using SpectanoAnalyzerSuite.Common.Extensions;
 using SpectanoAnalyzerSuite.Common.Interfaces;
+using SpectanoAnalyzerSuite.Common.Settings;
 using SpectanoAnalyzerSuite.ResourceLibrary;
 
 namespace SpectanoAnalyzerSuite.GuiComponents.Controls
@@ -60,7 +62,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
         /// </summary>
         private void ReferenceSettings_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(ReferenceChartSettings.DataResultView))
+            if (e.PropertyName == nameof(ChartSettings.DataResultView))
             {
                 SwitchTestPointName();
             }
@@ -143,13 +145,13 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
         private void UpdateTestPointName()
         {
             // Any view other than Main reads the reference chart settings.
-            var dataView = actualView == ChartView.Main
+            var dataView = actualView == ChartView.Measurement
                 ? measurementsManager.ChartSettings.DataResultView
                 : measurementsManager.ReferenceChartSettings.DataResultView;
 
-            // Only the time-domain complex response is labelled by time; every other result view
+            // Only the time-based view (PDC currents) is labelled by time; every other result view
             // uses frequency.
-            CursorGridControl.TestPointName = dataView == ResultView.ComplexResponseTimeDomain
+            CursorGridControl.TestPointName = dataView.IsTimeBasedType()
                 ? ControlLabels.TestPointNameTime
                 : ControlLabels.TestPointNameFrequency;
         }

@@ -32,7 +32,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 
         public static readonly DependencyProperty SelectedChartRenderModeProperty =
             DependencyProperty.Register("SelectedChartRenderMode", typeof(ChartRenderMode), typeof(GlobalOptions),
-               new PropertyMetadata(ChartRenderMode.DirectX));
+               new PropertyMetadata(ChartRenderMode.Auto));
 
         public static readonly DependencyProperty SelectedChartAntiAliasLevelProperty =
             DependencyProperty.Register("SelectedChartAntiAliasLevel", typeof(uint), typeof(GlobalOptions),
@@ -40,7 +40,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 
         public static readonly DependencyProperty SelectedChartLineAntiAliasingProperty =
             DependencyProperty.Register("SelectedChartLineAntiAliasing", typeof(LineAntiAliasing), typeof(GlobalOptions),
-               new PropertyMetadata(LineAntiAliasing.HighSpeed));
+               new PropertyMetadata(LineAntiAliasing.ALAA));
 
         public static readonly DependencyProperty SelectedChartEnhancedAntiAliasProperty =
             DependencyProperty.Register("SelectedChartEnhancedAntiAlias", typeof(EnhancedAntiAlias), typeof(GlobalOptions),
@@ -99,15 +99,15 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
                 InitializeOnGlobalDataManagerReady();
             }
 
-            SelectedTemperatureUnit = Settings.Default.ConfigTemperatureUnit;
+            SelectedTemperatureUnit = Common.Properties.Settings.Default.ConfigTemperatureUnit;
             // Setting this through the TwoWay binding changes the combo selection, whose
             // SelectionChanged handler fills in the cursor result checkbox label.
-            SelectedLossAngleResult = Settings.Default.ConfigLossAngleResult;
-            StartupConfigCursorResult = Settings.Default.ConfigCursorResultInpercent;
+            SelectedLossAngleResult = Common.Properties.Settings.Default.ConfigLossAngleResult;
+            StartupConfigCursorResult = Common.Properties.Settings.Default.ConfigCursorResultInpercent;
             SetChartSettingsValues();
             SetCsvExportValues();
             JoinCEIP = TelemetrySettings.Default.IsEnabled;
-            SelectedDisableHibernateMode = Settings.Default.DisableHibernateMode;
+            SelectedDisableHibernateMode = Common.Properties.Settings.Default.DisableHibernateMode;
         }
 
         /// <summary>
@@ -120,29 +120,29 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 
             bool chartSettingsChanged = HasChartSettingsChanged();
             settingsHaveChanged = settingsHaveChanged || chartSettingsChanged ||
-                                  Settings.Default.ConfigTemperatureUnit != SelectedTemperatureUnit ||
-                                  Settings.Default.ConfigLossAngleResult != SelectedLossAngleResult ||
-                                  Settings.Default.DisableHibernateMode != SelectedDisableHibernateMode ||
-                                  Settings.Default.ConfigCursorResultInpercent != StartupConfigCursorResult ||
-                                  Settings.Default.FieldSeparator != SelectedFieldSeparator ||
-                                  Settings.Default.DecimalSeparator != SelectedDecimalSeparator;
+                                  Common.Properties.Settings.Default.ConfigTemperatureUnit != SelectedTemperatureUnit ||
+                                  Common.Properties.Settings.Default.ConfigLossAngleResult != SelectedLossAngleResult ||
+                                  Common.Properties.Settings.Default.DisableHibernateMode != SelectedDisableHibernateMode ||
+                                  Common.Properties.Settings.Default.ConfigCursorResultInpercent != StartupConfigCursorResult ||
+                                  Common.Properties.Settings.Default.FieldSeparator != SelectedFieldSeparator ||
+                                  Common.Properties.Settings.Default.DecimalSeparator != SelectedDecimalSeparator;
 
             // Telemetry consent lives in a separate settings store, so it is compared and saved on
             // its own. Both stores are saved whenever anything differs.
             if (settingsHaveChanged ||
                 TelemetrySettings.Default.IsEnabled != JoinCEIP)
             {
-                Settings.Default.ConfigTemperatureUnit = SelectedTemperatureUnit;
-                Settings.Default.ConfigLossAngleResult = SelectedLossAngleResult;
-                Settings.Default.ConfigCursorResultInpercent = StartupConfigCursorResult;
-                Settings.Default.ChartRenderMode = SelectedChartRenderMode;
-                Settings.Default.ChartAntiAliasLevel = SelectedChartAntiAliasLevel;
-                Settings.Default.ChartLineAntiAliasing = SelectedChartLineAntiAliasing;
-                Settings.Default.ChartEnhancedAntiAlias = SelectedChartEnhancedAntiAlias;
-                Settings.Default.DisableHibernateMode = SelectedDisableHibernateMode;
-                Settings.Default.FieldSeparator = SelectedFieldSeparator;
-                Settings.Default.DecimalSeparator = SelectedDecimalSeparator;
-                Settings.Default.Save();
+                Common.Properties.Settings.Default.ConfigTemperatureUnit = SelectedTemperatureUnit;
+                Common.Properties.Settings.Default.ConfigLossAngleResult = SelectedLossAngleResult;
+                Common.Properties.Settings.Default.ConfigCursorResultInpercent = StartupConfigCursorResult;
+                Common.Properties.Settings.Default.ChartRenderMode = SelectedChartRenderMode;
+                Common.Properties.Settings.Default.ChartAntiAliasLevel = SelectedChartAntiAliasLevel;
+                Common.Properties.Settings.Default.ChartLineAntiAliasing = SelectedChartLineAntiAliasing;
+                Common.Properties.Settings.Default.ChartEnhancedAntiAlias = SelectedChartEnhancedAntiAlias;
+                Common.Properties.Settings.Default.DisableHibernateMode = SelectedDisableHibernateMode;
+                Common.Properties.Settings.Default.FieldSeparator = SelectedFieldSeparator;
+                Common.Properties.Settings.Default.DecimalSeparator = SelectedDecimalSeparator;
+                Common.Properties.Settings.Default.Save();
 
                 TelemetrySettings.Default.IsEnabled = JoinCEIP;
                 TelemetrySettings.Default.Save();
@@ -248,9 +248,9 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
             {
                 activeMeasurements
                     .Where(m => m.Settings.CurrentTemperatureUnit !=
-                                Settings.Default.ConfigTemperatureUnit)
+                                Common.Properties.Settings.Default.ConfigTemperatureUnit)
                     .ToList()
-                    .ForEach(m => { m.Settings.CurrentTemperatureUnit = Settings.Default.ConfigTemperatureUnit; });
+                    .ForEach(m => { m.Settings.CurrentTemperatureUnit = Common.Properties.Settings.Default.ConfigTemperatureUnit; });
             }
 
             // Reference measurements are handled even when the active collection is null.
@@ -262,9 +262,9 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 
             referenceMeasurements
                 .Where(m => m.Settings.CurrentTemperatureUnit !=
-                            Settings.Default.ConfigTemperatureUnit)
+                            Common.Properties.Settings.Default.ConfigTemperatureUnit)
                 .ToList()
-                .ForEach(m => { m.Settings.CurrentTemperatureUnit = Settings.Default.ConfigTemperatureUnit; });
+                .ForEach(m => { m.Settings.CurrentTemperatureUnit = Common.Properties.Settings.Default.ConfigTemperatureUnit; });
 
         }
 
@@ -309,7 +309,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
         }
 
         /// <summary>
-        /// Reads the stored Settings.Default values, not the page's properties, so it must run
+        /// Reads the stored Common.Properties.Settings.Default values, not the page's properties, so it must run
         /// after Save has written them. Needs the data manager and executionManager from
         /// InitializeOnGlobalDataManagerReady.
         /// </summary>
@@ -323,34 +323,34 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
             // Manually update on changed settings
             var measurementsManager =
                 spectanoApp.GlobalDataManager.Get<MeasurementsManager>(true);
-            // Only TanDelta and Angle views are flipped to match the chosen loss angle mode. Any
+            // Only the tan delta and power factor views are flipped to match the chosen loss angle mode. Any
             // other result view is left as it is. The main and reference chart settings are
             // handled separately.
-            if (Settings.Default.ConfigLossAngleResult == LossAngleResult.Angle &&
-                measurementsManager.ChartSettings.DataResultView == ResultView.TanDelta)
+            if (Common.Properties.Settings.Default.ConfigLossAngleResult == LossAngleResult.PowerFactor &&
+                measurementsManager.ChartSettings.DataResultView == ResultView.BodeTangDelta)
             {
-                measurementsManager.ChartSettings.DataResultView = ResultView.Angle;
+                measurementsManager.ChartSettings.DataResultView = ResultView.BodePowerFactor;
             }
-            else if (Settings.Default.ConfigLossAngleResult == LossAngleResult.TanDelta &&
-                     measurementsManager.ChartSettings.DataResultView == ResultView.Angle)
+            else if (Common.Properties.Settings.Default.ConfigLossAngleResult == LossAngleResult.TanDelta &&
+                     measurementsManager.ChartSettings.DataResultView == ResultView.BodePowerFactor)
             {
-                measurementsManager.ChartSettings.DataResultView = ResultView.TanDelta;
+                measurementsManager.ChartSettings.DataResultView = ResultView.BodeTangDelta;
             }
-            if (Settings.Default.ConfigLossAngleResult == LossAngleResult.Angle &&
-                measurementsManager.ReferenceChartSettings.DataResultView == ResultView.TanDelta)
+            if (Common.Properties.Settings.Default.ConfigLossAngleResult == LossAngleResult.PowerFactor &&
+                measurementsManager.ReferenceChartSettings.DataResultView == ResultView.BodeTangDelta)
             {
-                measurementsManager.ReferenceChartSettings.DataResultView = ResultView.Angle;
+                measurementsManager.ReferenceChartSettings.DataResultView = ResultView.BodePowerFactor;
             }
-            else if (Settings.Default.ConfigLossAngleResult == LossAngleResult.TanDelta &&
-                     measurementsManager.ReferenceChartSettings.DataResultView == ResultView.Angle)
+            else if (Common.Properties.Settings.Default.ConfigLossAngleResult == LossAngleResult.TanDelta &&
+                     measurementsManager.ReferenceChartSettings.DataResultView == ResultView.BodePowerFactor)
             {
-                measurementsManager.ReferenceChartSettings.DataResultView = ResultView.TanDelta;
+                measurementsManager.ReferenceChartSettings.DataResultView = ResultView.BodeTangDelta;
             }
 
             ApplyTemperatureSettings(measurementsManager);
 
             // Applies the stored sleep prevention choice to the running execution manager at once.
-            executionManager.DisableHibernateMode = Settings.Default.DisableHibernateMode;
+            executionManager.DisableHibernateMode = Common.Properties.Settings.Default.DisableHibernateMode;
 
             // Chart structure is rebuilt only when one of the four rendering settings differs, not
             // for any other option.
@@ -387,23 +387,23 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
         {
             bool settingsHaveChanged = false;
             settingsHaveChanged = settingsHaveChanged ||
-                                  Settings.Default.ChartAntiAliasLevel !=
+                                  Common.Properties.Settings.Default.ChartAntiAliasLevel !=
                                   SelectedChartAntiAliasLevel ||
-                                  Settings.Default.ChartEnhancedAntiAlias !=
+                                  Common.Properties.Settings.Default.ChartEnhancedAntiAlias !=
                                   SelectedChartEnhancedAntiAlias ||
-                                  Settings.Default.ChartLineAntiAliasing !=
+                                  Common.Properties.Settings.Default.ChartLineAntiAliasing !=
                                   SelectedChartLineAntiAliasing ||
-                                  Settings.Default.ChartRenderMode != SelectedChartRenderMode;
+                                  Common.Properties.Settings.Default.ChartRenderMode != SelectedChartRenderMode;
             return settingsHaveChanged;
         }
 
         private void SetChartSettingsValues()
         {
-            SelectedChartAntiAliasLevel = Settings.Default.ChartAntiAliasLevel;
-            SelectedChartEnhancedAntiAlias = Settings.Default.ChartEnhancedAntiAlias;
+            SelectedChartAntiAliasLevel = Common.Properties.Settings.Default.ChartAntiAliasLevel;
+            SelectedChartEnhancedAntiAlias = Common.Properties.Settings.Default.ChartEnhancedAntiAlias;
             SelectedChartLineAntiAliasing =
-                Settings.Default.ChartLineAntiAliasing;
-            SelectedChartRenderMode = Settings.Default.ChartRenderMode;
+                Common.Properties.Settings.Default.ChartLineAntiAliasing;
+            SelectedChartRenderMode = Common.Properties.Settings.Default.ChartRenderMode;
         }
 
         private void SetCsvExportValues()
@@ -412,8 +412,8 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
             // first, so the stored decimal separator always survives; the field separator can come
             // back different from the stored one, e.g. a stored Semicolon with a stored Comma
             // decimal loads as Comma, and Save then counts it as changed.
-            SelectedFieldSeparator = Settings.Default.FieldSeparator;
-            SelectedDecimalSeparator = Settings.Default.DecimalSeparator;
+            SelectedFieldSeparator = Common.Properties.Settings.Default.FieldSeparator;
+            SelectedDecimalSeparator = Common.Properties.Settings.Default.DecimalSeparator;
         }
 
     }

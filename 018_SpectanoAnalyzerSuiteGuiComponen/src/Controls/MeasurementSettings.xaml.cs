@@ -78,7 +78,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
         private void UpdateDataContext(ISpectanoApp spectanoApp, Measurement measurement, IFileContainer file)
         {
             var measurementsManager = spectanoApp.GlobalDataManager.Get<MeasurementsManager>(true);
-            var testCellSettingsManager = spectanoApp.GlobalDataManager.File.GetFile<TestCellSettings>();
+            var testCellSettingsManager = spectanoApp.GlobalDataManager.File.GetFile<Common.Settings.TestCellSettings>();
             DataContext = new MeasurementDataContext(measurementsManager.SweepSettings, measurement, testCellSettingsManager, file, spectanoApp);
             // Validation runs only after the new data context has been assigned.
             measurementsManager.Validate();

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using SpectanoAnalyzerSuite.Common.Telemetry.EventTracking;
+using static SpectanoAnalyzerSuite.Common.Telemetry.EventTracking;
 
 namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 {

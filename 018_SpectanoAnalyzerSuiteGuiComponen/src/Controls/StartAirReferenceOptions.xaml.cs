@@ -127,7 +127,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
         {
             // Only a change of the selected test cell affects whether a second reference is
             // offered. Other property changes are ignored.
-            if (e.PropertyName == nameof(TestCellSettings.SelectedTestCellSettingsId))
+            if (e.PropertyName == nameof(Common.Settings.TestCellSettings.SelectedTestCellSettingsId))
             {
                 var testCellSettings = spectanoApp.GlobalDataManager.Get<SpectanoAnalyzerSuite.Common.DataManagement.GeneralSettingsManager>(true).TestCellSettings;
                 HasSecondReferenceMeasurement = spectanoApp.GlobalDataManager.Get<TestCellsManager>(true).IsDiskType(testCellSettings.SelectedTestCellSettingsId);

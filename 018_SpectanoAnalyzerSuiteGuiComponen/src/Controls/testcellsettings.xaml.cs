@@ -13,6 +13,7 @@ using SpectanoAnalyzerSuite.Common.Interfaces;
 using SpectanoAnalyzerSuite.GuiComponents.Helper;
 using SpectanoAnalyzerSuite.TestCells.Common;
 using WpfMath.Controls;
+using TextBlock = System.Windows.Controls.TextBlock;
 
 namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 {
@@ -109,11 +110,12 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 
 		    // clean up testcell container
 		    TestCellSettingsContainer.RemoveTaggedRows(TestCellSettingsContainer.Tag.ToString());
-		    publicParameters.Where(a => a.Item2.DisplayCategory.Equals(DisplayCategories.General)).ToList().ForEach(p => BuildUpParameterRow(TestCellSettingsContainer, testCell, p));
+		    // The parameters placed in no section (DisplayCategories.None) make up the general list.
+		    publicParameters.Where(a => a.Item2.DisplayCategory.Equals(DisplayCategories.None)).ToList().ForEach(p => BuildUpParameterRow(TestCellSettingsContainer, testCell, p));
 
 		    // The bottom panel holds no tagged rows, so it is emptied wholesale.
 		    BottomInfoContainer.Children.Clear();
-		    publicParameters.Where(a => a.Item2.DisplayCategory.Equals(DisplayCategories.BottomInformation)).ToList().ForEach(p => BuildUpBottomInformation(BottomInfoContainer, testCell, p));
+		    publicParameters.Where(a => a.Item2.DisplayCategory.Equals(DisplayCategories.BottomInfo)).ToList().ForEach(p => BuildUpBottomInformation(BottomInfoContainer, testCell, p));
 
             UpdateContainerVisibility(TestCellSettingsContainer);
 

@@ -1,5 +1,6 @@
 namespace SpectanoAnalyzerSuite.GuiComponents.Helper
 {
+    using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
  
@@ -25,6 +26,36 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
             style.Triggers.Add(trigger);
 
             control.Style = style;
+        }
+
+        /// <summary>
+        /// Removes the rows whose Tag reads <paramref name="tag"/> together with the elements placed
+        /// in them; the elements of the rows below move up.
+        /// </summary>
+        public static void RemoveTaggedRows(this Grid grid, string tag)
+        {
+            for (var row = grid.RowDefinitions.Count - 1; row >= 0; row--)
+            {
+                if (grid.RowDefinitions[row].Tag?.ToString() != tag)
+                {
+                    continue;
+                }
+
+                foreach (var element in grid.Children.OfType<UIElement>().ToList())
+                {
+                    var elementRow = Grid.GetRow(element);
+                    if (elementRow == row)
+                    {
+                        grid.Children.Remove(element);
+                    }
+                    else if (elementRow > row)
+                    {
+                        Grid.SetRow(element, elementRow - 1);
+                    }
+                }
+
+                grid.RowDefinitions.RemoveAt(row);
+            }
         }
     }
 }

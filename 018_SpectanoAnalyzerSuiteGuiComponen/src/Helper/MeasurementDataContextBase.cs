@@ -12,6 +12,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 using Measurement = SpectanoAnalyzerSuite.Common.Settings.Measurement;
+using SweepSettings = SpectanoAnalyzerSuite.Common.Settings.SweepSettings;
 
 namespace SpectanoAnalyzerSuite.GuiComponents.Helper
 {

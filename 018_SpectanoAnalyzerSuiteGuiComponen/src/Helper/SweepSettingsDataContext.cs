@@ -17,6 +17,7 @@ using SpectanoAnalyzerSuite.Common.Helper;
 using SpectanoAnalyzerSuite.Common.Interfaces;
 using SpectanoAnalyzerSuite.Common.Settings;
 using SpectanoAnalyzerSuite.ResourceLibrary;
+using SweepSettings = SpectanoAnalyzerSuite.Common.Settings.SweepSettings;
 
 namespace SpectanoAnalyzerSuite.GuiComponents.Helper
 {
@@ -730,10 +731,10 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
         /// </summary>
         private void ApplyTestModes()
         {
-            // Asdc enables both decade inputs, and PdcOnly and FdsOnly each enable their own. A
+            // Combined enables both decade inputs, and PdcOnly and FdsOnly each enable their own. A
             // custom frequency list disables every automatic input.
-            IsPdcDecadeInputAllowed = ((SweepSettings.TestMode == TestMode.Asdc || SweepSettings.TestMode == TestMode.PdcOnly) && !SweepSettings.UseCustomizedFrequencyList);
-            IsFdsDecadeInputAllowed = ((SweepSettings.TestMode == TestMode.Asdc || SweepSettings.TestMode == TestMode.FdsOnly) && !SweepSettings.UseCustomizedFrequencyList);
+            IsPdcDecadeInputAllowed = ((SweepSettings.TestMode == TestMode.Combined || SweepSettings.TestMode == TestMode.PdcOnly) && !SweepSettings.UseCustomizedFrequencyList);
+            IsFdsDecadeInputAllowed = ((SweepSettings.TestMode == TestMode.Combined || SweepSettings.TestMode == TestMode.FdsOnly) && !SweepSettings.UseCustomizedFrequencyList);
             IsStartFrequencyInputAllowed = !SweepSettings.UseCustomizedFrequencyList;
             IsStopFrequencyInputAllowed = !SweepSettings.UseCustomizedFrequencyList;
             IsRestoreSamplingPointsAllowed = !SweepSettings.UseCustomizedFrequencyList;

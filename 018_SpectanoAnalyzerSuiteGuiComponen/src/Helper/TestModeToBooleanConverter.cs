@@ -21,6 +21,15 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
         #region IValueConverter members
 
         /// <summary>
+        /// A test mode shows the parts of its own mode; the combined mode shows the FDS and the PDC
+        /// parts as well.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value is TestMode mode && (mode == this.visibleMode || mode == TestMode.Combined);
+        }
+
+        /// <summary>
         /// The converter is one-way; a binding that writes back gets NotSupportedException.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

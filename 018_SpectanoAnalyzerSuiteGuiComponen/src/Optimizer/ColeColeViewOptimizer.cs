@@ -159,7 +159,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
 					case OptimizeDirection.Y:
 						this.OptimizeY(lineSeries);
 						break;
-					case OptimizeDirection.Xy:
+					case OptimizeDirection.XAndY:
 						this.OptimizeX(lineSeries);
 						this.OptimizeY(lineSeries);
 						break;
@@ -245,7 +245,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
 			if (yMax < maxY && Math.Abs(yMax - maxY) < Math.Abs(maxY) * CommonDefinitions.OptimizerShrinkHysteresis) yMax = maxY;
 			if (yMin.Equals(minY) && yMax.Equals(maxY)) return;
 
-			this.SetYAxis(yMin, yMax);
+			this.SetYAxis(yMin, yMax, GetYAxisIndex(pointLineSeries.LastOrDefault()) > 0);
 		}
 
 		private void Initialize(PointLineSeriesBase[] pointLineSeries)

@@ -43,7 +43,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
 
 				// Switching on forces an immediate full optimize. Switching off leaves the axes as
 				// they are.
-				Optimize(OptimizeDirection.Both, null, true);
+				Optimize(OptimizeDirection.XAndY, null, true);
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
 					return;
 				}
 
-				Optimize(OptimizeDirection.Both, null, true);
+				Optimize(OptimizeDirection.XAndY, null, true);
 			}
 		}
 
@@ -139,21 +139,11 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
 
 		protected OptimizeDirection ConvertOptimizeDirection(OptimizeDirection optimizeDirection)
 		{
-			// In auto mode, Both is narrowed to one axis based on the result view. Any view not
-			// listed, Capacitance included, scales only Y.
-			if (isAutoOptimizeActive && optimizeDirection == OptimizeDirection.Both)
+			// In auto mode, both axes (and the Auto requests that only come in auto mode) are
+			// narrowed to the Y axis: the result views of this program all scale only Y.
+			if (isAutoOptimizeActive && (optimizeDirection == OptimizeDirection.XAndY || optimizeDirection == OptimizeDirection.Auto))
 			{
-				switch (ChartSettings.DataResultView)
-				{
-					case ResultView.Temperature:
-					case ResultView.DerivativeTemperature:
-					case ResultView.TimeConstant:
-					case ResultView.Transmission:
-						return OptimizeDirection.OnlyXAxis;
-					case ResultView.Capacitance:
-					default:
-						return OptimizeDirection.OnlyYAxis;
-				}
+				return OptimizeDirection.Y;
 			}
 			return optimizeDirection;
 		}

@@ -160,7 +160,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
         {
             OptimizeDirection computedDirection = ConvertOptimizeDirection(optimizeDirection);
             // Uses the conversion without series, so a zoomed X axis is not considered here.
-            return computedDirection == OptimizeDirection.XOnly || computedDirection == OptimizeDirection.All;
+            return computedDirection == OptimizeDirection.X || computedDirection == OptimizeDirection.XAndY;
         }
 
         protected override void Dispose(bool disposing)
@@ -203,12 +203,12 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
                 // enumerated here, inside the axis lock.
                 Initialize(uninitialized.ToArray());
 
-                if (optimizeDirection == OptimizeDirection.YOnly)
+                if (optimizeDirection == OptimizeDirection.Y)
                 {
                     // YOnly fits Y to the points inside the current X window only.
                     OptimizeY(lineSeries, true);
                 }
-                else if (optimizeDirection == OptimizeDirection.All)
+                else if (optimizeDirection == OptimizeDirection.XAndY)
                 {
                     // X is reset first, then Y is fitted to all values of each series.
                     OptimizeX(lineSeries);
@@ -545,7 +545,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
 
             min = minMaxValues[0];
             max = minMaxValues[1];
-            RoundMode roundMode = IsYAxisLinear(pointLineSeries) ? RoundMode.Linear : RoundMode.Log;
+            RoundMode roundMode = IsYAxisLinear(pointLineSeries) ? RoundMode.Linear : RoundMode.Logarithmic;
             // Rounding follows the axis scale. A null rounded bound keeps the unrounded value.
             Range rounded = new Range { Ymin = min, Ymax = max }.Round(roundMode);
             min = rounded.Ymin ?? min;
@@ -617,9 +617,9 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
             Tuple<double, double> xMinMax = GetXAxisMinMax(lineSeries.FirstOrDefault());
             // A null ChartSettings counts as not zoomed.
             bool? isZoomed = ChartSettings?.IsXAxisZoomed(ChartSettings.CurrentAxisSettings, xMinMax.Item1, xMinMax.Item2, ChartSettings.DataResultView);
-            if (isZoomed == true && optimizeDirection == OptimizeDirection.All)
+            if (isZoomed == true && optimizeDirection == OptimizeDirection.XAndY)
             {
-                optimizeDirection = OptimizeDirection.YOnly;
+                optimizeDirection = OptimizeDirection.Y;
             }
 
             return optimizeDirection;

@@ -27,17 +27,15 @@ using SpectanoAnalyzerSuite.Common.DataManagement.Traces;
 using SpectanoAnalyzerSuite.Common.Enumerations;
 using SpectanoAnalyzerSuite.Common.Extensions;
 using SpectanoAnalyzerSuite.Common.Helper;
-using SpectanoAnalyzerSuite.Common.Helper.Cursor;
 using SpectanoAnalyzerSuite.Common.Interfaces;
 using SpectanoAnalyzerSuite.Common.Settings;
-using SpectanoAnalyzerSuite.CylindricalElectrodesPlugin;
-using SpectanoAnalyzerSuite.Dsh100ElectrodesPlugin;
 using SpectanoAnalyzerSuite.GuiComponents.Optimizer;
-using SpectanoAnalyzerSuite.GuiComponents.ToolTip;
 using SpectanoAnalyzerSuite.ResourceLibrary;
 
 namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
 {
+    using SweepSettings = SpectanoAnalyzerSuite.Common.Settings.SweepSettings;
+
     /// <summary>
     /// Interaction logic for BaseChartControl.xaml
     /// </summary>
@@ -111,7 +109,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
 
             ChartTypeChanged.Subscribe(chartTypeChangedHandler);
 
-            TicksGenerator = new Helper.LogarithmicTicksGenerator(this, true);
+            TicksGenerator = new DefaultLogarithmicTicksGenerator(this, true);
             TicksGenerator.Initialize();
 
             // Without a global data manager the control stays bare: the events and ticks generator
@@ -152,7 +150,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             SpectanoAnalyzerSuite.Common.Properties.Settings.Default.PropertyChanged += DefaultSettings_PropertyChanged;
             switch (view)
             {
-                case ChartView.Measurements:
+                case ChartView.Measurement:
                     chartSettings = measurementsManager.ChartSettings;
                     chartSettings.PropertyChanged += ChartSettings_PropertyChanged;
                     sweepSettings = generalSettingsManager.SweepSettings;
@@ -163,7 +161,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
 
                     break;
 
-                case ChartView.ReferenceMeasurements:
+                case ChartView.AirReference:
                     chartSettings = measurementsManager.ReferenceChartSettings;
                     chartSettings.PropertyChanged += ChartSettings_PropertyChanged;
                     sweepSettings = generalSettingsManager.SweepSettings;
@@ -266,7 +264,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
 
             DisableAutoOptimize();
 
-            ChartOptimizer?.Optimize(OptimizeDirection.YAxes, pointLineSeries);
+            ChartOptimizer?.Optimize(OptimizeDirection.Y, pointLineSeries);
         }
 
         public void OptimizeView(Measurement measurement = null)
@@ -283,7 +281,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
                 return;
             }
 
-            ChartOptimizer?.Optimize(OptimizeDirection.XAxis, pointLineSeries);
+            ChartOptimizer?.Optimize(OptimizeDirection.XAndY, pointLineSeries);
         }
 
         public void OptimizeMeasurementView(Measurement measurement)
@@ -295,11 +293,11 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
 
             if (IsXAxisZoomed)
             {
-                ChartOptimizer?.Optimize(OptimizeDirection.YAxes, pointLineSeries);
+                ChartOptimizer?.Optimize(OptimizeDirection.Y, pointLineSeries);
                 return;
             }
 
-            ChartOptimizer?.Optimize(OptimizeDirection.XAxis, pointLineSeries);
+            ChartOptimizer?.Optimize(OptimizeDirection.XAndY, pointLineSeries);
         }
 
         public void SynchronizeVisibility(TraceInformation traceInfo,
@@ -361,7 +359,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         private List<Measurement> GetMeasurements(ChartView view)
         {
 
-            return view == ChartView.Measurements
+            return view == ChartView.Measurement
                 ? chartManager.Traces.Values.Where(t => !(t.Measurement.Trace is AirReferenceDataTrace))
                     .Select(v => v.Measurement).ToList()
                 : chartManager.Traces.Values.Where(t => t.Measurement.Trace is AirReferenceDataTrace)
@@ -389,7 +387,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
 
         private void InitializeTraces()
         {
-            if (ChartView == ChartView.ReferenceMeasurements)
+            if (ChartView == ChartView.AirReference)
             {
                 // Reference traces are added once here. Unlike the measurement list, no
                 // collection-change handler picks up later additions.
@@ -424,7 +422,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             // Reads the settings from measurementsManager rather than chartSettings because,
             // during construction, that field is assigned only after this first call.
             ChartOptimizer = CreateOptimizer(
-                ChartView == ChartView.Measurements ? measurementsManager.ChartSettings : measurementsManager.ReferenceChartSettings);
+                ChartView == ChartView.Measurement ? measurementsManager.ChartSettings : measurementsManager.ReferenceChartSettings);
 
             if (ChartOptimizer is XyViewOptimizer xyViewOptimizer)
             {
@@ -699,7 +697,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             // While auto-optimize owns the X axis, sweep settings must not overwrite the optimised
             // range. ChartOptimizer must exist at this point.
             if (chartSettings.AutoOptimize &&
-                ChartOptimizer.IsOptimizingXAxis(OptimizeDirection.Both))
+                ChartOptimizer.IsOptimizingXAxis(OptimizeDirection.XAndY))
             {
                 return;
             }
@@ -755,9 +753,9 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         {
             switch (settings.DataResultView)
             {
-                case ResultView.CondNyquistPlot:
-                case ResultView.MdmNyquistPlot:
-                case ResultView.MultiElectrodeMdmNyquistPlot:
+                case ResultView.NyquistComplexZ:
+                case ResultView.NyquistComplexC:
+                case ResultView.NyquistComplexE:
                 {
                     // Nyquist views get the Cole-Cole optimizer. Only the XY optimizer's
                     // negative-value event is subscribed in InitializeOptimizer.
@@ -1190,7 +1188,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
 
             // The PDC band shows only in Bode views, in PDC test mode and with a positive start
             // point. It then spans X from 0 to that point.
-            var show = useBodeView && end > 0 && sweepSettings?.TestMode == TestMode.Pdc;
+            var show = useBodeView && end > 0 && sweepSettings?.IsPdc == true;
 
             Band band;
 
@@ -1285,8 +1283,8 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
 
                 ChartControlHelper.ApplyVisibilityAndLegendBoxInformation(traceInfo);
 
-                // Only PdcFds uses the PDC point path; every other view uses the FDS path.
-                if (theDataResultView != ResultView.PdcFds)
+                // Only PdcIpol uses the PDC point path; every other view uses the FDS path.
+                if (theDataResultView != ResultView.PdcIpol)
                 {
                     traceInfo.PointUpdater.UpdateFdsPointsForNewFormat();
                 }
@@ -1318,7 +1316,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         {
             if (chartSettings.AutoOptimize)
             {
-                ChartOptimizer.Optimize(OptimizeDirection.Both);
+                ChartOptimizer.Optimize(OptimizeDirection.XAndY);
             }
         }
 
@@ -1417,9 +1415,9 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
                 SetZoomPanOptions(chartSettings.DataResultView);
 
                 // This relies on enum declaration order: every ResultView declared at or before
-                // PhaseBode counts as a Bode view. It must be set before AddOrChangePdcBlock
+                // BodeYPhase counts as a Bode view. It must be set before AddOrChangePdcBlock
                 // below, which reads it.
-                useBodeView = chartSettings.DataResultView <= ResultView.PhaseBode;
+                useBodeView = chartSettings.DataResultView <= ResultView.BodeYPhase;
 
                 UpdatePointSeries();
 

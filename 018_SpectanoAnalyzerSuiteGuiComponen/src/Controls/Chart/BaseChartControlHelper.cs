@@ -129,7 +129,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         /// <returns><c>true</c> if [is x axis logarithmic] [the specified axis settings]; otherwise, <c>false</c>.</returns>
         public static bool IsXAxisLogarithmic(AxisSettings axisSettings)
         {
-            return axisSettings.XAxisResultScale == ResultScale.Log;
+            return axisSettings.XAxisResultScale == ResultScale.Logarithmic;
         }
 
         /// <summary>
@@ -194,11 +194,11 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         {
             switch (resultView)
             {
-                case ResultView.TanDelta:
-                case ResultView.PowerFactor:
-                case ResultView.BodeR:
-                case ResultView.BodeC:
-                case ResultView.BodeE:
+                case ResultView.BodeTangDelta:
+                case ResultView.BodePowerFactor:
+                case ResultView.BodeRx:
+                case ResultView.BodeCc:
+                case ResultView.BodeEe:
                 case ResultView.BodeZPhase:
                 case ResultView.BodeYPhase:
                     return ControlLabels.XAxisHz;
@@ -208,7 +208,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
                     return ControlLabels.XAxisNiquistC;
                 case ResultView.NyquistComplexE:
                     return ControlLabels.XAxisNiquistE;
-                case ResultView.IvsU:
+                case ResultView.PdcIpol:
                     return ControlLabels.XAxisIpol;
                 default:
                     // Views not listed here throw, and every x axis title is built through this
@@ -251,23 +251,23 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             // entries.
             switch (resultView)
             {
-                case ResultView.TanDelta:
+                case ResultView.BodeTangDelta:
                     {
                         return new[] { ControlLabels.YAxisTanDelta, string.Empty, string.Empty }.MarkAsAxis(axisText);
                     }
-                case ResultView.PowerFactor:
+                case ResultView.BodePowerFactor:
                     {
                         return new[] { ControlLabels.YAxisPowerFactor, string.Empty }.MarkAsAxis(axisText);
                     }
-                case ResultView.BodeR:
+                case ResultView.BodeRx:
                     {
                         return new[] { ControlLabels.YAxisBodeRxLeft, ControlLabels.YAxisBodeRxRight }.MarkAsAxis(axisText);
                     }
-                case ResultView.BodeC:
+                case ResultView.BodeCc:
                     {
                         return new[] { ControlLabels.YAxisBodeCcLeft, ControlLabels.YAxisBodeCcRight }.MarkAsAxis(axisText);
                     }
-                case ResultView.BodeE:
+                case ResultView.BodeEe:
                     {
                         return new[] { ControlLabels.YAxisBodeEeLeft, ControlLabels.YAxisBodeEeRight }.MarkAsAxis(axisText);
                     }
@@ -293,7 +293,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
                     {
                         return new[] { axisText ? ControlLabels.YAxisNyquistNegativeE : ConvertColeColeString(ControlLabels.EnumResultViewNyquistComplexE), string.Empty };
                     }
-                case ResultView.IvsU:
+                case ResultView.PdcIpol:
                     {
                         return new[] { ControlLabels.YAxisIpol, ControlLabels.YAxisIDpol }.MarkAsAxis(axisText);
                     }
@@ -402,12 +402,12 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             // traces to the data view. Any other ChartView value accepts none.
             bool isAirReferenceTrace = IsAirReference(traceKeyValuePair.Key);
 
-            if (ChartView == ChartView.Reference && isAirReferenceTrace)
+            if (ChartView == ChartView.AirReference && isAirReferenceTrace)
             {
                 return true;
             }
 
-            if (ChartView == ChartView.Data && !isAirReferenceTrace)
+            if (ChartView == ChartView.Measurement && !isAirReferenceTrace)
             {
                 return true;
             }
@@ -438,7 +438,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             // In the reference view, a cylindrical cell shows only the first air reference and the
             // other-cells selection shows none. All four series are hidden and kept out of the
             // legend. Each trace must hold at least four series.
-            if (ChartView == ChartView.Reference && ((TestCellHelper.IsCylindricalSelected && !IsFirstAirReference(traceInfo.Measurement)) || TestCellHelper.IsOthersSelected))
+            if (ChartView == ChartView.AirReference && ((TestCellHelper.IsCylindricalSelected && !IsFirstAirReference(traceInfo.Measurement)) || TestCellHelper.IsOthersSelected))
             {
                 traceInfo.PointLineSeries[0].Visible = false;
                 traceInfo.PointLineSeries[1].Visible = false;
@@ -458,15 +458,15 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             // Series 0 and 1 carry the left and right curves for every view except IvsU, and
             // series 2 and 3 only for IvsU. A right series shows only when the view has two y
             // axes. Legend entries follow the view, not the trace visibility flags.
-            traceInfo.PointLineSeries[0].Visible = traceInfo.Measurement.Trace.IsLeftVisible && resultView != ResultView.IvsU;
-            traceInfo.PointLineSeries[1].Visible = traceInfo.Measurement.Trace.IsRightVisible && (resultView != ResultView.IvsU && numberOfAxis > 1);
-            traceInfo.PointLineSeries[0].ShowInLegendBox = resultView != ResultView.IvsU;
-            traceInfo.PointLineSeries[1].ShowInLegendBox = resultView != ResultView.IvsU && numberOfAxis > 1;
+            traceInfo.PointLineSeries[0].Visible = traceInfo.Measurement.Trace.IsLeftVisible && resultView != ResultView.PdcIpol;
+            traceInfo.PointLineSeries[1].Visible = traceInfo.Measurement.Trace.IsRightVisible && (resultView != ResultView.PdcIpol && numberOfAxis > 1);
+            traceInfo.PointLineSeries[0].ShowInLegendBox = resultView != ResultView.PdcIpol;
+            traceInfo.PointLineSeries[1].ShowInLegendBox = resultView != ResultView.PdcIpol && numberOfAxis > 1;
 
-            traceInfo.PointLineSeries[2].Visible = traceInfo.Measurement.Trace.IsLeftVisible && resultView == ResultView.IvsU;
-            traceInfo.PointLineSeries[3].Visible = traceInfo.Measurement.Trace.IsRightVisible && (resultView == ResultView.IvsU && numberOfAxis > 1);
-            traceInfo.PointLineSeries[2].ShowInLegendBox = resultView == ResultView.IvsU;
-            traceInfo.PointLineSeries[3].ShowInLegendBox = resultView == ResultView.IvsU && numberOfAxis > 1;
+            traceInfo.PointLineSeries[2].Visible = traceInfo.Measurement.Trace.IsLeftVisible && resultView == ResultView.PdcIpol;
+            traceInfo.PointLineSeries[3].Visible = traceInfo.Measurement.Trace.IsRightVisible && (resultView == ResultView.PdcIpol && numberOfAxis > 1);
+            traceInfo.PointLineSeries[2].ShowInLegendBox = resultView == ResultView.PdcIpol;
+            traceInfo.PointLineSeries[3].ShowInLegendBox = resultView == ResultView.PdcIpol && numberOfAxis > 1;
         }
 
         /// <summary>
@@ -479,11 +479,11 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         {
             switch (view)
             {
-                case ChartView.Data:
+                case ChartView.Measurement:
                     {
                         return !IsAirReference(measurement);
                     }
-                case ChartView.Reference:
+                case ChartView.AirReference:
                     {
                         return IsAirReference(measurement);
                     }
@@ -530,19 +530,19 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             // Once a device exists, GPU preferred falls back to software rendering when the device
             // info reports no D2Dv11 support. A mode that matches no branch leaves the device type
             // Undefined.
-            if (!deviceInfo.Created && Settings.Default.ChartRenderMode == ChartRenderMode.GpuPreferred)
+            if (!deviceInfo.Created && Common.Properties.Settings.Default.ChartRenderMode == ChartRenderMode.Auto)
             {
-                deviceType = Settings.Default.ChartRendererDeviceType;
+                deviceType = Common.Properties.Settings.Default.ChartRendererDeviceType;
             }
-            else if ((Settings.Default.ChartRenderMode == ChartRenderMode.GpuPreferred && !deviceInfo.D2Dv11Supported) || Settings.Default.ChartRenderMode == ChartRenderMode.SoftwareOnly)
+            else if ((Common.Properties.Settings.Default.ChartRenderMode == ChartRenderMode.Auto && !deviceInfo.D2Dv11Supported) || Common.Properties.Settings.Default.ChartRenderMode == ChartRenderMode.Software)
             {
                 deviceType = RendererDeviceType.SoftwarePlusBitmap;
             }
-            else if (Settings.Default.ChartRenderMode == ChartRenderMode.Gpu)
+            else if (Common.Properties.Settings.Default.ChartRenderMode == ChartRenderMode.Hardware)
             {
                 deviceType = RendererDeviceType.Hardware;
             }
-            else if (Settings.Default.ChartRenderMode == ChartRenderMode.GpuLimited)
+            else if (Common.Properties.Settings.Default.ChartRenderMode == ChartRenderMode.HardwareDx9)
             {
                 deviceType = RendererDeviceType.HardwareLimitedPowerOld;
             }
@@ -551,11 +551,11 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             {
                 DeviceType = deviceType,
                 FontsQuality = FontsRenderingQuality.Default,
-                LineAAType2D = Settings.Default.ChartLineAntiAliasing,
-                AntiAliasLevel = Settings.Default.ChartAntiAliasLevel,
+                LineAAType2D = Common.Properties.Settings.Default.ChartLineAntiAliasing,
+                AntiAliasLevel = Common.Properties.Settings.Default.ChartAntiAliasLevel,
                 ViewXY =
                 {
-                    LineSeriesEnhancedAntiAliasing = Settings.Default.ChartEnhancedAntiAlias
+                    LineSeriesEnhancedAntiAliasing = Common.Properties.Settings.Default.ChartEnhancedAntiAlias
                 }
             };
 
@@ -1104,7 +1104,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
                 XAxis.ScrollMode = XAxisScrollMode.None;
 
                 // A logarithmic x scale labels every decade, and a linear one keeps PowOf10Ticks.
-                XAxis.LogLabelsType = ChartSettings.CurrentAxisSettings.XAxisResultScale == ResultScale.Log ? LogLabelsType.AllDecades : LogLabelsType.PowOf10Ticks;
+                XAxis.LogLabelsType = ChartSettings.CurrentAxisSettings.XAxisResultScale == ResultScale.Logarithmic ? LogLabelsType.AllDecades : LogLabelsType.PowOf10Ticks;
             }
         }
 
@@ -1154,7 +1154,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
 
                     yAxisSetup.Title.Text = ResultViewToYAxisText(ChartSettings.DataResultView)[axis];
 
-                    if (scaleTypes[axis] == ResultScale.Lin)
+                    if (scaleTypes[axis] == ResultScale.Linear)
                     {
                         SetScaleType(yAxisSetup, scaleTypes[axis], scaleTypeChangedAction);
                         yAxisSetup.LogLabelsType = LogLabelsType.PowOf10Ticks;
@@ -1228,7 +1228,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
                         theChartSettings.DataResultView == ResultView.NyquistComplexE)
                     {
                         // Nyquist views with a logarithmic left y scale are not updated.
-                        if (theChartSettings.CurrentAxisSettings.YAxisResultScale == ResultScale.Log)
+                        if (theChartSettings.CurrentAxisSettings.YAxisResultScale == ResultScale.Logarithmic)
                         {
                             return false;
                         }
@@ -1308,7 +1308,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             optimizeContextMenuItem.SetResourceReference(System.Windows.Controls.MenuItem.IconProperty, "Icons.Colored.New.Zoom.Optimize.Small");
 
             var filteredMeasurements = FilterContextRelatedMeasurements();
-            var allMeasurementsLabel = ChartView == ChartView.Data
+            var allMeasurementsLabel = ChartView == ChartView.Measurement
                 ? ControlLabels.ChartContextMenuOptimizeAllMeasurements
                 : ControlLabels.ChartContextMenuOptimizeAllReferences;
             var allMeasurementsMenuItem = new MenuItem
@@ -1425,13 +1425,13 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         /// <returns>List&lt;Measurement&gt;.</returns>
         private IList<Measurement> FilterContextRelatedMeasurements()
         {
-            var allMeasurements = ChartView == ChartView.Data ? MeasurementsManager.Measurements.MeasurementCollection : MeasurementsManager.AirReferenceMeasurements.Measurements;
+            var allMeasurements = ChartView == ChartView.Measurement ? MeasurementsManager.Measurements.MeasurementCollection : MeasurementsManager.AirReferenceMeasurements.Measurements;
             var filteredMeasurements = new List<Measurement>();
 
             // In the reference view, a cylindrical cell with more than one air reference lists
             // only the first, and a disk cell lists all. Any other case gives an empty list. The
             // data view lists every measurement.
-            if (ChartView == ChartView.Reference)
+            if (ChartView == ChartView.AirReference)
             {
                 if (TestCellHelper.IsCylindricalSelected && allMeasurements.Count > 1)
                 {
@@ -1491,12 +1491,12 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             // Exact runtime types are checked, so a subclass of DataTrace or AirReferenceDataTrace
             // matches neither view. TraceFilterCondition decides by the air reference measurements
             // instead.
-            if (traceInformation.Key.GetType() == typeof(DataTrace) && ChartView == ChartView.Data)
+            if (traceInformation.Key.GetType() == typeof(DataTrace) && ChartView == ChartView.Measurement)
             {
                 return true;
             }
 
-            if (traceInformation.Key.GetType() == typeof(AirReferenceDataTrace) && ChartView == ChartView.Reference)
+            if (traceInformation.Key.GetType() == typeof(AirReferenceDataTrace) && ChartView == ChartView.AirReference)
             {
                 return true;
             }
@@ -1561,7 +1561,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         {
             // The settings are chosen by view from the measurements manager, so the bindings
             // follow that view's stored settings rather than the ChartSettings property.
-            ChartSettings chartSettings = ChartView == ChartView.Data ? MeasurementsManager.ChartSettings : MeasurementsManager.ReferenceChartSettings;
+            ChartSettings chartSettings = ChartView == ChartView.Measurement ? MeasurementsManager.ChartSettings : MeasurementsManager.ReferenceChartSettings;
 
             var menuItem = new MenuItem
             {
@@ -1598,9 +1598,9 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         /// <returns>MenuItem.</returns>
         private MenuItem CreateAutoOptimizeAllMenuItem()
         {
-            string label = ChartView == ChartView.Data ? ControlLabels.ChartContextMenuOptimizeAllMeasurements : ControlLabels.ChartContextMenuOptimizeAllReferences;
+            string label = ChartView == ChartView.Measurement ? ControlLabels.ChartContextMenuOptimizeAllMeasurements : ControlLabels.ChartContextMenuOptimizeAllReferences;
 
-            ChartSettings chartSettings = ChartView == ChartView.Data ? MeasurementsManager.ChartSettings : MeasurementsManager.ReferenceChartSettings;
+            ChartSettings chartSettings = ChartView == ChartView.Measurement ? MeasurementsManager.ChartSettings : MeasurementsManager.ReferenceChartSettings;
 
             var menuItem = new MenuItem
             {

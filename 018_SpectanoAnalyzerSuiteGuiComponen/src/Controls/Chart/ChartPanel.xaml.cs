@@ -126,15 +126,15 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             this.cursorGrid = new CursorGrid(spectanoApp, view);
 
             // Only Main has a resizable cursor row, so only Main sizes it once the grid is loaded.
-            if (view == ChartView.Main)
+            if (view == ChartView.Measurement)
             {
                 this.cursorGrid.Loaded += this.CursorGrid_Loaded;
             }
 
-            // The Add view is capped at 85. Main is bounded by its row's MaxHeight instead.
+            // The air reference view is capped at 85. Main is bounded by its row's MaxHeight instead.
             this.cursorGridScrollViewer = new ScrollViewer
                                           {
-                                              MaxHeight = view == ChartView.Add ? 85 : double.PositiveInfinity,
+                                              MaxHeight = view == ChartView.AirReference ? 85 : double.PositiveInfinity,
                                               VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
                                               HorizontalScrollBarVisibility = ScrollBarVisibility.Auto,
                                               Content = this.cursorGrid,
@@ -160,7 +160,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             var elementRow = panel.Children.Count;
 
             // Add Splitter:
-            if (view == ChartView.Main)
+            if (view == ChartView.Measurement)
             {
                 this.gridSplitter = new GridSplitter
                                     {
@@ -209,7 +209,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
                            UseLayoutRounding = true
                        };
 
-            if (view == ChartView.Main)
+            if (view == ChartView.Measurement)
             {
                 // The MaxHeight of 100 is only a starting value. InitializeSplitterPosition
                 // replaces it.

@@ -118,7 +118,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             this.measurementsManager = spectanoApp.GlobalDataManager.Get<MeasurementsManager>(true);
             // Main edits ChartSettings and every other view edits ReferenceChartSettings.
             // SetAutoOptimize makes the same choice.
-            this.chartSettings       = this.SelectedChartView == ChartView.Main ? this.measurementsManager.ChartSettings : this.measurementsManager.ReferenceChartSettings;
+            this.chartSettings       = this.SelectedChartView == ChartView.Measurement ? this.measurementsManager.ChartSettings : this.measurementsManager.ReferenceChartSettings;
 
             // The instance is cached so the handler can later be removed from the same object
             // after CurrentAxisSettings is replaced.
@@ -200,8 +200,8 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         private void SynchronizeYResultScale()
         {
             // The first matching branch wins. Nyquist forces both axes to Linear. Time-based and
-            // other views make the right axis follow the left. Capacitance or permittivity with
-            // dissipation factor force only the right axis to Linear.
+            // other views make the right axis follow the left. The impedance and admittance views with
+            // their phase force only the right axis to Linear.
             var resultView = this.chartSettings.DataResultView;
             if (resultView.IsOfTypeNyquist())
             {
@@ -212,7 +212,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             {
                 this.chartSettings.CurrentAxisSettings.YAxisRightResultScale = this.chartSettings.CurrentAxisSettings.YAxisResultScale;
             }
-            else if (resultView == ResultView.CapacitanceAndDissipationFactor || resultView == ResultView.PermittivityAndDissipationFactor)
+            else if (resultView == ResultView.BodeZPhase || resultView == ResultView.BodeYPhase)
             {
                 this.chartSettings.CurrentAxisSettings.YAxisRightResultScale = ResultScale.Linear;
             }
@@ -229,7 +229,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         {
             // AutoOptimizeSingleParameter is cleared together with the flag on the same settings
             // object.
-            if (this.SelectedChartView == ChartView.Main)
+            if (this.SelectedChartView == ChartView.Measurement)
             {
                 this.measurementsManager.ChartSettings.AutoOptimize                = enabled;
                 this.measurementsManager.ChartSettings.AutoOptimizeSingleParameter = null;

@@ -10,6 +10,9 @@ using SpectanoAnalyzerSuite.TestCells.Common;
 
 namespace SpectanoAnalyzerSuite.GuiComponents.Controls.SampleThickness
 {
+    using MeasurementSettings = SpectanoAnalyzerSuite.Common.Settings.MeasurementSettings;
+    using TextBlock = System.Windows.Controls.TextBlock;
+
     /// <summary>
     /// Interaction logic for SampleThickness.xaml
     /// </summary>
