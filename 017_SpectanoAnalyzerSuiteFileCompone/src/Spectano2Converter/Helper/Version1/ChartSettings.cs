@@ -24,9 +24,9 @@ namespace SpectanoAnalyzerSuite.FileComponents.Spectano2Converter.Helper.Version
 
         public ResultScale YAxisScale { get; set; } = ResultScale.Logarithmic;
 
-        public virtual ResultView DataResultView { get; set; } = ResultView.ComplexResistance;
+        public virtual ResultView DataResultView { get; set; } = ResultView.BodeRx;
 
-        public ImpedanceCalculationType ImpedanceCalculation { get; set; } = ImpedanceCalculationType.Serial;
+        public ImpedanceCalculationType ImpedanceCalculation { get; set; } = ImpedanceCalculationType.SerialCircuit;
 
         /// <summary>
         ///     Die Achseneinstellungen, je <see cref="ResultView" />
@@ -75,7 +75,8 @@ namespace SpectanoAnalyzerSuite.FileComponents.Spectano2Converter.Helper.Version
                 settingsKeyValuePair.Value.YAxisRightResultScale = YAxisScale;
                 return;
             }
-            if (settingsKeyValuePair.Key == ResultView.Temperature)
+            // ResultView has no Temperature view any more; the old name is matched by text.
+            if (settingsKeyValuePair.Key.ToString() == "Temperature")
             {
                 settingsKeyValuePair.Value.XAxisResultScale = XAxisScale;
                 settingsKeyValuePair.Value.YAxisResultScale = YAxisScale;

@@ -243,7 +243,7 @@ namespace SpectanoAnalyzerSuite.FileComponents.Spectano2Converter.Helper.Version
             // thickness and vacuum capacitance are cleared because they do not apply.
             if (parameter is object)
             {
-                var styles = AirReferenceMeasurements.CreateStyles();
+                var styles = Common.Settings.AirReferenceMeasurements.CreateStyles();
                 converted.Trace.Style.Color = converted.Trace.TraceName.EndsWith("1") ? styles.Item1.Color : styles.Item2.Color;
                 converted.MeasurementName = converted.MeasurementName.Replace(ControlLabels.Air, "").Trim().ConvertToDisplayName();
                 converted.Settings.SampleThickness = null;

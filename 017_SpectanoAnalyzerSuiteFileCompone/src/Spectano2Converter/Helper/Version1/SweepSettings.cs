@@ -123,10 +123,10 @@ namespace SpectanoAnalyzerSuite.FileComponents.Spectano2Converter.Helper.Version
             // cast number, throws NotSupportedException.
             switch (measurementMode)
             {
-                case MeasurementMode.Fds:
-                    return TestMode.Fds;
-                case MeasurementMode.Pdc:
-                    return TestMode.Pdc;
+                case MeasurementMode.FdsOnly:
+                    return TestMode.FdsOnly;
+                case MeasurementMode.PdcOnly:
+                    return TestMode.PdcOnly;
                 case MeasurementMode.Combined:
                     return TestMode.Combined;
             }
@@ -146,8 +146,8 @@ namespace SpectanoAnalyzerSuite.FileComponents.Spectano2Converter.Helper.Version
             if (!SamplingPointSettings.Any())
             {
                 SamplingPointSettings.Add(MeasurementMode.Combined, new CombinedSamplingPointsSettings());
-                SamplingPointSettings.Add(MeasurementMode.Fds, new FdsSamplingPointsSettings());
-                SamplingPointSettings.Add(MeasurementMode.Pdc, new PdcSamplingPointsSettings());
+                SamplingPointSettings.Add(MeasurementMode.FdsOnly, new FdsSamplingPointsSettings());
+                SamplingPointSettings.Add(MeasurementMode.PdcOnly, new PdcSamplingPointsSettings());
 
                 SamplingPointSettings.ToList().ForEach(s => InitializeSamplingPointSettings(s.Value, true));
             }

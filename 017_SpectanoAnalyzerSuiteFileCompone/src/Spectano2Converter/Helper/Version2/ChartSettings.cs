@@ -26,8 +26,8 @@ namespace SpectanoAnalyzerSuite.FileComponents.Spectano2Converter.Helper.Version
     {
         #region Public properties
         public override string Name { get; set; } = "ChartSettings.xml";
-        public ResultView DataResultView { get; set; } = ResultView.PolarizationCapacitancePhi;
-        public ImpedanceCalculationType ImpedanceCalculation { get; set; } = ImpedanceCalculationType.LossFactor;
+        public ResultView DataResultView { get; set; } = ResultView.BodeCc;
+        public ImpedanceCalculationType ImpedanceCalculation { get; set; } = ImpedanceCalculationType.None;
         public ObservableDictionary<ResultView, AxisSettings> AxesSettings { get; set; } = new ObservableDictionary<ResultView, AxisSettings>();
         #endregion
 

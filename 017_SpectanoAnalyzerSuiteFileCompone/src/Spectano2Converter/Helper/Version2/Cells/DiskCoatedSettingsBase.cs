@@ -9,7 +9,7 @@ namespace SpectanoAnalyzerSuite.FileComponents.Spectano2Converter.Helper.Version
     /// </summary>
     public abstract class DiskCoatedSettingsBase : DiskSettingsBase
     {
-        [TestCellSettingTextualParameter(@"CoatingMaterial", @"CoatingMaterialShort", maxLength: 10, isMandatory: false, categoryType: DisplayCategories.Inputs)]
+        [TestCellSettingTextualParameter(@"CoatingMaterial", @"CoatingMaterialShort", 10, false, DisplayCategories.Inputs)]
         public string CoatingMaterial { get; set; }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace SpectanoAnalyzerSuite.FileComponents.Spectano2Converter.Helper.Version
     /// </summary>
     public abstract class DiskCoatedWithGuardSettingsBase : DiskCoatedSettingsBase, IConvertFile
     {
-        [TestCellSettingTextualParameter(@"ElectrodeMaterial", @"ElectrodeMaterialShort", maxLength: 100, isMandatory: false, categoryType: DisplayCategories.Inputs)]
+        [TestCellSettingTextualParameter(@"ElectrodeMaterial", @"ElectrodeMaterialShort", 100, false, DisplayCategories.Inputs)]
         public string ElectrodeMaterial { get; set; }
 
         public override bool HasGuardRing { get; set; }

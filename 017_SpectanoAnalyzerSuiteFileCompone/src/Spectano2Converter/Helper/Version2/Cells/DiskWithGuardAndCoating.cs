@@ -118,7 +118,7 @@ new Uri("/SpectanoAnalyzerSuite.GuiComponents;component/Resources/ConnectionDiag
     {
         public override bool HasGuardRing { get; set; }
 
-        [TestCellSettingTextualParameter(@"ElectrodeMaterial", @"ElectrodeMaterialShort", maxLength: 100, isMandatory: false, categoryType: DisplayCategories.Inputs)]
+        [TestCellSettingTextualParameter(@"ElectrodeMaterial", @"ElectrodeMaterialShort", 100, false, DisplayCategories.Inputs)]
         public string ElectrodeMaterial { get; set; }
 
         public override IFileContent Convert(IFileContainer file, object parameter = null)
