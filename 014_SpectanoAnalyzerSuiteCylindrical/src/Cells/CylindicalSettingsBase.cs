@@ -13,7 +13,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
     /// </summary>
     public abstract class CylindicalSettingsBase : TestCellSettingsBase
     {
-        public override SampleThicknessType SampleThicknessType { get; } = SampleThicknessType.Geometric;
+        public override SampleThicknessType SampleThicknessType { get; } = SampleThicknessType.Cylindrical;
 
         public abstract string ElectrodeMaterial { get; set; }
         public abstract double? InnerSampleDiameter { get; set; }

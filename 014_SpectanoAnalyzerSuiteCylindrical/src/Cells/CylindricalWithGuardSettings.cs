@@ -22,7 +22,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
         /// Identifies this settings type; keep it stable so saved settings still match.
         /// </summary>
         public override Guid Id { get; } = new Guid("D0973994-4C45-4628-B1F8-A55FCC631FEF");
-        public override SampleThicknessType SampleThicknessType { get; } = SampleThicknessType.Geometric;
+        public override SampleThicknessType SampleThicknessType { get; } = SampleThicknessType.Cylindrical;
 
         /// <summary>
         /// Starts true to match the guard ring cell.
@@ -43,7 +43,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
 
         private string _electrodeMaterial;
 
-        [TestCellSettingTextualParameter("ElectrodeMaterial", "ElectrodeMaterialShort", nullable: false, displayCategory: DisplayCategories.CylindricalElectrode)]
+        [TestCellSettingTextualParameter("ElectrodeMaterial", "ElectrodeMaterialShort", 100, false, DisplayCategories.CylindricalElectrode)]
         public override string ElectrodeMaterial
         {
             get => _electrodeMaterial;
@@ -101,7 +101,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
 
         public static ValidationResult ValidateOuterSampleDiameter(double? newValue, ValidationContext context)
         {
-            return ValidateSampleDiameter(nameof(CylindricalWithoutGuardSettings.OuterSampleDiameter), nameof(InnerSampleDiameter), context.ObjectInstance as CylindricalSettingsBase);
+            return ValidateSampleDiameter(nameof(CylindricalWithoutGuardSettings.OuterSampleDiameter), nameof(InnerSampleDiameter), context.ObjectInstance as CylindicalSettingsBase);
         }
 
         private double? _guardGap;

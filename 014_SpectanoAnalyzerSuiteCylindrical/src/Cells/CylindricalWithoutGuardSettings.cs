@@ -21,12 +21,12 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
         /// Identifies this settings type; keep it stable so saved settings still match.
         /// </summary>
         public override Guid Id { get; } = new Guid("48139178-40E0-4C84-95F8-EF91E02EF180");
-        public override SampleThicknessType SampleThicknessType { get; } = SampleThicknessType.Geometric;
+        public override SampleThicknessType SampleThicknessType { get; } = SampleThicknessType.Cylindrical;
 
 
         private string _electrodeMaterial;
 
-        [TestCellSettingTextualParameter("ElectrodeMaterial", "ElectrodeMaterialShort", nullable: false, displayCategory:DisplayCategories.CylindricalElectrode)]
+        [TestCellSettingTextualParameter("ElectrodeMaterial", "ElectrodeMaterialShort", 100, false, DisplayCategories.CylindricalElectrode)]
         public override string ElectrodeMaterial
         {
             get => _electrodeMaterial;

@@ -20,7 +20,7 @@ namespace SpectanoAnalyzerSuite.TestCells.Others.Cells
         /// <summary>
         /// Variable thickness, since no fixed cell geometry gives one.
         /// </summary>
-        override public SampleThicknessType SampleThicknessType { get; } = SampleThicknessType.Variable;
+        override public SampleThicknessType SampleThicknessType { get; } = SampleThicknessType.Others;
 
         [TestCellSettingTextualParameterAttribute(nameof(ControlLabels.ElectrodeMaterial), nameof(ControlLabels.ElectrodeMaterialShort), 100)]
         public string ElectrodeMaterial
