@@ -40,6 +40,8 @@ using ChartSettings = SolbeLor.Tools.Chart.Properties.Settings;
 using FMSettings = SolbeLor.Tools.FileManagement.Properties.Settings;
 using ToolsSettings = SolbeLor.Tools.GUI.Properties.Settings;
 using TelemetrySettings = SolbeLor.Tools.Telemetry.Properties.Settings;
+using AppSettings = SpectanoAnalyzerSuite.Properties.Settings;
+using AppResources = SpectanoAnalyzerSuite.Properties.Resources;
 
 namespace SpectanoAnalyzerSuite
 {
@@ -54,7 +56,7 @@ namespace SpectanoAnalyzerSuite
                 // TryRegisterInstance returning false means another copy already holds the
                 // registration.
                 var isAlreadyRunning = !SpectanoInstanceTracker.TryRegisterInstance();
-                Log.Write(() => string.Format(CommonMessages.ApplicationLockState, isAlreadyRunning, "IPC", LogLevel.Info));
+                Log.Write(() => string.Format(CommonMessages.ApplicationLockState, isAlreadyRunning), "IPC", LogLevel.Info);
                 if (isAlreadyRunning)
                 {
                     MessageDialog.Show(CommonMessages.ApplicationAlreadyRunning, CommonMessages.ApplicationStartup,
@@ -77,9 +79,9 @@ namespace SpectanoAnalyzerSuite
             // Runs once after a version change: values from the previous version are carried into
             // every settings class. The flag is then cleared and saved so later starts skip this,
             // and demo files are cleaned up only here.
-            if (Properties.Settings.Default.UpgradeRequired)
+            if (AppSettings.Default.UpgradeRequired)
             {
-                Properties.Settings.Default.Upgrade();
+                AppSettings.Default.Upgrade();
 
                 Common.Properties.Settings.Default.Upgrade();
                 ChartSettings.Default.Upgrade();
@@ -87,8 +89,8 @@ namespace SpectanoAnalyzerSuite
                 ToolsSettings.Default.Upgrade();
                 TelemetrySettings.Default.Upgrade();
 
-                Properties.Settings.Default.UpgradeRequired = false;
-                Properties.Settings.Default.Save();
+                AppSettings.Default.UpgradeRequired = false;
+                AppSettings.Default.Save();
 
                 DemoFiles.CleanUp();
             }
@@ -100,7 +102,7 @@ namespace SpectanoAnalyzerSuite
                 UriKind.RelativeOrAbsolute));
             var splashScreen = new SplashScreen(bitmapImage);
             splashScreen.ShowCopyright(string.Format(SolbeLor.Tools.ResourceLibrary.ControlLabels.AboutCopyright,
-                CommonDefinitions.CopyRightStartDate.Year, DateTime.Parse(Properties.Resources.BuildDate).Year));
+                CommonDefinitions.CopyRightStartDate.Year, DateTime.Parse(AppResources.BuildDate).Year));
             splashScreen.ShowMessage(StatusMessages.Loading);
             splashScreen.Dispatcher?.Invoke(() => { splashScreen.Show(); });
 
@@ -143,9 +145,9 @@ namespace SpectanoAnalyzerSuite
             DeviceManager = new DeviceManager();
 
             AboutLicenses.LicenseInfos.Add(new LicenseInfo("WPF-Math", "The MIT License (MIT)",
-                Properties.Resources.WpfMathLicense));
+                AppResources.WpfMathLicense));
             AboutLicenses.LicenseInfos.Add(new LicenseInfo("LibUsbDotNet",
-                "GNU Lesser General Public License (LGPL)", Properties.Resources.LibUsbDotNetLicense));
+                "GNU Lesser General Public License (LGPL)", AppResources.LibUsbDotNetLicense));
 
             var splashScreen = InitializeSplashScreen();
             var fileName = InitializeFileName(e);
@@ -193,7 +195,7 @@ namespace SpectanoAnalyzerSuite
             await InitializeAndShowMainWindowManagerAsync(fileName, backupFile, splashScreen).ConfigureAwait(true);
 
             // The key must be set before telemetry is initialized or asked about.
-            TelemetrySettings.Default.InstrumentationKey = Properties.Settings.Default.ReleaseInstrumentationKey;
+            TelemetrySettings.Default.InstrumentationKey = AppSettings.Default.ReleaseInstrumentationKey;
             await InitializeTelemetryAsync().ConfigureAwait(false);
 
             await OpenFileAsync(fileName, backupFile).ConfigureAwait(true);
@@ -371,7 +373,7 @@ namespace SpectanoAnalyzerSuite
             splashScreen.ShowMessage(StatusMessages.StartupInitializePlugins);
 
             var pluginStore =
-                new XmlPluginStore(PathHelper.ResolvePath(Properties.Settings.Default.PluginsStoreFile, true));
+                new XmlPluginStore(PathHelper.ResolvePath(AppSettings.Default.PluginsStoreFile, true));
 
             PluginManager =
                 new PluginManager<IPlugin<ISpectanoApp>, ISpectanoApp>(pluginStore);
@@ -405,7 +407,7 @@ namespace SpectanoAnalyzerSuite
         private async Task LoadPluginsAsync<TPluginAttribute>(Action<PluginHelper.StatusMessage> status) where TPluginAttribute : PluginAttribute
         {
             var result = await PluginManager.LoadPluginsAsync<TPluginAttribute>(
-                this, PathHelper.ResolvePath(Properties.Settings.Default.PluginsDirectory, false),
+                this, PathHelper.ResolvePath(AppSettings.Default.PluginsDirectory, false),
                 false, "*Plugin.dll", SearchOption.TopDirectoryOnly, status).ConfigureAwait(false);
 
             // Failed plugins are only logged, never shown. The first matching reason wins:

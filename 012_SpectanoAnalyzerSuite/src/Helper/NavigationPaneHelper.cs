@@ -13,8 +13,6 @@ using SpectanoAnalyzerSuite.Common.Settings;
 using SpectanoAnalyzerSuite.Manager;
 using SpectanoAnalyzerSuite.NavigationPane.Controls;
 using SpectanoAnalyzerSuite.ResourceLibrary;
-using SpectanoAnalyzerSuite.View.Dialogs;
-using SpectanoAnalyzerSuite.View.NavigationPane;
 
 namespace SpectanoAnalyzerSuite.Helper
 {
@@ -213,12 +211,12 @@ namespace SpectanoAnalyzerSuite.Helper
         /// reused.
         /// </summary>
         public NavigationPaneItem GetNavigationPaneItem((NavigationPane.Controls.NavigationPane navigationPane,
-            NavigationPaneItem subNavigationPaneItems) item, string headerText, bool isCheckable = false,
-            string icon = null, string iconSelected = null, object content = null, object contentRight = null)
-            => new NavigationPaneItem(item.navigationPane, item.subNavigationPaneItems)
+            NavigationPaneItem subNavigationPaneItems) data, string header, bool addAdditionalItem = false,
+            string icon = null, string iconSelected = null, object content = null, object additionalItem = null)
+            => new NavigationPaneItem(data.navigationPane, data.subNavigationPaneItems)
             {
-                Header = headerText, IsCheckable = isCheckable, IconResource = icon,
-                Content = content, IconSelectedResource = iconSelected, SidebarRightContent = contentRight
+                Header = header, IsCheckable = addAdditionalItem, IconResource = icon,
+                Content = content, IconSelectedResource = iconSelected, SidebarRightContent = additionalItem
             };
 
         /// <summary>
@@ -247,7 +245,7 @@ namespace SpectanoAnalyzerSuite.Helper
             // The menu is built for the header under the mouse pointer, not for the current
             // selection. If no NavigationPaneItemHeader is under the pointer, for example when the
             // menu is opened by keyboard, the menu stays empty.
-            var item = Mouse.DirectlyOver.FindAncestorOrSelf<NavigationPaneItemHeader>();
+            var item = (Mouse.DirectlyOver as DependencyObject)?.FindAncestorOrSelf<NavigationPaneItemHeader>();
             if (item == null)
             {
                 return;
@@ -344,7 +342,7 @@ namespace SpectanoAnalyzerSuite.Helper
         private void SelectNavigationItem()
         {
             // Get the currently hovered navigation pane item if there is one
-            var item = Mouse.DirectlyOver.FindAncestorOrSelf<NavigationPaneItemHeader>();
+            var item = (Mouse.DirectlyOver as DependencyObject)?.FindAncestorOrSelf<NavigationPaneItemHeader>();
             if (item == null)
             {
                 return;

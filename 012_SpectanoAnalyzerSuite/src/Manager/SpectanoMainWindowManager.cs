@@ -15,7 +15,6 @@ namespace SpectanoAnalyzerSuite.Manager
     using GuiComponents.Controls.Chart;
     using Helper;
     using SolbeLor.MaterialAnalyzer.MidLayer.Events;
-    using SolbeLor.Spectano.Common.Files;
     using SolbeLor.SpectanoEngine.Engine;
     using SolbeLor.Tools.Common.EventManagement;
     using SolbeLor.Tools.Common.Logging;
@@ -47,6 +46,7 @@ namespace SpectanoAnalyzerSuite.Manager
     using Button = Fluent.Button;
     using ContextMenu = System.Windows.Controls.ContextMenu;
     using NavigationPaneItem = SpectanoAnalyzerSuite.NavigationPane.Controls.NavigationPaneItem;
+    using MeasurementSettings = SpectanoAnalyzerSuite.GuiComponents.Controls.MeasurementSettings;
     using SelectMode = SpectanoAnalyzerSuite.GuiComponents.Controls.SelectMode;
     using StatusBarItem = Fluent.StatusBarItem;
 
@@ -110,7 +110,7 @@ namespace SpectanoAnalyzerSuite.Manager
 
         public SpectanoRibbonManager RibbonManager { get; private set; }
 
-        public override int MaximumNumberOfMeasurements => SolbeLor.Spectano.Common.Properties.Settings.Default.MaximumNumberOfMeasurements;
+        public override int MaximumNumberOfMeasurements => Properties.Settings.Default.MaximumNumberOfMeasurements;
 
         /// <summary>
         /// The getter gives null when the content is not a TextBlock. The setter does nothing when
@@ -204,11 +204,11 @@ namespace SpectanoAnalyzerSuite.Manager
         public override void SelectGraphAndResultTable(ChartView chartView)
         {
             // Any other ChartView value leaves the selection unchanged.
-            if (chartView == ChartView.MaterialMeasurements)
+            if (chartView == ChartView.Measurement)
             {
                 this.MaterialMeasurementsGraphAndResultsTable.IsSelected = true;
             }
-            else if (chartView == ChartView.AirReferenceMeasurements)
+            else if (chartView == ChartView.AirReference)
             {
                 this.ReferenceMeasurementsGraphAndResultsTable.IsSelected = true;
             }
@@ -1198,8 +1198,8 @@ namespace SpectanoAnalyzerSuite.Manager
                 addAdditionalItem: false,
                 "Icons.Colored.GraphAndResults.Small",
                 "Icons.Inverted.GraphAndResults.Small",
-                content: new ChartPanel(this.SpectanoApp, ChartView.AirReferenceMeasurements),
-                additionalItem: new FormatChartPanel(this.SpectanoApp, ChartView.AirReferenceMeasurements));
+                content: new ChartPanel(this.SpectanoApp, ChartView.AirReference),
+                additionalItem: new FormatChartPanel(this.SpectanoApp, ChartView.AirReference));
             this.ReferenceMeasurements.Items.Add(this.ReferenceMeasurementsGraphAndResultsTable);
 
             this.MaterialMeasurements = this.navigationPaneHelper.GetNavigationPaneItem(
@@ -1290,8 +1290,8 @@ namespace SpectanoAnalyzerSuite.Manager
                 addAdditionalItem: false,
                 "Icons.Colored.GraphAndResults.Small",
                 "Icons.Inverted.GraphAndResults.Small",
-                content: new ChartPanel(this.SpectanoApp, ChartView.MaterialMeasurements),
-                additionalItem: new FormatChartPanel(this.SpectanoApp, ChartView.MaterialMeasurements));
+                content: new ChartPanel(this.SpectanoApp, ChartView.Measurement),
+                additionalItem: new FormatChartPanel(this.SpectanoApp, ChartView.Measurement));
             parent.Items.Add(this.MaterialMeasurementsGraphAndResultsTable);
         }
 

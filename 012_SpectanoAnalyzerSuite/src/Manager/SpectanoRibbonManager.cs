@@ -37,7 +37,7 @@ namespace SpectanoAnalyzerSuite.Manager
         private readonly SpectanoMainWindowManager mainWindowManager;
 
         private readonly ISpectanoApp spectanoApp;
-        private readonly Ribbon ribbon;
+        private readonly Fluent.Ribbon ribbon;
 
         private CalibrationManager calibrationManager;
 
