@@ -19,12 +19,15 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
         public SweepSettings(ISpectanoApp spectanoApp)
         {
             InitializeComponent();
-            // Like the test cell settings, the data context is built on every Loaded, so the
-            // screen follows the sweep settings of the file open at that time.
+            // The data context is built on Loaded, so the screen follows the sweep settings of the
+            // file open at that time; a new one is built only when the file brought other settings.
             Loaded += (s, e) =>
             {
                 var sweepSettings = spectanoApp.GlobalDataManager.Get<GeneralSettingsManager>(true).SweepSettings;
-                DataContext = new SweepSettingsDataContext(spectanoApp, sweepSettings);
+                if ((DataContext as SweepSettingsDataContext)?.SweepSettings != sweepSettings)
+                {
+                    DataContext = new SweepSettingsDataContext(spectanoApp, sweepSettings);
+                }
             };
         }
 
