@@ -46,5 +46,12 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
                 resourceCulture = value;
             }
         }
+        
+        public static byte[] DemoTest {
+            get {
+                object obj = ResourceManager.GetObject("DemoTest", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -15,6 +17,7 @@ using SpectanoAnalyzerSuite.Common.SampleThickness;
 using SpectanoAnalyzerSuite.Common.Settings;
 using SpectanoAnalyzerSuite.Common.Values;
 using SpectanoAnalyzerSuite.FileComponents;
+using SpectanoAnalyzerSuite.ResourceLibrary;
 using SpectanoAnalyzerSuite.TestCells.Common;
 using SpectanoAnalyzerSuiteTest.Gui;
 using Xunit;
@@ -113,6 +116,23 @@ namespace SpectanoAnalyzerSuiteTest.Files
             Assert.True(string.IsNullOrEmpty(settings.ConvertedFromFileVersion));
             Assert.Equal(parts, reopened.GetFiles().OrderBy(f => f));
             Assert.Equal(TestMode.FdsOnly, reopened.GetFile<SweepSettings>().TestMode);
+        }
+
+        [Fact]
+        public async Task DemoFileSetHoldsATestThatOpensAtTheCurrentVersion()
+        {
+            // DemoFiles.CheckAndSetDemoFiles writes each entry of this set as <key>.spt into the demo folder.
+            foreach (DictionaryEntry entry in DemoFileResources.ResourceManager.GetResourceSet(CultureInfo.CurrentUICulture, true, true))
+            {
+                var path = Path.Combine(folder, entry.Key + ".spt");
+                File.WriteAllBytes(path, (byte[])entry.Value);
+                var demo = await manager.OpenFileAsync(path);
+
+                Assert.Equal(GeneralSettings.CurrentFileVersion.ToString(), demo.GetFile<GeneralSettings>().FileVersion);
+                Assert.NotNull(demo.GetFile<SweepSettings>());
+            }
+
+            Assert.Single(Directory.GetFiles(folder, "*.spt"));
         }
 
         [WpfFact]
