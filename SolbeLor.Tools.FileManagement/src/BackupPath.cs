@@ -19,6 +19,9 @@ namespace SolbeLor.Tools.FileManagement
         /// <summary>The directory; null when backups are off.</summary>
         public string DirectoryPath { get; }
 
+        /// <summary>Raised when every backup file has been deleted.</summary>
+        internal event EventHandler Cleared;
+
         /// <summary>Deletes every backup file.</summary>
         public void ClearFiles()
         {
@@ -36,6 +39,8 @@ namespace SolbeLor.Tools.FileManagement
                 {
                 }
             }
+
+            Cleared?.Invoke(this, EventArgs.Empty);
         }
 
         internal string CreateFileName()

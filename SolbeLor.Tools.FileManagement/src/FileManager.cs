@@ -20,6 +20,7 @@ namespace SolbeLor.Tools.FileManagement
     public class FileManager
     {
         private readonly Dictionary<FileContainerBase, string> backupFiles = new Dictionary<FileContainerBase, string>();
+        private readonly HashSet<FileContainerBase> restoredFiles = new HashSet<FileContainerBase>();
         private readonly TimeSpan backupInterval;
         private Timer backupTimer;
 
@@ -29,6 +30,7 @@ namespace SolbeLor.Tools.FileManagement
         {
             BackupPath = new BackupPath(backupDirectory);
             this.backupInterval = TimeSpan.FromMinutes(backupInterval);
+            BackupPath.Cleared += BackupPath_Cleared;
         }
 
         public BackupPath BackupPath { get; }
@@ -86,7 +88,27 @@ namespace SolbeLor.Tools.FileManagement
             var file = await Task.Run(() => ZipFileContainer.Open(backup.FullName, null, false)).ConfigureAwait(false);
             file.HasContentChanged = true;
             Register(file, backup.FullName);
+            lock (backupFiles)
+                restoredFiles.Add(file);
             return file;
+        }
+
+        /// <summary>
+        /// A restored backup that is cleared away was not taken into use: it is backed up no more.
+        /// </summary>
+        private void BackupPath_Cleared(object sender, EventArgs e)
+        {
+            List<FileContainerBase> dropped;
+            lock (backupFiles)
+            {
+                dropped = restoredFiles.ToList();
+                restoredFiles.Clear();
+                foreach (var file in dropped)
+                    backupFiles.Remove(file);
+            }
+
+            foreach (var file in dropped)
+                file.PropertyChanged -= File_PropertyChanged;
         }
 
         private void Register(FileContainerBase file, string backupFile)

@@ -209,7 +209,8 @@ namespace SolbeLor.Tools.Common.Collections
 
         void ICollection<KeyValuePair<TKey, TValue>>.CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
         {
-            this.ToList().CopyTo(array, arrayIndex);
+            foreach (KeyValuePair<TKey, TValue> entry in this)
+                array[arrayIndex++] = entry;
         }
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item)
