@@ -1,0 +1,240 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Numerics;
+using System.Threading;
+using System.Xml.Linq;
+using SolbeLor.MaterialAnalyzer.AutomationInterface;
+using SolbeLor.MaterialAnalyzer.AutomationInterface.Enumerations;
+using SolbeLor.SpectanoEngine.Engine;
+using SpectanoAnalyzerSuiteTest.Engine;
+using Xunit;
+
+namespace SpectanoAnalyzerSuiteTest.Automation
+{
+    /// <summary>
+    /// The automation library on the engine's simulated device, whose .ddconf in a folder of the
+    /// test's own plays back a lossy capacitor (C = 100 pF, tan δ = 0.01).
+    /// </summary>
+    [Collection(VirtualDeviceCollection.Name)]
+    public class AutomationTests : IDisposable
+    {
+        private const double Capacitance = 100e-12;
+        private const double TanDelta = 0.01;
+        private static readonly double[] PlaybackFrequencies = { 1000, 200, 100, 10, 1 };
+
+        private readonly string folder;
+        private Spectano100 spectano;
+
+        public AutomationTests()
+        {
+            folder = Path.Combine(Path.GetTempPath(), "AutomationTest" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            WriteDevice(folder);
+            DiranaDeviceManager.VirtualDiranaDevicePath = folder;
+        }
+
+        public void Dispose()
+        {
+            spectano?.ShutDown(false);
+            try
+            {
+                Directory.Delete(folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [Fact]
+        public void FdsSweepGivesOneResultPerFrequencyFromTheDeviceData()
+        {
+            var sweep = Connect().Sweep.CreateFrequencySweepMeasurement();
+            var settings = sweep.FrequencySweepSettings.ConfigureFdsFrequencyRange(1000, 100, 1);
+            sweep.MeasurementSettings.FdsOutputVoltage = 200;
+            sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
+            sweep.TestCellSample.SampleThickness = 0.001;
+
+            Assert.Equal(ExecutionState.Ok, sweep.ExecuteMeasurement());
+
+            var results = sweep.Results;
+            Assert.Equal(new[] { 100.0, 200.0, 1000.0 }, results.FrequencyPoints.OrderBy(f => f));
+            for (int i = 0; i < results.FrequencyPoints.Length; i++)
+            {
+                Assert.Equal(Capacitance, results.ComplexCapacitance[i].Real, 15);
+                Assert.Equal(TanDelta, results.TangentDelta[i], 6);
+            }
+        }
+
+        [Fact]
+        public void PdcMeasurementGivesPolarisationCurrents()
+        {
+            var sweep = Connect().Sweep.CreateFrequencySweepMeasurement();
+            sweep.FrequencySweepSettings.ConfigurePdcFrequencyRange(0.099, 0.05, 1);
+            sweep.MeasurementSettings.PdcOutputVoltage = 100;
+            sweep.MeasurementSettings.DepolarizationTime = 10;
+            sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
+            sweep.TestCellSample.SampleThickness = 0.001;
+
+            Assert.Equal(ExecutionState.Ok, sweep.ExecuteMeasurement());
+
+            var results = sweep.Results;
+            Assert.NotEmpty(results.PolarizationCurrent);
+            Assert.Equal(results.PolarizationTime.Length, results.PolarizationCurrent.Length);
+            Assert.All(results.PolarizationCurrent, current => Assert.True(current > 0));
+        }
+
+        [Fact]
+        public void ReferenceMeasurementCorrectsTheResults()
+        {
+            var sweep = Connect().Sweep.CreateFrequencySweepMeasurement();
+            sweep.FrequencySweepSettings.ConfigureFdsFrequencyRange(1000, 100, 1);
+            sweep.MeasurementSettings.FdsOutputVoltage = 200;
+            sweep.ReferenceMeasurements.MeasurementSettings.FdsOutputVoltage = 200;
+            sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
+            sweep.TestCellSample.SampleThickness = 0.001;
+            var reference = sweep.ReferenceMeasurements.ReferenceMeasurement1;
+            reference.TestCellSampleReference.SampleThickness = 0.001;
+
+            Assert.Equal(ExecutionState.Ok, reference.ExecuteMeasurement());
+            Assert.Equal(ExecutionState.Ok, sweep.ExecuteMeasurement());
+
+            // Sample and air were measured alike, so the correction leaves the reference's
+            // vacuum capacitance.
+            double vacuumCapacitance = reference.TestCellSampleReference.VacuumCapacitance;
+            var corrected = sweep.CorrectedResults;
+            Assert.Equal(3, corrected.FrequencyPoints.Length);
+            Assert.All(corrected.ComplexCapacitance, c => Assert.Equal(vacuumCapacitance, c.Real, 15));
+        }
+
+        [Fact]
+        public void RecordingDeliversResultsAndStops()
+        {
+            var recorder = Connect().Recording.CreateRecorder();
+            var received = new ManualResetEventSlim();
+            double frequency = 0, tanDelta = 0;
+            recorder.FdsResultAvailable += result =>
+            {
+                frequency = result.Frequency;
+                tanDelta = result.TangentDelta;
+                received.Set();
+            };
+
+            Assert.Equal(ApplyState.Started, recorder.ApplyContinuousWaveSettings(50, 10));
+            Assert.True(received.Wait(20000));
+            Assert.Equal(StopState.Stopped, recorder.StopRecording());
+
+            Assert.Equal(50, frequency);
+            Assert.Equal(TanDelta, tanDelta, 6);
+            Assert.Equal(RecorderState.Idle, recorder.CurrentRecorderStatus);
+            Assert.False(recorder.IsRunning);
+        }
+
+        [Fact]
+        public void StoppingARunningSweepEndsItAsStopped()
+        {
+            var sweep = Connect().Sweep.CreateFrequencySweepMeasurement();
+            sweep.FrequencySweepSettings.ConfigureFdsFrequencyRange(1000, 1, 2);
+            sweep.MeasurementSettings.FdsOutputVoltage = 200;
+            sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
+            sweep.TestCellSample.SampleThickness = 0.001;
+            var firstResult = new ManualResetEventSlim();
+            sweep.NewFdsResultAvailable += () => firstResult.Set();
+
+            var execution = sweep.ExecuteMeasurementAsync();
+            Assert.True(firstResult.Wait(30000));
+            Assert.Equal(StopState.Stopped, sweep.StopMeasurement());
+
+            Assert.True(execution.Wait(30000));
+            Assert.Equal(ExecutionState.Stopped, execution.Result);
+            Assert.True(sweep.Results.FrequencyPoints.Length < 11);
+        }
+
+        [Fact]
+        public void SecondInstanceIsRefusedWhileOneRuns()
+        {
+            Connect();
+
+            Assert.Throws<ArgumentException>(() => new Spectano100());
+        }
+
+        [Fact]
+        public void WithoutADeviceTheInterfaceStaysOfflineAndASweepDoesNotRun()
+        {
+            File.Delete(Path.Combine(folder, "VirtualDirana000.ddconf"));
+            spectano = new Spectano100();
+
+            Assert.False(spectano.IsOnlineDelayed(1000));
+            Assert.Equal(DeviceStatus.Offline, spectano.CurrentDeviceStatus);
+            var sweep = spectano.Sweep.CreateFrequencySweepMeasurement();
+            sweep.FrequencySweepSettings.ConfigureFdsFrequencyRange(1000, 100, 1);
+            sweep.MeasurementSettings.FdsOutputVoltage = 200;
+            sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
+            sweep.TestCellSample.SampleThickness = 0.001;
+            Assert.Equal(ExecutionState.Stopped, sweep.ExecuteMeasurement());
+            Assert.Empty(sweep.Results.FrequencyPoints);
+        }
+
+        private Spectano100 Connect()
+        {
+            spectano = new Spectano100();
+            Assert.True(spectano.IsOnlineDelayed(10000));
+            return spectano;
+        }
+
+        /// <summary>
+        /// The sample device with a PlaybackData block of its own: FDS points of the capacitor and a
+        /// decaying polarisation current on both inputs.
+        /// </summary>
+        private static void WriteDevice(string targetFolder)
+        {
+            var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddconf"));
+            document.Root.Elements("PlaybackData").Remove();
+            var playback = new XElement(document.Root.Element("MeasurementResults")) { Name = "PlaybackData" };
+            foreach (var channel in new[] { "FDS_Ch1", "FDS_Ch2" })
+            {
+                playback.Element(channel).Add(PlaybackFrequencies.Select(FdsPoint));
+            }
+            foreach (var channel in new[] { "PC_Ch1", "PC_Ch2" })
+            {
+                playback.Element(channel).Add(Enumerable.Range(0, 100).Select(PdcPoint));
+            }
+            document.Root.Add(playback);
+            document.Save(Path.Combine(targetFolder, "VirtualDirana000.ddconf"));
+
+            // The recorder's data for a simulated device: a header, then frequency;C';C'' rows.
+            using (var archive = ZipFile.Open(Path.Combine(targetFolder, "VirtualDirana000.ddmoni"), ZipArchiveMode.Create))
+            {
+                using (var writer = new StreamWriter(archive.CreateEntry("DiranaMonitorFDS.log").Open()))
+                {
+                    writer.WriteLine("Frequency;C1;C2");
+                    writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "50;{0};{1}", Capacitance, Capacitance * TanDelta));
+                }
+                using (var writer = new StreamWriter(archive.CreateEntry("DiranaMonitorPDC.log").Open()))
+                {
+                    writer.WriteLine("Time;Current");
+                    writer.WriteLine("1;1E-09");
+                }
+            }
+        }
+
+        private static XElement PdcPoint(int time)
+        {
+            return new XElement("PDCResultPoint",
+                new XElement("Time", time),
+                new XElement("Current", (1e-9 / Math.Sqrt(time + 1)).ToString("R", CultureInfo.InvariantCulture)));
+        }
+
+        private static XElement FdsPoint(double frequency)
+        {
+            // Z = 1 / (jωC(1 - j tan δ))
+            var impedance = Complex.One / (Complex.ImaginaryOne * 2 * Math.PI * frequency * Capacitance * new Complex(1, -TanDelta));
+            return new XElement("FDSResultPoint",
+                new XElement("Frequency", frequency.ToString("R", CultureInfo.InvariantCulture)),
+                new XElement("Real", impedance.Real.ToString("R", CultureInfo.InvariantCulture)),
+                new XElement("Imag", impedance.Imaginary.ToString("R", CultureInfo.InvariantCulture)));
+        }
+    }
+}
