@@ -16,6 +16,7 @@ using SpectanoAnalyzerSuite.Common.Helper;
 using SpectanoAnalyzerSuite.Common.SampleThickness;
 using SpectanoAnalyzerSuite.Common.Settings;
 using SpectanoAnalyzerSuite.Common.Values;
+using SpectanoAnalyzerSuite.Common.VacuumCapacitance;
 using SpectanoAnalyzerSuite.FileComponents;
 using SpectanoAnalyzerSuite.ResourceLibrary;
 using SpectanoAnalyzerSuite.TestCells.Common;
@@ -243,6 +244,43 @@ namespace SpectanoAnalyzerSuiteTest.Files
             Assert.Equal(0.001, reopened.GetFile<AirReferenceMeasurements>().AirGapHeight1[CommonDefinitions.DiskElectrodesPluginId]);
             var read = ReadMeasurements(reopened, MeasurementsManager.MeasurementsContainerName).Single();
             Assert.Equal(DiskWithGuardSettingsId, read.Settings.SampleThickness.RelatedTestCellSettingsId);
+        }
+
+        [WpfFact]
+        public async Task Version2OthersCellAirReferenceBecomesAMeasurementWithItsC0()
+        {
+            GlobalDataManager.InitializeSerializers();
+            var file = manager.CreateFile();
+            file.GetOrCreateFile<GeneralSettings>().FileVersion = "2.0";
+            var testCell = file.GetOrCreateFile<Version2.TestCellSettings>();
+            testCell.SelectedTestCellSettingsId = CommonDefinitions.OtherTestSettingsId;
+            testCell.SelectedTestCellSettings[CommonDefinitions.OthersPluginId] = CommonDefinitions.OtherTestSettingsId;
+            var oldAir = file.GetOrCreateFile<Version2.AirReferenceMeasurements>();
+            oldAir.ActiveAirReference = true;
+            oldAir.C0OtherReference1 = 5e-12;
+            oldAir.MaterialKinds[CommonDefinitions.OthersPluginId] = "Oil";
+            var air = file.OpenContainer(MeasurementsManager.AirReferenceMeasurementsContainerName);
+            for (var i = 1; i <= 2; i++)
+            {
+                var reference = new Measurement { MeasurementName = "Reference " + i, Position = i, Trace = new AirReferenceDataTrace { Style = new LineStyle() } };
+                reference.Trace.RawValues.FdsValues.Add(10.0, new FdsMeasurementResult { Result = new FdsValue(10.0, 1e-12 * i, -1e-14) });
+                air.AddOrUpdate(reference);
+            }
+
+            file.OpenContainer(MeasurementsManager.MeasurementsContainerName)
+                .AddOrUpdate(new Measurement { MeasurementName = "M1", Position = 1, Trace = new DataTrace { Style = new LineStyle() } });
+            var reopened = await SaveAndOpenAsync(file);
+
+            Assert.True(SpectanoSptFileConverter.Convert(reopened));
+
+            Assert.False(reopened.GetFile<AirReferenceMeasurements>().ActiveAirReference);
+            Assert.Empty(reopened.OpenContainer(MeasurementsManager.AirReferenceMeasurementsContainerName).GetFiles());
+            var read = ReadMeasurements(reopened, MeasurementsManager.MeasurementsContainerName);
+            Assert.Equal(new[] { "M1", "Reference 1" }, read.Select(m => m.MeasurementName));
+            Assert.Equal(2, read[1].Position);
+            Assert.Equal("Oil", read[1].Settings.MaterialKind);
+            Assert.Equal(5e-12, ((OtherVacuumCapacitance)read[1].Settings.VacuumCapacitance).VacuumCapacity);
+            Assert.Equal(1e-12, read[1].Trace.RawValues.FdsValues[10.0].Result.Real, 1e-24);
         }
 
         private async Task<IFileContainer> SaveAndOpenAsync(IFileContainer file)
