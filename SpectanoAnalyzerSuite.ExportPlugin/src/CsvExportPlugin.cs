@@ -81,9 +81,9 @@ namespace SpectanoAnalyzerSuite.ExportPlugin
             var results = measurements.Select(m => new { m.MeasurementName, Values = ResultsOf(m) }).ToList();
             var lines = new List<string>();
 
-            var fds = results.SelectMany(r => r.Values.FdsValues.OrderBy(v => v.Key)
-                .Select(v => new[] { r.MeasurementName, Number(v.Value.Result.Frequency), Number(v.Value.Result.Real),
-                    Number(v.Value.Result.Imaginary), Number(v.Value.Result.TangentDelta) })).ToList();
+            var fds = results.SelectMany(r => r.Values.FdsValues.Select(v => v.Value.Result).OrderBy(v => v.Frequency)
+                .Select(v => new[] { r.MeasurementName, Number(v.Frequency), Number(v.Real), Number(v.Imaginary),
+                    Number(v.TangentDelta) })).ToList();
             if (fds.Any())
             {
                 lines.Add(string.Join(field, "Measurement", "Frequency [Hz]", "C' [F]", "C'' [F]", "tan delta"));
@@ -91,8 +91,8 @@ namespace SpectanoAnalyzerSuite.ExportPlugin
             }
 
             var pdc = results.SelectMany(r =>
-                r.Values.PolarizationValues.OrderBy(v => v.Key).Select(v => new[] { r.MeasurementName, "Polarization", Number(v.Value.Result.Time), Number(v.Value.Result.Current) })
-                    .Concat(r.Values.DepolarizationValues.OrderBy(v => v.Key).Select(v => new[] { r.MeasurementName, "Depolarization", Number(v.Value.Result.Time), Number(v.Value.Result.Current) })))
+                r.Values.PolarizationValues.Select(v => v.Value.Result).OrderBy(v => v.Time).Select(v => new[] { r.MeasurementName, "Polarization", Number(v.Time), Number(v.Current) })
+                    .Concat(r.Values.DepolarizationValues.Select(v => v.Value.Result).OrderBy(v => v.Time).Select(v => new[] { r.MeasurementName, "Depolarization", Number(v.Time), Number(v.Current) })))
                 .ToList();
             if (pdc.Any())
             {
