@@ -351,7 +351,7 @@ namespace SpectanoAnalyzerSuite.Manager
                 return;
             }
 
-            base.Initialize(menuHeader, menuHeader);
+            base.Initialize(menuHeader, menuHeaderKeyTip);
 
             // Incoherence: MVVM Main Window Manager Commands are static.
             this.PrepareCommands();
