@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
@@ -84,6 +85,45 @@ namespace SpectanoAnalyzerSuiteTest.Automation
             Assert.NotEmpty(results.PolarizationCurrent);
             Assert.Equal(results.PolarizationTime.Length, results.PolarizationCurrent.Length);
             Assert.All(results.PolarizationCurrent, current => Assert.True(current > 0));
+        }
+
+        [Fact]
+        public void PreMeasurementWaitsTheDelayAndReportsEachCheckBeforeTheSweep()
+        {
+            var sweep = Connect().Sweep.CreateFrequencySweepMeasurement();
+            sweep.FrequencySweepSettings.ConfigurePdcFrequencyRange(0.099, 0.05, 1);
+            sweep.MeasurementSettings.PdcOutputVoltage = 100;
+            sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
+            sweep.TestCellSample.SampleThickness = 0.001;
+            sweep.PreMeasurement.EnableDelayTime = true;
+            sweep.PreMeasurement.DelayTime = 2;
+            sweep.PreMeasurement.CheckNoiseAndConnectivityProblems = true;
+            var delays = new List<string>();
+            PreMeasurementState? lastDelayState = null;
+            var checks = new List<string>();
+            sweep.PreMeasurement.TimeDelayAndCurrentCheckerState += (state, value, threshold, type) =>
+            {
+                lastDelayState = state;
+                if (type == PreMeasurementDelayType.TimeDelay)
+                {
+                    delays.Add(value + " of " + threshold);
+                }
+            };
+            sweep.PreMeasurement.QualityCheckerState += (name, state, count) =>
+            {
+                lock (checks)
+                {
+                    checks.Add(name + " " + state + " " + count);
+                }
+            };
+
+            Assert.Equal(ExecutionState.Ok, sweep.ExecuteMeasurement());
+
+            Assert.Equal(new[] { "0 of 2", "1 of 2", "2 of 2" }, delays);
+            Assert.Equal(PreMeasurementState.Completed, lastDelayState);
+            // The PDC checks of the PmChecks resource, all passed on the simulated device.
+            Assert.Equal(new[] { "Depolarisation current Passed 3", "Polarisation current Passed 3", "Preparation Passed 3" }, checks.OrderBy(c => c));
+            Assert.NotEmpty(sweep.Results.PolarizationCurrent);
         }
 
         [Fact]
