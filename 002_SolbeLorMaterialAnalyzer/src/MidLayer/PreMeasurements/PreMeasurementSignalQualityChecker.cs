@@ -7,11 +7,13 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements
 {
     /// <summary>
     /// Runs a list of signal quality checks and reports each check, its progress and its result
-    /// as events.
+    /// as events. When a check failed or warned, it waits for the user's choice: Skip goes on with
+    /// the measurement, Abort stops it.
     /// </summary>
     public class PreMeasurementSignalQualityChecker
     {
         private readonly bool ignoreQualityChecksNotPassedState;
+        private TaskCompletionSource<bool> userDecision;
 
         public event EventHandler Started;
         public event EventHandler Completed;
@@ -52,16 +54,19 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements
         public void Abort()
         {
             ChecksToBePerformed?.AbortChecks();
+            userDecision?.TrySetResult(false);
         }
 
         public void Skip()
         {
             ChecksToBePerformed?.SkipChecks();
+            userDecision?.TrySetResult(true);
         }
 
         /// <summary>
-        /// Returns true when the measurement may start: the checks passed, gave warnings, were
-        /// skipped, or failed while failures are ignored. An abort always returns false.
+        /// Returns true when the measurement may start: the checks passed or were skipped, or they
+        /// failed or warned and then were skipped (or that state is ignored). An abort returns
+        /// false. Completed is raised when the outcome is known.
         /// </summary>
         public async Task<bool> PerformPreMeasurementAsync()
         {
@@ -71,6 +76,7 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements
                 return true;
             }
 
+            userDecision = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             IsRunning = true;
             try
             {
@@ -85,7 +91,11 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements
                 {
                     return false;
                 }
-                return LastResult != CheckResult.Failed || ignoreQualityChecksNotPassedState;
+                if (checks.IsSkipped || LastResult == CheckResult.Passed || ignoreQualityChecksNotPassedState)
+                {
+                    return true;
+                }
+                return await userDecision.Task.ConfigureAwait(false);
             }
             finally
             {
