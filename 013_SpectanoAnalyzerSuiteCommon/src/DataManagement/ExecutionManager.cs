@@ -15,6 +15,7 @@ using SpectanoAnalyzerSuite.Common.DataManagement.Traces;
 using SpectanoAnalyzerSuite.Common.Enumerations;
 using SpectanoAnalyzerSuite.Common.Extensions;
 using Measurement = SpectanoAnalyzerSuite.Common.Settings.Measurement;
+using SweepSettings = SpectanoAnalyzerSuite.Common.Settings.SweepSettings;
 using EngineMeasurement = SolbeLor.SpectanoEngine.Data.Measurement;
 using MidLayerTest = SolbeLor.MaterialAnalyzer.MidLayer.Test;
 
@@ -35,6 +36,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
         private TaskCompletionSource<bool> executionCompleted;
         private IList<Measurement> activeMeasurements;
         private bool isExecuting;
+        private volatile bool stopRequested;
         private bool isExecutingMeasurements;
         private bool isExecutingAirReferenceMeasurements;
         private bool disableHibernateMode = Properties.Settings.Default.DisableHibernateMode;
@@ -163,7 +165,13 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
         /// </summary>
         public Task<bool> StopMeasurementAsync()
         {
-            return suite == null ? Task.FromResult(false) : suite.StopAsync();
+            if (suite == null) return Task.FromResult(false);
+            if (!IsExecuting) return suite.StopAsync();
+
+            // A job still being set up has no running measurement yet; the request is kept, so
+            // the job ends as soon as it reaches the device.
+            stopRequested = true;
+            return Task.Run(() => suite.MeasurementTaskHandler.AbortRunningMeasurement());
         }
 
         /// <summary>
@@ -202,13 +210,9 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
                 tracesManager.PrepareTraceResults(new[] { measurement });
 
                 var sequenceId = suite.MeasurementTaskHandler.MeasurementSequenceIdInDevice;
-                var test = CreateTest(measurement);
+                var test = CreateTest(GlobalDataManager.Get<GeneralSettingsManager>(true).SweepSettings, measurement, null);
                 test.MeasurementResults.ToList().ForEach(m => m.MeasurementSequenceId = sequenceId);
-                measurement.MeasurementSequenceIdInDevice = sequenceId;
-                lock (measurementsBySequenceId)
-                {
-                    measurementsBySequenceId[sequenceId] = measurement;
-                }
+                RegisterSequenceId(sequenceId, measurement);
 
                 var loaded = await suite.ReadMeasurementResultsFromDeviceAsync(test, false).ConfigureAwait(false);
                 if (loaded)
@@ -249,7 +253,10 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             InitializeSuite(GlobalDataManager.MeasurementSuite);
         }
 
-        private void InitializeSuite(SpectanoMeasurementSuite measurementSuite)
+        /// <summary>
+        /// Takes the suite the jobs run on; the manager is initialised from then on.
+        /// </summary>
+        internal void InitializeSuite(SpectanoMeasurementSuite measurementSuite)
         {
             suite = measurementSuite;
             var handler = suite.MeasurementTaskHandler;
@@ -263,19 +270,33 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             EndInitialization();
         }
 
-        private async Task<bool> RunAsync(IList<Measurement> measurements)
+        private Task<bool> RunAsync(IList<Measurement> measurements)
+        {
+            return RunAsync(measurements, GlobalDataManager.Get<GeneralSettingsManager>(true).SweepSettings);
+        }
+
+        /// <summary>
+        /// Runs the measurements one after the other with the given sweep settings and waits until
+        /// the device has finished (or was stopped).
+        /// </summary>
+        /// <returns><c>true</c> when every measurement ran to its end.</returns>
+        internal async Task<bool> RunAsync(IList<Measurement> measurements, SweepSettings sweepSettings)
         {
             measurements = measurements.Where(m => m != null).ToList();
             if (!measurements.Any() || suite == null || !TryBeginJob(measurements)) return false;
 
             try
             {
-                var tests = measurements.Select(CreateTest).ToList();
+                var tests = measurements.Select(m => CreateTest(sweepSettings, m, id => RegisterSequenceId(id, m))).ToList();
                 var completion = new TaskCompletionSource<bool>();
                 executionCompleted = completion;
 
                 suite.ConfigureMeasurements(tests);
                 await suite.ExecuteAllAsync(false).ConfigureAwait(false);
+                if (stopRequested)
+                {
+                    await Task.Run(() => suite.MeasurementTaskHandler.AbortRunningMeasurement()).ConfigureAwait(false);
+                }
                 var canceledOrFailed = await completion.Task.ConfigureAwait(false);
 
                 return !canceledOrFailed && measurements.All(m => m.IsCompleted == true);
@@ -302,9 +323,10 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             {
                 if (IsExecuting) return false;
                 isExecuting = true;
+                stopRequested = false;
             }
 
-            var measurementsManager = GlobalDataManager.Get<MeasurementsManager>();
+            var measurementsManager = GlobalDataManager?.Get<MeasurementsManager>();
             var airReference = measurementsManager != null && measurements.Any(measurementsManager.IsAirReferenceMeasurement);
 
             lock (measurementsBySequenceId)
@@ -329,8 +351,10 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             UpdateCommandStates();
         }
 
-        private static void UpdateCommandStates()
+        private void UpdateCommandStates()
         {
+            // The commands belong to the program's window, which is there with the data manager.
+            if (GlobalDataManager == null) return;
             FileCommands.UpdateExecutionState();
             MeasurementCommands.UpdateExecutionState();
         }
@@ -338,11 +362,11 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
         /// <summary>
         /// Builds the device test of a measurement: the sweep settings of the file together with
         /// the measurement's own settings (voltages, depolarisation, noise suppression and the
-        /// pre-measurement checks).
+        /// pre-measurement checks). <paramref name="sequenceIdSent"/> gets the sequence id the
+        /// device gives the measurement.
         /// </summary>
-        private MidLayerTest CreateTest(Measurement measurement)
+        internal static MidLayerTest CreateTest(SweepSettings sweepSettings, Measurement measurement, Action<int> sequenceIdSent)
         {
-            var sweepSettings = GlobalDataManager.Get<GeneralSettingsManager>(true).SweepSettings;
             var settings = measurement.Settings;
 
             var engineMeasurement = sweepSettings.Convert(settings?.DepolarizationTime ?? 0.0,
@@ -381,11 +405,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
                 id =>
                 {
                     engineMeasurement.MeasurementSequenceId = id;
-                    measurement.MeasurementSequenceIdInDevice = id;
-                    lock (measurementsBySequenceId)
-                    {
-                        measurementsBySequenceId[id] = measurement;
-                    }
+                    sequenceIdSent?.Invoke(id);
                 })
             {
                 RelatedObject = measurement
@@ -396,13 +416,26 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             return test;
         }
 
+        /// <summary>
+        /// The device's results of this sequence id belong to the measurement.
+        /// </summary>
+        private void RegisterSequenceId(int sequenceId, Measurement measurement)
+        {
+            measurement.MeasurementSequenceIdInDevice = sequenceId;
+            lock (measurementsBySequenceId)
+            {
+                measurementsBySequenceId[sequenceId] = measurement;
+            }
+        }
+
         private void Suite_NextTestStarted(object sender, EventArgs<MidLayerTest> e)
         {
             if (!(e.Value?.RelatedObject is Measurement measurement)) return;
 
             // The trace of this measurement is filled from now on (CalibrationManager corrects
             // its points as they come, PreMeasurementsManager reads its delay settings).
-            GlobalDataManager.Get<TracesManager>(true).Measurement = measurement;
+            var tracesManager = GlobalDataManager?.Get<TracesManager>();
+            if (tracesManager != null) tracesManager.Measurement = measurement;
             measurement.MeasurementStarted = DateTime.Now;
             // Started but not complete: it holds (partial) results.
             measurement.IsCompleted = null;
@@ -422,7 +455,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
 
                 if (measurement?.Trace != null)
                 {
-                    AddResults(measurement, engineMeasurement);
+                    AddResults(measurement, engineMeasurement, GlobalDataManager?.Get<MeasurementsManager>()?.CalculateVacuumCapacitance(measurement), GlobalDataManager);
                 }
             }
         }
@@ -431,17 +464,16 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
         /// Writes the device's values into the measurement's raw trace values: FDS values by
         /// frequency, polarisation and depolarisation currents by time.
         /// </summary>
-        private void AddResults(Measurement measurement, EngineMeasurement engineMeasurement)
+        internal static void AddResults(Measurement measurement, EngineMeasurement engineMeasurement, double? vacuumCapacitance, GlobalDataManager globalDataManager)
         {
-            var vacuumCapacitance = GlobalDataManager.Get<MeasurementsManager>()?.CalculateVacuumCapacitance(measurement);
             var rawValues = measurement.Trace.RawValues;
 
             engineMeasurement.CurveData?.ToList().ForEach(value =>
-                rawValues.FdsValues.AddOrReplace(value.Frequency, new FdsMeasurementResult(vacuumCapacitance, GlobalDataManager, value)));
+                rawValues.FdsValues.AddOrReplace(value.Frequency, new FdsMeasurementResult(vacuumCapacitance, globalDataManager, value)));
             engineMeasurement.PolData?.ToList().ForEach(value =>
-                rawValues.PolarizationValues.AddOrReplace(value.Time, new PdcMeasurementResult(GlobalDataManager, value)));
+                rawValues.PolarizationValues.AddOrReplace(value.Time, new PdcMeasurementResult(globalDataManager, value)));
             engineMeasurement.DepolData?.ToList().ForEach(value =>
-                rawValues.DepolarizationValues.AddOrReplace(value.Time, new PdcMeasurementResult(GlobalDataManager, value)));
+                rawValues.DepolarizationValues.AddOrReplace(value.Time, new PdcMeasurementResult(globalDataManager, value)));
         }
 
         private void MeasurementTaskHandler_ExecutionCompleted(object sender, ExecutionCompletedEventArgs e)
