@@ -5,6 +5,7 @@ using SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements.Enumerations;
 using SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements.Events;
 using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Data;
+using DeviceAction = SolbeLor.SpectanoEngine.Engine.Messages.Action;
 
 namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements
 {
@@ -129,6 +130,12 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements
         /// </summary>
         private async Task WaitForCurrentAsync(MeasurementSetup setup, CancellationToken token)
         {
+            // The standby readings are sampled as for the idle-current step of the quality checks.
+            var device = MeasurementTaskHandler.Device;
+            device.Action(DeviceAction.SetNumberOfMeasurementsPerSinglePoint, 1);
+            device.Action(DeviceAction.SetMeasurementFrequency, 5);
+            device.Action(DeviceAction.SetMeasurementFrequencyForPSS, 5);
+
             double? previous = null;
             while (!token.IsCancellationRequested)
             {
