@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using SolbeLor.MaterialAnalyzer;
+using SolbeLor.MaterialAnalyzer.MidLayer;
 using SolbeLor.MaterialAnalyzer.MidLayer.Events;
 using SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements;
 using SolbeLor.SpectanoEngine.Data;
@@ -292,7 +293,9 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
                 executionCompleted = completion;
 
                 suite.ConfigureMeasurements(tests);
-                await suite.ExecuteAllAsync(false).ConfigureAwait(false);
+                // Started on the handler itself rather than through ExecuteAllAsync, which logs a
+                // refused start away: the completion awaited below would then never come.
+                await suite.MeasurementTaskHandler.RunMultipleMeasurementsAsync(suite.TestDataCollection, suite.ReplaceTemplates, false).ConfigureAwait(false);
                 if (stopRequested)
                 {
                     await Task.Run(() => suite.MeasurementTaskHandler.AbortRunningMeasurement()).ConfigureAwait(false);
@@ -301,9 +304,10 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
 
                 return !canceledOrFailed && measurements.All(m => m.IsCompleted == true);
             }
-            catch (ArgumentException e)
+            catch (Exception e) when (e is ArgumentException || e is MeasurementTaskNotAvaiableException)
             {
-                // The suite refuses a new configuration while a run is in progress.
+                // The suite refuses a new configuration while a run is in progress, the handler a
+                // second batch or a start once it was shut down.
                 Log.Write(e, LogLevel.Warning);
                 return false;
             }
