@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 namespace SolbeLor.SpectanoEngine.Engine
 {
     /// <summary>
-    /// A cancelable worker on its own task. Reports go to the scheduler of the thread that started
-    /// it (the default scheduler when that thread has no synchronization context).
+    /// A cancelable worker on its own task. Reports go to the UI thread that started it, otherwise to
+    /// the default scheduler.
     /// </summary>
     internal abstract class BackgroundWorkerBase : IDiranaBackgroundWorker
     {
@@ -31,7 +31,7 @@ namespace SolbeLor.SpectanoEngine.Engine
             }
             isBusy = true;
             cancellation = new CancellationTokenSource();
-            SynchronizationContext = System.Threading.SynchronizationContext.Current != null
+            SynchronizationContext = IsUserInterfaceContext(System.Threading.SynchronizationContext.Current)
                 ? TaskScheduler.FromCurrentSynchronizationContext()
                 : TaskScheduler.Default;
             Task.Factory.StartNew(DoWork, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default)
@@ -40,6 +40,17 @@ namespace SolbeLor.SpectanoEngine.Engine
                     isBusy = false;
                     WorkCompleted(task);
                 }, TaskScheduler.Default);
+        }
+
+        /// <summary>
+        /// Only a UI thread's context keeps running posted work for as long as the worker runs; other
+        /// contexts (a one-shot pump such as AsyncPump's, a test runner's) may stop taking work once the
+        /// call that started the worker returns, and the reports would be lost.
+        /// </summary>
+        private static bool IsUserInterfaceContext(System.Threading.SynchronizationContext context)
+        {
+            return context is System.Windows.Forms.WindowsFormsSynchronizationContext
+                || context?.GetType().FullName == "System.Windows.Threading.DispatcherSynchronizationContext";
         }
 
         public void CancelAsync()

@@ -27,6 +27,7 @@ namespace SpectanoAnalyzerSuiteTest.Engine
             DiranaDeviceManager.VirtualDiranaDevicePath = folder;
             manager = new DiranaDeviceManager();
             manager.StatusPollingTimer = 100;
+            manager.TryReconnectTimer = 100;
         }
 
         public void Dispose()
