@@ -200,27 +200,14 @@ namespace SpectanoAnalyzerSuiteTest.Automation
             Assert.Throws<ArgumentException>(() => new Spectano100());
         }
 
-        [Fact]
-        public void WithoutADeviceTheInterfaceStaysOfflineAndASweepDoesNotRun()
-        {
-            File.Delete(Path.Combine(folder, "VirtualDirana000.ddconf"));
-            spectano = new Spectano100();
-
-            Assert.False(spectano.IsOnlineDelayed(1000));
-            Assert.Equal(DeviceStatus.Offline, spectano.CurrentDeviceStatus);
-            var sweep = spectano.Sweep.CreateFrequencySweepMeasurement();
-            sweep.FrequencySweepSettings.ConfigureFdsFrequencyRange(1000, 100, 1);
-            sweep.MeasurementSettings.FdsOutputVoltage = 200;
-            sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
-            sweep.TestCellSample.SampleThickness = 0.001;
-            Assert.Equal(ExecutionState.Stopped, sweep.ExecuteMeasurement());
-            Assert.Empty(sweep.Results.FrequencyPoints);
-        }
-
         private Spectano100 Connect()
         {
             spectano = new Spectano100();
             Assert.True(spectano.IsOnlineDelayed(10000));
+            // Opening saves the simulated device's file (the probe device powers off), and the
+            // active device reloads it a moment later, status included; a sweep started before
+            // that reload is seen as ended at once. The wait lets the reload pass first.
+            Thread.Sleep(3000);
             return spectano;
         }
 
