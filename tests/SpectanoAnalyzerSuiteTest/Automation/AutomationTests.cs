@@ -39,14 +39,8 @@ namespace SpectanoAnalyzerSuiteTest.Automation
 
         public void Dispose()
         {
+            // The folder stays: a device left connected writes its state back there later.
             spectano?.ShutDown(false);
-            try
-            {
-                Directory.Delete(folder, true);
-            }
-            catch (IOException)
-            {
-            }
         }
 
         [Fact]

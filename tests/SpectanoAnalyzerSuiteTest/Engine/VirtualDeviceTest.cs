@@ -15,16 +15,11 @@ namespace SpectanoAnalyzerSuiteTest.Engine
     [Collection(VirtualDeviceCollection.Name)]
     public class VirtualDeviceTest : IDisposable
     {
-        private readonly string folder;
         private readonly DiranaDeviceManager manager;
 
         public VirtualDeviceTest()
         {
-            folder = Path.Combine(Path.GetTempPath(), "EngineTest" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddconf"),
-                Path.Combine(folder, "VirtualDirana000.ddconf"));
-            DiranaDeviceManager.VirtualDiranaDevicePath = folder;
+            VirtualDeviceCollection.PrepareFolder();
             manager = new DiranaDeviceManager();
             manager.StatusPollingTimer = 100;
             manager.TryReconnectTimer = 100;
@@ -34,13 +29,6 @@ namespace SpectanoAnalyzerSuiteTest.Engine
         {
             manager.Disconnect(true);
             SpinWait.SpinUntil(() => !manager.ActiveDevice.IsStatusPollingWorkerBusy, 5000);
-            try
-            {
-                Directory.Delete(folder, true);
-            }
-            catch (IOException)
-            {
-            }
         }
 
         [Fact]
@@ -132,7 +120,8 @@ namespace SpectanoAnalyzerSuiteTest.Engine
             try
             {
                 Assert.True(manager.ConnectToDevice("VirtualDirana0", false));
-                Assert.True(online.Wait(10000));
+                // A device an earlier test left online raises no change.
+                Assert.True(SpinWait.SpinUntil(() => online.IsSet || device.IsOnline, 10000));
             }
             finally
             {
@@ -159,5 +148,20 @@ namespace SpectanoAnalyzerSuiteTest.Engine
     public class VirtualDeviceCollection
     {
         public const string Name = "VirtualDevice";
+
+        /// <summary>
+        /// Puts a copy of the sample device file into a new folder and points the engine at it.
+        /// The folder is not deleted: a device a test left connected writes its state back there
+        /// when the next test disconnects it.
+        /// </summary>
+        public static string PrepareFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "SpectanoAnalyzerSuiteTest", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddconf"),
+                Path.Combine(folder, "VirtualDirana000.ddconf"));
+            DiranaDeviceManager.VirtualDiranaDevicePath = folder;
+            return folder;
+        }
     }
 }
