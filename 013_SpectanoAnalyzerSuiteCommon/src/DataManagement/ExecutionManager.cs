@@ -208,6 +208,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             try
             {
                 var tracesManager = GlobalDataManager.Get<TracesManager>(true);
+                // The loaded values are corrected into this measurement's trace, as in a run.
+                tracesManager.Measurement = measurement;
                 tracesManager.PrepareTraceResults(new[] { measurement });
 
                 var sequenceId = suite.MeasurementTaskHandler.MeasurementSequenceIdInDevice;
