@@ -377,6 +377,30 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
             }
         }
         
+        public static string ElectrodeCoatingDiameter {
+            get {
+                return ResourceManager.GetString("ElectrodeCoatingDiameter", resourceCulture);
+            }
+        }
+        
+        public static string ElectrodeCoatingDiameterShort {
+            get {
+                return ResourceManager.GetString("ElectrodeCoatingDiameterShort", resourceCulture);
+            }
+        }
+        
+        public static string ElectrodeLength {
+            get {
+                return ResourceManager.GetString("ElectrodeLength", resourceCulture);
+            }
+        }
+        
+        public static string ElectrodeLengthShort {
+            get {
+                return ResourceManager.GetString("ElectrodeLengthShort", resourceCulture);
+            }
+        }
+        
         public static string ElectrodeMaterial {
             get {
                 return ResourceManager.GetString("ElectrodeMaterial", resourceCulture);
@@ -743,6 +767,18 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
             }
         }
         
+        public static string GuardGap {
+            get {
+                return ResourceManager.GetString("GuardGap", resourceCulture);
+            }
+        }
+        
+        public static string GuardGapShort {
+            get {
+                return ResourceManager.GetString("GuardGapShort", resourceCulture);
+            }
+        }
+        
         public static string HideAllDataSeries {
             get {
                 return ResourceManager.GetString("HideAllDataSeries", resourceCulture);
@@ -758,6 +794,18 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
         public static string InactiveAirReference {
             get {
                 return ResourceManager.GetString("InactiveAirReference", resourceCulture);
+            }
+        }
+        
+        public static string InnerSampleDiameter {
+            get {
+                return ResourceManager.GetString("InnerSampleDiameter", resourceCulture);
+            }
+        }
+        
+        public static string InnerSampleDiameterShort {
+            get {
+                return ResourceManager.GetString("InnerSampleDiameterShort", resourceCulture);
             }
         }
         
@@ -794,6 +842,12 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
         public static string MaterialMeasurements {
             get {
                 return ResourceManager.GetString("MaterialMeasurements", resourceCulture);
+            }
+        }
+        
+        public static string MaximalUniformity {
+            get {
+                return ResourceManager.GetString("MaximalUniformity", resourceCulture);
             }
         }
         
@@ -956,6 +1010,18 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
         public static string Options {
             get {
                 return ResourceManager.GetString("Options", resourceCulture);
+            }
+        }
+        
+        public static string OuterSampleDiameter {
+            get {
+                return ResourceManager.GetString("OuterSampleDiameter", resourceCulture);
+            }
+        }
+        
+        public static string OuterSampleDiameterShort {
+            get {
+                return ResourceManager.GetString("OuterSampleDiameterShort", resourceCulture);
             }
         }
         
@@ -1421,6 +1487,12 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
             }
         }
         
+        public static string TesterName {
+            get {
+                return ResourceManager.GetString("TesterName", resourceCulture);
+            }
+        }
+        
         public static string TestIsLocked {
             get {
                 return ResourceManager.GetString("TestIsLocked", resourceCulture);
@@ -1634,6 +1706,18 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
         public static string UnsavedFileName {
             get {
                 return ResourceManager.GetString("UnsavedFileName", resourceCulture);
+            }
+        }
+        
+        public static string VacuumCapacitance {
+            get {
+                return ResourceManager.GetString("VacuumCapacitance", resourceCulture);
+            }
+        }
+        
+        public static string VacuumCapacitanceShort {
+            get {
+                return ResourceManager.GetString("VacuumCapacitanceShort", resourceCulture);
             }
         }
         
