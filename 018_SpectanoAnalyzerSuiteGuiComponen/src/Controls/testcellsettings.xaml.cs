@@ -110,8 +110,10 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 
 		    // clean up testcell container
 		    TestCellSettingsContainer.RemoveTaggedRows(TestCellSettingsContainer.Tag.ToString());
-		    // The parameters placed in no section (DisplayCategories.None) make up the general list.
-		    publicParameters.Where(a => a.Item2.DisplayCategory.Equals(DisplayCategories.None)).ToList().ForEach(p => BuildUpParameterRow(TestCellSettingsContainer, testCell, p));
+		    // The parameters placed in no section (DisplayCategories.None) and those in the sections
+		    // the cells' own settings use make up the general list.
+		    var settingsCategories = new[] { DisplayCategories.None, DisplayCategories.Measurement, DisplayCategories.Meta, DisplayCategories.CylindricalElectrode, DisplayCategories.Electrodes, DisplayCategories.Inputs };
+		    publicParameters.Where(a => settingsCategories.Contains(a.Item2.DisplayCategory)).ToList().ForEach(p => BuildUpParameterRow(TestCellSettingsContainer, testCell, p));
 
 		    // The bottom panel holds no tagged rows, so it is emptied wholesale.
 		    BottomInfoContainer.Children.Clear();
