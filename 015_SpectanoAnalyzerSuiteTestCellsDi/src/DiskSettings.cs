@@ -59,6 +59,7 @@ namespace SpectanoAnalyzerSuite.TestCells.DiskElectrodes.Cells
         /// <summary>
         ///     The diameter of the full measurement-electrode-face including the coating, if present, in meters.
         /// </summary>
+        [TestCellSettingNumericalParameter("ElectrodeCoatingDiameter", "ElectrodeCoatingDiameterShort", 0, 1000, 20, false, "m", DisplayCategories.Measurement)]
         [Required(ErrorMessageResourceType = typeof(ErrorMessages), ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory))]
         public double? ElectrodeCoatingDiameter
         {

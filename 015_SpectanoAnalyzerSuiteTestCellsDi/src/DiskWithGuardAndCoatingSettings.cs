@@ -24,6 +24,7 @@ namespace SpectanoAnalyzerSuite.TestCells.DiskElectrodes.Cells
         /// <summary>
         ///     Holds the information about the distance from the electrode to the outer guard-ring.
         /// </summary>
+        [TestCellSettingNumericalParameter("GuardGap", "GuardGapShort", 0, 1000, 30, false, "m", DisplayCategories.Measurement)]
         [Required(ErrorMessageResourceType = typeof(ErrorMessages), ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory))]
         public double? GuardGap
         {

@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using SpectanoAnalyzerSuite.TestCells.Common;
 
 namespace SpectanoAnalyzerSuite.Common.SampleThickness
 {
@@ -9,6 +10,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness
     {
         private double? _sampleThickness;
 
+        [TestCellSettingNumericalParameter("SampleThickness", "SampleThicknessShort", 0.000000000000001, 1000, 1, false, "m", DisplayCategories.SampleThickness)]
         [CustomValidation(typeof(CylindricalSampleThickness), nameof(ValidateSampleThickness))]
         public override double? SampleThickness
         {

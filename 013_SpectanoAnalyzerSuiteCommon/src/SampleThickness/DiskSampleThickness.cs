@@ -48,6 +48,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness {
         /// <summary>
         /// This method gets or sets the Position A.
         /// </summary>
+        [TestCellSettingNumericalParameter("PositionA", null, MinimumThickness, MaximumThickness, 1, false, "m", DisplayCategories.SampleThickness)]
         [Description("ToolTipPositions")]
         [XmlIgnore()]
         public double? PositionA {
@@ -74,6 +75,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness {
         /// <summary>
         /// This method gets or sets the Position B.
         /// </summary>
+        [TestCellSettingNumericalParameter("PositionB", null, MinimumThickness, MaximumThickness, 2, false, "m", DisplayCategories.SampleThickness)]
         [Description("ToolTipPositions")]
         [XmlIgnore()]
         public double? PositionB {
@@ -94,6 +96,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness {
         /// <summary>
         /// This method gets or sets the Position C.
         /// </summary>
+        [TestCellSettingNumericalParameter("PositionC", null, MinimumThickness, MaximumThickness, 3, false, "m", DisplayCategories.SampleThickness)]
         [Description("ToolTipPositions")]
         [XmlIgnore()]
         public double? PositionC {
@@ -114,6 +117,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness {
         /// <summary>
         /// This method gets or sets the Position D.
         /// </summary>
+        [TestCellSettingNumericalParameter("PositionD", null, MinimumThickness, MaximumThickness, 4, false, "m", DisplayCategories.SampleThickness)]
         [Description("ToolTipPositions")]
         [XmlIgnore()]
         public double? PositionD {
@@ -134,6 +138,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness {
         /// <summary>
         /// This method gets or sets the Position E.
         /// </summary>
+        [TestCellSettingNumericalParameter("PositionE", null, MinimumThickness, MaximumThickness, 5, false, "m", DisplayCategories.SampleThickness)]
         [Description("ToolTipPositions")]
         [XmlIgnore()]
         public double? PositionE {
@@ -156,6 +161,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness {
         /// </summary>
         [Description("PositionsAverageText", "HasPositionsAverageInformationText", "PositionsAverageText",
             "HasPositionsAverageWarningText")]
+        [TestCellSettingNumericalParameter("SampleThickness", "SampleThicknessShort", MinimumThickness, MaximumThickness, 6, true, "m", DisplayCategories.SampleThickness)]
         [XmlIgnore()]
         public override double? SampleThickness {
             get => sampleThickness;
@@ -244,6 +250,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness {
         /// <summary>
         /// This method gets or sets the maximal uniformity.
         /// </summary>
+        [TestCellSettingNumericalParameter("MaximalUniformity", null, 0, 1000, 7, true, "%", DisplayCategories.SampleThickness, "F2", false)]
         [XmlIgnore()]
         [Description("MaximalUniformityInformationText", "HasMaximalUniformityInformationText")]
         public double? MaximalUniformity {

@@ -1,5 +1,6 @@
 using SolbeLor.Tools.GUI.Helper;
 using SpectanoAnalyzerSuite.Common.DataManagement;
+using SpectanoAnalyzerSuite.TestCells.Common;
 using System.ComponentModel.DataAnnotations;
 using ValidationResult = System.ComponentModel.DataAnnotations.ValidationResult;
 
@@ -31,6 +32,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness {
         /// <summary>
         /// This method gets or sets the sample thickness.
         /// </summary>
+        [TestCellSettingNumericalParameter("SampleThickness", "SampleThicknessShort", MinimumThickness, MaximumThickness, 1, false, "m", DisplayCategories.SampleThickness)]
         [CustomValidation(typeof(OtherSampleThickness), "ValidateSampleThickness")]
         public override double? SampleThickness {
             get => sampleThickness;

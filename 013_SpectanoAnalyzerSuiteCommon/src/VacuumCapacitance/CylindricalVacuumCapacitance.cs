@@ -1,3 +1,5 @@
+using SpectanoAnalyzerSuite.TestCells.Common;
+
 namespace SpectanoAnalyzerSuite.Common.VacuumCapacitance {
 
   /// <summary>
@@ -7,6 +9,7 @@ namespace SpectanoAnalyzerSuite.Common.VacuumCapacitance {
   public class CylindricalVacuumCapacitance : VacuumCapacitanceBase {
     private double? hc;
 
+    [TestCellSettingNumericalParameter("VacuumCapacitance", "VacuumCapacitanceShort", 0, 1, 1, true, "F", DisplayCategories.VacuumCapacitance, "F2")]
     public override double? VacuumCapacity {
       get => this.hc;
       set {

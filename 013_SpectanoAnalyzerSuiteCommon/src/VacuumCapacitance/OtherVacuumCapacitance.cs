@@ -37,6 +37,7 @@ namespace SpectanoAnalyzerSuite.Common.VacuumCapacitance {
       return ValidationResult.Success;
     }
 
+    [TestCellSettingNumericalParameter("VacuumCapacitance", "VacuumCapacitanceShort", 0, 1, 1, false, "F", DisplayCategories.VacuumCapacitance)]
     [CustomValidation(typeof(OtherVacuumCapacitance), nameof(ValidateVacuumCapacitance))]
     [Required(ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory),ErrorMessageResourceType = typeof(ErrorMessages))]
     public override double? VacuumCapacity {

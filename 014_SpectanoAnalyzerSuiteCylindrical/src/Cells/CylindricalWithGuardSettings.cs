@@ -60,6 +60,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
 
         private double? _innerSampleDiameter;
 
+        [TestCellSettingNumericalParameter("InnerSampleDiameter", "InnerSampleDiameterShort", 0, 1000, 20, false, "m", DisplayCategories.CylindricalElectrode)]
         [Required(ErrorMessageResourceType = typeof(ErrorMessages), ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory))]
         [CustomValidation(typeof(CylindricalWithGuardSettings), "ValidateInnerSampleDiameter")]
         public override double? InnerSampleDiameter
@@ -85,6 +86,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
 
         private double? _outerSampleDiameter;
 
+        [TestCellSettingNumericalParameter("OuterSampleDiameter", "OuterSampleDiameterShort", 0, 1000, 30, false, "m", DisplayCategories.CylindricalElectrode)]
         [CustomValidation(typeof(CylindricalWithGuardSettings), "ValidateOuterSampleDiameter")]
         [Required(ErrorMessageResourceType = typeof(ErrorMessages), ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory))]
         public override double? OuterSampleDiameter
@@ -110,6 +112,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
         /// Required because the capacitance formula adds it to the electrode length and returns
         /// null without it.
         /// </summary>
+        [TestCellSettingNumericalParameter("GuardGap", "GuardGapShort", 0, 1000, 50, false, "m", DisplayCategories.CylindricalElectrode)]
         [Required(ErrorMessageResourceType = typeof(ErrorMessages), ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory))]
         public double? GuardGap
         {
@@ -127,6 +130,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
 
         private double? _electrodeLength;
 
+        [TestCellSettingNumericalParameter("ElectrodeLength", "ElectrodeLengthShort", 0, 1000, 40, false, "m", DisplayCategories.CylindricalElectrode)]
         [Required(ErrorMessageResourceType = typeof(ErrorMessages), ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory))]
         public override double? ElectrodeLength
         {

@@ -48,6 +48,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
         /// they call the shared base check and take the instance from the context, so they serve
         /// this class too.
         /// </summary>
+        [TestCellSettingNumericalParameter("InnerSampleDiameter", "InnerSampleDiameterShort", 0, 1000, 20, false, "m", DisplayCategories.CylindricalElectrode)]
         [CustomValidation(typeof(CylindricalWithGuardSettings), "ValidateInnerSampleDiameter")]
         [Required(ErrorMessageResourceType = typeof(ErrorMessages), ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory))]
         public override double? InnerSampleDiameter
@@ -75,6 +76,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
 
         private double? _outerSampleDiameter;
 
+        [TestCellSettingNumericalParameter("OuterSampleDiameter", "OuterSampleDiameterShort", 0, 1000, 30, false, "m", DisplayCategories.CylindricalElectrode)]
         [CustomValidation(typeof(CylindricalWithGuardSettings), "ValidateOuterSampleDiameter")]
         [Required(ErrorMessageResourceType = typeof(ErrorMessages), ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory))]
         public override double? OuterSampleDiameter
@@ -96,6 +98,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
 
         private double? _electrodeLength;
 
+        [TestCellSettingNumericalParameter("ElectrodeLength", "ElectrodeLengthShort", 0, 1000, 40, false, "m", DisplayCategories.CylindricalElectrode)]
         [Required(ErrorMessageResourceType = typeof(ErrorMessages), ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory))]
         public override double? ElectrodeLength
         {

@@ -75,6 +75,7 @@ namespace SpectanoAnalyzerSuite.Dsh100Electrodes.Cells
         /// <summary>
         /// Gets or sets the electrode coating diameter.
         /// </summary>
+        [TestCellSettingNumericalParameter("ElectrodeCoatingDiameter", "ElectrodeCoatingDiameterShort", 0, 1000, 20, true, "m", DisplayCategories.Meta)]
         [Required(ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory), ErrorMessageResourceType = typeof(ErrorMessages))]
         public double? ElectrodeCoatingDiameter
         {
@@ -101,6 +102,7 @@ namespace SpectanoAnalyzerSuite.Dsh100Electrodes.Cells
         /// <summary>
         /// Gets or sets the electrode gap.
         /// </summary>
+        [TestCellSettingNumericalParameter("GuardGap", "GuardGapShort", 0, 1000, 30, true, "m", DisplayCategories.Meta)]
         [Required(ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory), ErrorMessageResourceType = typeof(ErrorMessages))]
         public double? GuardGap
         {

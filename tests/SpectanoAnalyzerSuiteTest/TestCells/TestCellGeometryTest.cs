@@ -1,8 +1,11 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using SpectanoAnalyzerSuite.Common.VacuumCapacitance;
 using SpectanoAnalyzerSuite.CylindricalElectrodes.Cells;
 using SpectanoAnalyzerSuite.Dsh100Electrodes.Cells;
 using SpectanoAnalyzerSuite.ResourceLibrary;
+using SpectanoAnalyzerSuite.TestCells.Common;
 using SpectanoAnalyzerSuite.TestCells.DiskElectrodes.Cells;
 using SpectanoAnalyzerSuite.TestCells.Others.Cells;
 using SpectanoAnalyzerSuiteTest.Gui;
@@ -46,6 +49,28 @@ namespace SpectanoAnalyzerSuiteTest.TestCells
             Assert.True(dsh100.IsValidForExecution);
             dsh100.GuardGap = null;
             Assert.False(dsh100.IsValidForExecution);
+        }
+
+        [Fact]
+        public void EveryMandatoryGeometryValueAndTheGivenC0GetALabelledRowOnTheirScreens()
+        {
+            // The test-cell screen builds a row for each property whose parameter attribute is in one of these sections
+            // (testcellsettings.xaml.cs); an unknown label key leaves the attribute named "Error".
+            var shownSections = new[] { DisplayCategories.None, DisplayCategories.Measurement, DisplayCategories.Meta, DisplayCategories.CylindricalElectrode, DisplayCategories.Electrodes, DisplayCategories.Inputs };
+            var settingsTypes = new[] { typeof(DiskSettings), typeof(DiskWithGuardSettings), typeof(DiskWithGuardAndCoatingSettings), typeof(Dsh100Settings), typeof(CylindricalWithGuardSettings), typeof(CylindricalWithoutGuardSettings) };
+            foreach (var property in settingsTypes.SelectMany(t => t.GetProperties()).Where(p => p.GetCustomAttributes(true).Any(a => a.GetType().Name == "RequiredAttribute")))
+            {
+                var parameter = Assert.IsType<TestCellSettingNumericalParameterAttribute>(property.GetCustomAttribute<TestCellSettingParameterBaseAttribute>(true));
+                Assert.Contains(parameter.DisplayCategory, shownSections);
+                Assert.NotEqual("Error", parameter.Name);
+            }
+
+            // The C0 of the other cell is entered on the vacuum capacitance view.
+            var c0 = new OtherVacuumCapacitance().VacuumCapacitanceParameters.Single();
+            Assert.Equal(nameof(OtherVacuumCapacitance.VacuumCapacity), c0.Item1.Name);
+            Assert.Equal(DisplayCategories.VacuumCapacitance, c0.Item2.DisplayCategory);
+            Assert.False(c0.Item2.IsReadOnly);
+            Assert.Equal(ControlLabels.VacuumCapacitance, c0.Item2.Name);
         }
 
         [WpfFact]
