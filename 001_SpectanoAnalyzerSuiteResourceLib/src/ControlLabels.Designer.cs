@@ -329,6 +329,12 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
             }
         }
         
+        public static string ConvertFdsFromPdcDataUntil {
+            get {
+                return ResourceManager.GetString("ConvertFdsFromPdcDataUntil", resourceCulture);
+            }
+        }
+        
         public static string CurrentCheckLimitBeforeStartingTheMeasurement {
             get {
                 return ResourceManager.GetString("CurrentCheckLimitBeforeStartingTheMeasurement", resourceCulture);
@@ -344,6 +350,12 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
         public static string Days {
             get {
                 return ResourceManager.GetString("Days", resourceCulture);
+            }
+        }
+        
+        public static string DecimalSeparator {
+            get {
+                return ResourceManager.GetString("DecimalSeparator", resourceCulture);
             }
         }
         
@@ -368,6 +380,24 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
         public static string DepolarizationCurrentEqualsTo {
             get {
                 return ResourceManager.GetString("DepolarizationCurrentEqualsTo", resourceCulture);
+            }
+        }
+        
+        public static string DepolarizationTime {
+            get {
+                return ResourceManager.GetString("DepolarizationTime", resourceCulture);
+            }
+        }
+        
+        public static string DisableHibernateMode {
+            get {
+                return ResourceManager.GetString("DisableHibernateMode", resourceCulture);
+            }
+        }
+        
+        public static string DoNotRecalculateStablePdcData {
+            get {
+                return ResourceManager.GetString("DoNotRecalculateStablePdcData", resourceCulture);
             }
         }
         
@@ -671,6 +701,12 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
             }
         }
         
+        public static string FieldSeparator {
+            get {
+                return ResourceManager.GetString("FieldSeparator", resourceCulture);
+            }
+        }
+        
         public static string File {
             get {
                 return ResourceManager.GetString("File", resourceCulture);
@@ -755,9 +791,27 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
             }
         }
         
+        public static string Humidity {
+            get {
+                return ResourceManager.GetString("Humidity", resourceCulture);
+            }
+        }
+        
+        public static string ImprovedNoiseSuppression {
+            get {
+                return ResourceManager.GetString("ImprovedNoiseSuppression", resourceCulture);
+            }
+        }
+        
         public static string InactiveAirReference {
             get {
                 return ResourceManager.GetString("InactiveAirReference", resourceCulture);
+            }
+        }
+        
+        public static string JoinTelemetry {
+            get {
+                return ResourceManager.GetString("JoinTelemetry", resourceCulture);
             }
         }
         
@@ -959,15 +1013,39 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
             }
         }
         
+        public static string OutputVoltageAC {
+            get {
+                return ResourceManager.GetString("OutputVoltageAC", resourceCulture);
+            }
+        }
+        
+        public static string OutputVoltageDC {
+            get {
+                return ResourceManager.GetString("OutputVoltageDC", resourceCulture);
+            }
+        }
+        
         public static string PDCBlockText {
             get {
                 return ResourceManager.GetString("PDCBlockText", resourceCulture);
             }
         }
         
+        public static string PdcModeStartPoint {
+            get {
+                return ResourceManager.GetString("PdcModeStartPoint", resourceCulture);
+            }
+        }
+        
         public static string PleaseEnterNewMeasurementName {
             get {
                 return ResourceManager.GetString("PleaseEnterNewMeasurementName", resourceCulture);
+            }
+        }
+        
+        public static string PolarizationTime {
+            get {
+                return ResourceManager.GetString("PolarizationTime", resourceCulture);
             }
         }
         
@@ -1043,6 +1121,12 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
             }
         }
         
+        public static string RecordDepolarizationData {
+            get {
+                return ResourceManager.GetString("RecordDepolarizationData", resourceCulture);
+            }
+        }
+        
         public static string Reference1 {
             get {
                 return ResourceManager.GetString("Reference1", resourceCulture);
@@ -1082,6 +1166,12 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
         public static string RemoveAllMeasurementsQuestion {
             get {
                 return ResourceManager.GetString("RemoveAllMeasurementsQuestion", resourceCulture);
+            }
+        }
+        
+        public static string RemoveFrequencyPoint {
+            get {
+                return ResourceManager.GetString("RemoveFrequencyPoint", resourceCulture);
             }
         }
         
@@ -1322,6 +1412,12 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
         public static string Tab {
             get {
                 return ResourceManager.GetString("Tab", resourceCulture);
+            }
+        }
+        
+        public static string Temperature {
+            get {
+                return ResourceManager.GetString("Temperature", resourceCulture);
             }
         }
         
