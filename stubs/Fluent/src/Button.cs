@@ -31,13 +31,13 @@ namespace Fluent
         public static readonly DependencyProperty SizeDefinitionProperty =
             DependencyProperty.Register(nameof(SizeDefinition), typeof(string), typeof(Button), new PropertyMetadata("Large"));
 
-        static Button()
+        private static readonly ControlTemplate HeaderTemplate = Headered(typeof(Button), Presenter(ContentProperty));
+
+        // Set locally: the theme style of System.Windows.Controls.Button (whose default style key this
+        // button keeps) would otherwise replace the template with one that never shows Header.
+        public Button()
         {
-            var panel = new FrameworkElementFactory(typeof(StackPanel));
-            panel.AppendChild(Presenter(HeaderProperty));
-            panel.AppendChild(Presenter(ContentProperty));
-            TemplateProperty.OverrideMetadata(typeof(Button),
-                new FrameworkPropertyMetadata(new ControlTemplate(typeof(Button)) { VisualTree = panel }));
+            Template = HeaderTemplate;
         }
 
         public object Header
@@ -75,6 +75,15 @@ namespace Fluent
         {
             get => (string)GetValue(SizeDefinitionProperty);
             set => SetValue(SizeDefinitionProperty, value);
+        }
+
+        /// <summary>A template showing the control's Header above the given body.</summary>
+        internal static ControlTemplate Headered(System.Type type, FrameworkElementFactory body)
+        {
+            var panel = new FrameworkElementFactory(typeof(StackPanel));
+            panel.AppendChild(Presenter(HeaderProperty));
+            panel.AppendChild(body);
+            return new ControlTemplate(type) { VisualTree = panel };
         }
 
         internal static FrameworkElementFactory Presenter(DependencyProperty property)

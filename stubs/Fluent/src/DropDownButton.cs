@@ -15,6 +15,12 @@ namespace Fluent
         public static readonly DependencyProperty LargeIconProperty =
             DependencyProperty.Register(nameof(LargeIcon), typeof(object), typeof(DropDownButton));
 
+        /// <summary>Shows the Header with the menu items beneath it.</summary>
+        public DropDownButton()
+        {
+            Template = Button.Headered(typeof(DropDownButton), new FrameworkElementFactory(typeof(ItemsPresenter)));
+        }
+
         public object Icon
         {
             get => GetValue(IconProperty);

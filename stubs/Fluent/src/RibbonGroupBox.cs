@@ -11,6 +11,7 @@ namespace Fluent
         public RibbonGroupBox()
         {
             ItemsPanel = new ItemsPanelTemplate(new System.Windows.FrameworkElementFactory(typeof(WrapPanel)));
+            Template = Button.Headered(typeof(RibbonGroupBox), new System.Windows.FrameworkElementFactory(typeof(ItemsPresenter)));
         }
     }
 }
