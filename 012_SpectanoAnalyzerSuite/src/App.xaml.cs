@@ -131,9 +131,10 @@ namespace SpectanoAnalyzerSuite
 
         private async void Application_Startup(object sender, StartupEventArgs e)
         {
-            // The second copy returns before any settings, devices or windows are touched.
+            // The second copy ends before any settings, devices or windows are touched.
             if (!InitializeApplication())
             {
+                Shutdown();
                 return;
             }
 
@@ -444,8 +445,12 @@ namespace SpectanoAnalyzerSuite
 
         private void App_OnExit(object sender, ExitEventArgs e)
         {
-            // Releases the registration so a later copy can start.
-            SpectanoInstanceTracker.UnregisterInstance();
+            // Releases the registration so a later copy can start. Only a copy that was registered
+            // holds one: Current is set right after the registration.
+            if (Current != null)
+            {
+                SpectanoInstanceTracker.UnregisterInstance();
+            }
         }
 
         private async Task OpenBackupFileAsync(IFileContainer backupFile, bool showSaveUnsavedChanges = true)
