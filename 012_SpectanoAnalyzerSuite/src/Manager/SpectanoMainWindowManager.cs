@@ -57,6 +57,7 @@ namespace SpectanoAnalyzerSuite.Manager
 
         private int aboutIndex = -1;
         private bool isClosing;
+        private bool isReadyToClose;
         private bool isMeasurementContextMenuOpened;
 
         private MeasurementsManager measurementsManager;
@@ -104,6 +105,7 @@ namespace SpectanoAnalyzerSuite.Manager
 
             this.MainWindow.KeyDown += this.SpectanoMainWindowManager_KeyDown;
             ((UIElement)this.MainWindow.Content).DragOver += this.SpectanoMainWindowManager_DragOver;
+            ((UIElement)this.MainWindow.Content).Drop += this.SpectanoMainWindowManager_Drop;
 
             this.navigationPaneHelper = new NavigationPaneHelper(app, this);
         }
@@ -948,21 +950,30 @@ namespace SpectanoAnalyzerSuite.Manager
         }
 
         /// <summary>
-        /// Asks to save only when the container has unsaved changes. Cancel in that dialog sets
-        /// e.Cancel. Otherwise the file is closed and the data manager shut down. Settings are
-        /// saved on every path.
+        /// Asks to save only when the container has unsaved changes. Cancel in that dialog (or
+        /// closing it) keeps the window open. Otherwise the file is closed and the data manager
+        /// shut down. Settings are saved on every path.
         /// </summary>
         private async void Window_Closing(object sender, CancelEventArgs e)
         {
+            if (this.isReadyToClose)
+            {
+                return;
+            }
+
             this.isClosing = true;
+            bool cancel = false;
 
             try
             {
                 if (this.FileContainer != null && this.FileContainer.HasContentChanged)
                 {
-                    e.Cancel = !await this.AskSaveFileAsync().ConfigureAwait(true);
+                    // The window waits for the answer and the save: its close is cancelled before the
+                    // first await and done again once they have finished.
+                    e.Cancel = true;
+                    cancel = !await this.AskSaveFileAsync().ConfigureAwait(true);
 
-                    if (!e.Cancel)
+                    if (!cancel)
                     {
                         await this.FileManager.CloseFileAsync(this.FileContainer).ConfigureAwait(true);
                         await this.SpectanoApp.GlobalDataManager.ShutDownAsync().ConfigureAwait(true);
@@ -981,8 +992,13 @@ namespace SpectanoAnalyzerSuite.Manager
             {
                 // isClosing stays true only when closing goes ahead, so title updates stop during
                 // shutdown but resume if the user cancelled.
-                this.isClosing = !e.Cancel;
+                this.isClosing = !cancel;
                 Properties.Settings.Default.Save();
+                if (e.Cancel && !cancel)
+                {
+                    this.isReadyToClose = true;
+                    this.Window.Dispatcher.InvokeAsync(this.Window.Close);
+                }
             }
         }
 
@@ -1377,6 +1393,20 @@ namespace SpectanoAnalyzerSuite.Manager
             {
                 e.Effects = DragDropEffects.None;
                 e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// Opens the first dropped path when it is a valid suite file, as a recent file is opened
+        /// (OpenFileAsync, not while a measurement runs).
+        /// </summary>
+        private void SpectanoMainWindowManager_Drop(object sender, DragEventArgs e)
+        {
+            if (e.Data.GetData(DataFormats.FileDrop) is string[] files && files.Length >= 1 && File.Exists(files[0])
+                && IsValidFile(files[0]) && this.OpenFileCommand.CanExecute(files[0]))
+            {
+                e.Handled = true;
+                this.OpenFileCommand.Execute(files[0]);
             }
         }
 
@@ -1787,7 +1817,8 @@ namespace SpectanoAnalyzerSuite.Manager
              * saving before *
              * opening new file *
             *---------------*/
-            bool? result = null;
+            // Closing the dialog without a choice counts as Cancel; Discard sets null.
+            bool? result = false;
 
             this.Window?.Dispatcher?.Invoke(() =>
             {
