@@ -94,7 +94,8 @@ namespace SolbeLor.Tools.Common.Logging
 
         private static FileTarget CreateFileTarget(string path)
         {
-            return new FileTarget(FileTargetName) { FileName = path, Layout = FileLayout };
+            // Setting paths hold environment variables (%ALLUSERSPROFILE%\...).
+            return new FileTarget(FileTargetName) { FileName = Environment.ExpandEnvironmentVariables(path), Layout = FileLayout };
         }
 
         private static Target Wrap(Target target, bool asynchronous)
