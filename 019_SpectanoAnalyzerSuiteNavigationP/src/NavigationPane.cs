@@ -104,12 +104,20 @@ namespace SpectanoAnalyzerSuite.NavigationPane.Controls {
             }
         }
 
+        /// <summary>
+        /// A tree item's Header is its navigation item (a context menu finds it there); this shows the
+        /// item's header control. A presenter takes the control over from one that showed it before.
+        /// </summary>
+        private static readonly DataTemplate HeaderTemplate = new DataTemplate { VisualTree = CreateHeaderPresenter() };
+
+        private static FrameworkElementFactory CreateHeaderPresenter() {
+            var presenter = new FrameworkElementFactory(typeof(ContentPresenter));
+            presenter.SetBinding(ContentPresenter.ContentProperty, new Binding(nameof(NavigationPaneItem.HeaderItem)));
+            return presenter;
+        }
+
         private static TreeViewItem CreateTreeViewItem(NavigationPaneItem item) {
-            // A header can only have one visual parent, so it is detached from a previous tree item.
-            if (item.HeaderItem.Parent is TreeViewItem previous) {
-                previous.Header = null;
-            }
-            var treeItem = new TreeViewItem { Header = item.HeaderItem, Tag = item, ContextMenu = item.ContextMenu };
+            var treeItem = new TreeViewItem { Header = item, HeaderTemplate = HeaderTemplate, ContextMenu = item.ContextMenu };
             BindingOperations.SetBinding(treeItem, TreeViewItem.IsSelectedProperty, new Binding(nameof(NavigationPaneItem.IsSelected)) { Source = item, Mode = BindingMode.TwoWay });
             BindingOperations.SetBinding(treeItem, TreeViewItem.IsExpandedProperty, new Binding(nameof(NavigationPaneItem.IsExpanded)) { Source = item, Mode = BindingMode.TwoWay });
             foreach (var child in item.Items) {
@@ -122,7 +130,7 @@ namespace SpectanoAnalyzerSuite.NavigationPane.Controls {
         }
 
         private static void ReleaseTreeViewItem(TreeViewItem treeItem) {
-            if (treeItem.Tag is NavigationPaneItem item && treeItem.GetValue(ChildrenHandlerProperty) is NotifyCollectionChangedEventHandler handler) {
+            if (treeItem.Header is NavigationPaneItem item && treeItem.GetValue(ChildrenHandlerProperty) is NotifyCollectionChangedEventHandler handler) {
                 item.Items.CollectionChanged -= handler;
             }
             foreach (TreeViewItem child in treeItem.Items) {
@@ -137,7 +145,7 @@ namespace SpectanoAnalyzerSuite.NavigationPane.Controls {
         private void TreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e) {
             e.Handled = true;
             var oldItem = this.SelectedItem;
-            this.SelectedItem = (e.NewValue as TreeViewItem)?.Tag as NavigationPaneItem;
+            this.SelectedItem = (e.NewValue as TreeViewItem)?.Header as NavigationPaneItem;
             if (oldItem == this.SelectedItem) {
                 return;
             }
