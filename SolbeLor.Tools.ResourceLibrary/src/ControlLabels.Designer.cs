@@ -53,6 +53,24 @@ namespace SolbeLor.Tools.ResourceLibrary {
             }
         }
         
+        public static string AboutDetails {
+            get {
+                return ResourceManager.GetString("AboutDetails", resourceCulture);
+            }
+        }
+        
+        public static string AboutGeneral {
+            get {
+                return ResourceManager.GetString("AboutGeneral", resourceCulture);
+            }
+        }
+        
+        public static string AboutLicenses {
+            get {
+                return ResourceManager.GetString("AboutLicenses", resourceCulture);
+            }
+        }
+        
         public static string AboutVersion {
             get {
                 return ResourceManager.GetString("AboutVersion", resourceCulture);
