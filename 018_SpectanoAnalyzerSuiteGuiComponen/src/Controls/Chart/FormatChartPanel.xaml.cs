@@ -139,7 +139,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         #region Methods
 
         /// <summary>
-        /// Sets the visibility of the x axis.
+        /// Sets the visibility of the x axis (and of the right y axis range) and the x axis unit.
         /// </summary>
         private void SetXAxisVisibility()
         {
@@ -148,6 +148,8 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
             this.XAxisVisible = this.chartSettings.DataResultView.IsTimeBasedType() || this.chartSettings.DataResultView.IsOfTypeNyquist()
                                 ? Visibility.Visible
                                 : Visibility.Collapsed;
+            this.GroupBoxRightYMinMax.Visibility = this.chartSettings.DataResultView.SupportsTwoAxes() ? Visibility.Visible : Visibility.Collapsed;
+            this.XMinValue.Unit = this.XMinValueLog.Unit = this.XMaxValue.Unit = this.XMaxValueLog.Unit = this.chartSettings.DataResultView.GetXAxisUnit();
         }
 
         #endregion
