@@ -1,4 +1,6 @@
 using System.Windows;
+using SpectanoAnalyzerSuite.Common.DataManagement;
+using SpectanoAnalyzerSuite.Common.Enumerations;
 using NavigationPaneItem = SpectanoAnalyzerSuite.NavigationPane.Controls.NavigationPaneItem;
 
 namespace SpectanoAnalyzerSuite.Helper
@@ -7,7 +9,8 @@ namespace SpectanoAnalyzerSuite.Helper
     {
         /// <summary>
         /// Shows the additional item of the newly selected navigation item (e.g. the chart format panel beside the
-        /// graph and results table) in the right sidebar; an item without one hides the sidebar.
+        /// graph and results table) in the right sidebar; an item without one hides the sidebar. Selecting a
+        /// chart's item switches the cursor grid to that chart's view.
         /// </summary>
         private void UpdateSideBarAndGrid(NavigationPane.Controls.NavigationPane navigationPane,
             RoutedPropertyChangedEventArgs<NavigationPaneItem> e)
@@ -17,6 +20,15 @@ namespace SpectanoAnalyzerSuite.Helper
 
             sidebar.Content = additionalItem;
             sidebar.Visibility = additionalItem != null ? Visibility.Visible : Visibility.Hidden;
+
+            if (e.NewValue == WindowManager.MaterialMeasurementsGraphAndResultsTable)
+            {
+                SpectanoApp.GlobalDataManager.Get<CursorGridManager>().UpdateGrid(ChartView.Measurement);
+            }
+            else if (e.NewValue == WindowManager.ReferenceMeasurementsGraphAndResultsTable)
+            {
+                SpectanoApp.GlobalDataManager.Get<CursorGridManager>().UpdateGrid(ChartView.AirReference);
+            }
         }
     }
 }
