@@ -184,6 +184,14 @@ namespace SpectanoAnalyzerSuite.Helper
             contextMenuClone.SetResourceReference(MenuItem.IconProperty, "Icons.Colored.New.CopySettings.Small");
             contextMenu.Items.Add(contextMenuClone);
 
+            var contextMenuExport = new MenuItem
+            {
+                Header = ControlLabels.Export,
+                Command = MeasurementCommands.Export, CommandParameter = measurement
+            };
+            contextMenuExport.SetResourceReference(MenuItem.IconProperty, "Icons.Colored.New.ExportDefault.Small");
+            contextMenu.Items.Add(contextMenuExport);
+
             var contextMenuDelete = new MenuItem
             {
                 Header = ControlLabels.DeleteSelectedMeasurement,
