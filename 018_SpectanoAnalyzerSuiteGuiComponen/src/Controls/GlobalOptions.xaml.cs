@@ -24,7 +24,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
     {
         public static readonly DependencyProperty StartupConfigCursorResultProperty =
             DependencyProperty.Register("StartupConfigCursorResult", typeof(bool), typeof(GlobalOptions),
-                new PropertyMetadata(null));
+                new PropertyMetadata(false));
 
         public static readonly DependencyProperty StartupConfigCursorResultHeaderProperty =
             DependencyProperty.Register("StartupConfigCursorResultHeader", typeof(string), typeof(GlobalOptions),
@@ -48,11 +48,11 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 
         public static readonly DependencyProperty SelectedTemperatureUnitProperty =
             DependencyProperty.Register("SelectedTemperatureUnit",typeof (TemperatureUnit), typeof (GlobalOptions),
-                new PropertyMetadata(null));
+                new PropertyMetadata(default(TemperatureUnit)));
 
         public static readonly DependencyProperty SelectedLossAngleResultProperty =
             DependencyProperty.Register("SelectedLossAngleResult", typeof(LossAngleResult), typeof(GlobalOptions),
-                new PropertyMetadata(null));
+                new PropertyMetadata(default(LossAngleResult)));
 
         /// <summary>
         /// Nullable to match CheckBox.IsChecked. The value is stored as is in the telemetry

@@ -27,19 +27,19 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         ///     The selected chart view property.
         /// </summary>
         public static readonly DependencyProperty SelectedChartViewProperty =
-            DependencyProperty.Register(nameof(SelectedChartView), typeof(ChartView), typeof(FormatChartPanel), new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(SelectedChartView), typeof(ChartView), typeof(FormatChartPanel), new PropertyMetadata(default(ChartView)));
 
         /// <summary>
         ///     The scaling visible property.
         /// </summary>
         public static readonly DependencyProperty ScalingVisibleProperty =
-            DependencyProperty.Register(nameof(ScalingVisible), typeof(Visibility), typeof(FormatChartPanel), new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(ScalingVisible), typeof(Visibility), typeof(FormatChartPanel), new PropertyMetadata(Visibility.Visible));
 
         /// <summary>
         ///     The x axis visible property.
         /// </summary>
         public static readonly DependencyProperty XAxisVisibleProperty =
-            DependencyProperty.Register(nameof(XAxisVisible), typeof(Visibility), typeof(FormatChartPanel), new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(XAxisVisible), typeof(Visibility), typeof(FormatChartPanel), new PropertyMetadata(Visibility.Visible));
 
         #endregion
 
