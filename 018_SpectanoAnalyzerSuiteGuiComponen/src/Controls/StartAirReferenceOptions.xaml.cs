@@ -33,21 +33,21 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
             set => SetValue(RunReferenceMeasurement2CommandProperty, value);
         }
 
-        public static readonly DependencyProperty ReferenceMeasurement1StatusProperty = DependencyProperty.Register("ReferenceMeasurement1Status", typeof(bool), typeof(StartAirReferenceOptions), new PropertyMetadata(null));
+        public static readonly DependencyProperty ReferenceMeasurement1StatusProperty = DependencyProperty.Register("ReferenceMeasurement1Status", typeof(bool), typeof(StartAirReferenceOptions), new PropertyMetadata(false));
         public bool ReferenceMeasurement1Status
         {
             get => (bool)GetValue(ReferenceMeasurement1StatusProperty);
             set => SetValue(ReferenceMeasurement1StatusProperty, value);
         }
 
-        public static readonly DependencyProperty HasSecondReferenceMeasurementProperty = DependencyProperty.Register("HasSecondReferenceMeasurement", typeof(bool), typeof(StartAirReferenceOptions), new PropertyMetadata(null));
+        public static readonly DependencyProperty HasSecondReferenceMeasurementProperty = DependencyProperty.Register("HasSecondReferenceMeasurement", typeof(bool), typeof(StartAirReferenceOptions), new PropertyMetadata(false));
         public bool HasSecondReferenceMeasurement
         {
             get => (bool)GetValue(HasSecondReferenceMeasurementProperty);
             set => SetValue(HasSecondReferenceMeasurementProperty, value);
         }
 
-        public static readonly DependencyProperty ReferenceMeasurement2StatusProperty = DependencyProperty.Register("ReferenceMeasurement2Status", typeof(bool), typeof(StartAirReferenceOptions), new PropertyMetadata(null));
+        public static readonly DependencyProperty ReferenceMeasurement2StatusProperty = DependencyProperty.Register("ReferenceMeasurement2Status", typeof(bool), typeof(StartAirReferenceOptions), new PropertyMetadata(false));
         public bool ReferenceMeasurement2Status
         {
             get => (bool)GetValue(ReferenceMeasurement2StatusProperty);
