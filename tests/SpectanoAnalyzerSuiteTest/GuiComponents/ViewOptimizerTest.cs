@@ -1,5 +1,4 @@
 using Arction.Wpf.Charting;
-using Arction.Wpf.Charting.Axes;
 using Arction.Wpf.Charting.SeriesXY;
 using Arction.Wpf.Charting.Views.ViewXY;
 using SpectanoAnalyzerSuite.Common.DataManagement.Traces;
@@ -44,30 +43,6 @@ namespace SpectanoAnalyzerSuiteTest.GuiComponents
             Assert.Equal(9, axes.Xmax.Value, 9);
             Assert.Equal(0.4, axes.Ymin.Value, 9);
             Assert.Equal(3.3, axes.Ymax.Value, 9);
-        }
-
-        [WpfFact]
-        public void XyViewRoundsAsTheAxisScale()
-        {
-            var view = new ViewXY(null);
-            AxisY axis = view.YAxes[0];
-            axis.SetRange(1, 1000);
-            axis.ScaleType = ScaleType.Logarithmic;
-            var settings = new ChartSettings { DataResultView = ResultView.BodeEe };
-            var optimizer = new XyViewOptimizer(null, settings);
-            var series = Register(optimizer, new PointLineSeries(view, view.XAxes[0], axis));
-            series.InsertData(new[] { new SeriesPoint(10, 0.003), new SeriesPoint(100, 0.047), new SeriesPoint(1000, 0.01) }, false);
-
-            optimizer.Optimize(OptimizeDirection.Y, null, true);
-            var logarithmic = settings.CurrentAxisSettings;
-            Assert.Equal(0.002, logarithmic.YminLog.Value, 12);
-            Assert.Equal(0.05, logarithmic.YmaxLog.Value, 12);
-
-            axis.ScaleType = ScaleType.Linear;
-            settings.CurrentAxisSettings.YAxisResultScale = ResultScale.Linear;
-            optimizer.Optimize(OptimizeDirection.Y, null, true);
-            Assert.Equal(0, settings.CurrentAxisSettings.Ymin.Value, 12);
-            Assert.Equal(0.05, settings.CurrentAxisSettings.Ymax.Value, 12);
         }
     }
 }

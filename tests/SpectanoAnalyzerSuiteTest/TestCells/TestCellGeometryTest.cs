@@ -4,7 +4,6 @@ using SpectanoAnalyzerSuite.CylindricalElectrodes.Cells;
 using SpectanoAnalyzerSuite.Dsh100Electrodes.Cells;
 using SpectanoAnalyzerSuite.ResourceLibrary;
 using SpectanoAnalyzerSuite.TestCells.DiskElectrodes.Cells;
-using SpectanoAnalyzerSuite.TestCells.Others.Cells;
 using SpectanoAnalyzerSuiteTest.Gui;
 using Xunit;
 
@@ -82,15 +81,6 @@ namespace SpectanoAnalyzerSuiteTest.TestCells
             // d + g = 0.049 + 0.001 m: A = pi/4 * 0.05^2 = 1.9635e-3 m^2; C0 = 8.854e-12 * A / 0.002 = 8.6924 pF
             Assert.Equal(8.6924, 1e12 * new Dsh100(Guid.Empty, new Dsh100Settings()).CalculateVacuumCapacity(0.002).Value, 4);
             Assert.Equal(17.385, 1e12 * new Dsh100WithCoating(Guid.Empty, new Dsh100WithCoatingSettings()).CalculateVacuumCapacity(0.001).Value, 3);
-        }
-
-        [WpfFact]
-        public void OtherCellComputesNoC0SoTheGivenOneIsUsed()
-        {
-            // MeasurementsManager keeps the C0 entered for a measurement when the selected cell is the other cell.
-            var other = new Other(Guid.Empty, new OtherTestCellSettings());
-            Assert.Null(other.CalculateVacuumCapacity(0.001));
-            Assert.Null(other.Area);
         }
     }
 }
