@@ -34,30 +34,6 @@ namespace SolbeLor.SpectanoEngine.Data
         }
 
 
-        /// <summary>
-        /// Raised when the configuration of this test was sent to the device, with the sequence id
-        /// the device runs it under.
-        /// </summary>
-        [field: NonSerialized]
-        public event Action<int> ConfigurationSentToHardware;
-
-        /// <summary>
-        /// Raised when the measurement of this test ran to its end.
-        /// </summary>
-        [field: NonSerialized]
-        public event Action Completed;
-
-        public void PerformConfigurationSentToHardware(int sequenceId)
-        {
-            ConfigurationSentToHardware?.Invoke(sequenceId);
-        }
-
-        public void PerformCompleation()
-        {
-            Completed?.Invoke();
-        }
-
-
         internal Test(string name, Tests testCollection)
             : base(name, testCollection)
         {

@@ -54,8 +54,6 @@ namespace Arction.Wpf.Charting
 
         public RenderOptionsCommon ChartRenderOptions { get; set; } = new RenderOptionsCommon();
 
-        public bool IsDisposed { get; private set; }
-
         /// <summary>
         /// Takes the deployment key of the chart library. The stand-in draws nothing, so there is
         /// nothing a key unlocks; the key is neither kept nor checked.
@@ -104,12 +102,6 @@ namespace Arction.Wpf.Charting
 
         public void Dispose()
         {
-            if (IsDisposed)
-            {
-                return;
-            }
-
-            IsDisposed = true;
             ViewXY?.Dispose();
         }
     }

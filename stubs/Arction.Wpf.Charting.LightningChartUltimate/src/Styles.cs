@@ -72,18 +72,12 @@ namespace Arction.Wpf.Charting
         public RectFillStyle Style { get; set; } = RectFillStyle.ColorOnly;
     }
 
-    /// <summary>A font by family name and size.</summary>
+    /// <summary>A font by family name and size; the stand-in draws no text, so neither is kept.</summary>
     public class WpfFont
     {
         public WpfFont(string family, double size)
         {
-            Family = family;
-            Size = size;
         }
-
-        public string Family { get; }
-
-        public double Size { get; }
     }
 
     /// <summary>

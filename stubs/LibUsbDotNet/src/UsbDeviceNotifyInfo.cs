@@ -7,13 +7,6 @@ namespace LibUsbDotNet
     /// </summary>
     public class UsbDeviceNotifyInfo
     {
-        public UsbDeviceNotifyInfo(int idVendor, int idProduct, string serialNumber)
-        {
-            IdVendor = idVendor;
-            IdProduct = idProduct;
-            SerialNumber = serialNumber;
-        }
-
         public int IdVendor { get; }
 
         public int IdProduct { get; }

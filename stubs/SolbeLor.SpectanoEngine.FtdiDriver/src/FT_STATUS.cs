@@ -4,9 +4,6 @@ namespace SolbeLor.SpectanoEngine.FtdiDriver
     public enum FT_STATUS
     {
         FT_OK = 0,
-        FT_INVALID_HANDLE = 1,
-        FT_DEVICE_NOT_FOUND = 2,
         FT_DEVICE_NOT_OPENED = 3,
-        FT_IO_ERROR = 4,
     }
 }

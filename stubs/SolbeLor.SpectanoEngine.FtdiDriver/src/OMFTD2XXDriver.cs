@@ -40,42 +40,42 @@ namespace SolbeLor.SpectanoEngine.FtdiDriver
 
         public static FT_STATUS SetDataCharacteristics(IntPtr handle, byte wordLength, byte stopBits, byte parity)
         {
-            return NoDevice(handle);
+            return FT_STATUS.FT_DEVICE_NOT_OPENED;
         }
 
         public static FT_STATUS SetFlowControl(IntPtr handle, char flowControl, byte xOn, byte xOff)
         {
-            return NoDevice(handle);
+            return FT_STATUS.FT_DEVICE_NOT_OPENED;
         }
 
         public static FT_STATUS Purge(IntPtr handle)
         {
-            return NoDevice(handle);
+            return FT_STATUS.FT_DEVICE_NOT_OPENED;
         }
 
         public static FT_STATUS SetBaudrate(IntPtr handle, uint baudrate)
         {
-            return NoDevice(handle);
+            return FT_STATUS.FT_DEVICE_NOT_OPENED;
         }
 
         public static FT_STATUS SetRTS(IntPtr handle)
         {
-            return NoDevice(handle);
+            return FT_STATUS.FT_DEVICE_NOT_OPENED;
         }
 
         public static FT_STATUS ResetDevice(IntPtr handle)
         {
-            return NoDevice(handle);
+            return FT_STATUS.FT_DEVICE_NOT_OPENED;
         }
 
         public static FT_STATUS CloseDevice(IntPtr handle)
         {
-            return NoDevice(handle);
+            return FT_STATUS.FT_DEVICE_NOT_OPENED;
         }
 
         public static FT_STATUS CyclePort(IntPtr handle)
         {
-            return NoDevice(handle);
+            return FT_STATUS.FT_DEVICE_NOT_OPENED;
         }
 
         public static bool Write(IntPtr handle, byte[] data)
@@ -89,11 +89,6 @@ namespace SolbeLor.SpectanoEngine.FtdiDriver
         public static byte[] Read(IntPtr handle, int numberOfBytes, int rxTimeout)
         {
             return new byte[0];
-        }
-
-        private static FT_STATUS NoDevice(IntPtr handle)
-        {
-            return handle == IntPtr.Zero ? FT_STATUS.FT_INVALID_HANDLE : FT_STATUS.FT_DEVICE_NOT_OPENED;
         }
     }
 }

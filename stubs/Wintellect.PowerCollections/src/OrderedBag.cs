@@ -18,8 +18,6 @@ namespace Wintellect.PowerCollections
 
         public int Count => items.Count;
 
-        public bool IsReadOnly => false;
-
         /// <summary>Gets the item at the given position in sorted order.</summary>
         public T this[int index] => items[index];
 
@@ -41,12 +39,6 @@ namespace Wintellect.PowerCollections
             return false;
         }
 
-        public bool Contains(T item)
-        {
-            int index = LowerBound(item);
-            return index < items.Count && comparer.Compare(items[index], item) == 0;
-        }
-
         public void Clear()
         {
             items.Clear();
@@ -66,10 +58,12 @@ namespace Wintellect.PowerCollections
             return items[items.Count - 1];
         }
 
-        public void CopyTo(T[] array, int arrayIndex)
-        {
-            items.CopyTo(array, arrayIndex);
-        }
+        // ColeColeViewOptimizer takes the bag as an ICollection<T>; it calls none of these.
+        bool ICollection<T>.IsReadOnly => false;
+
+        bool ICollection<T>.Contains(T item) => items.Contains(item);
+
+        void ICollection<T>.CopyTo(T[] array, int arrayIndex) => items.CopyTo(array, arrayIndex);
 
         public IEnumerator<T> GetEnumerator()
         {

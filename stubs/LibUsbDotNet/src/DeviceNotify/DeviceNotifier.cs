@@ -16,12 +16,6 @@ namespace LibUsbDotNet.DeviceNotify
     /// <summary>Tells a listener that a USB device was plugged in or removed.</summary>
     public class DeviceNotifyEventArgs : EventArgs
     {
-        public DeviceNotifyEventArgs(UsbDeviceNotifyInfo device, EventType eventType)
-        {
-            Device = device;
-            EventType = eventType;
-        }
-
         /// <summary>The device concerned; null when the notice is not about a device.</summary>
         public UsbDeviceNotifyInfo Device { get; }
 
