@@ -220,7 +220,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
                 var loaded = await suite.ReadMeasurementResultsFromDeviceAsync(test, false).ConfigureAwait(false);
                 if (loaded)
                 {
-                    measurement.MeasurementStarted = test.MeasurementResults.FirstOrDefault()?.Date ?? DateTime.Now;
+                    // The first measurement is CreateTest's template (no date); the device's come after it.
+                    measurement.MeasurementStarted = test.MeasurementResults.FirstOrDefault(m => m.HasData)?.Date ?? DateTime.Now;
                     measurement.IsCompleted = true;
                 }
 
@@ -290,7 +291,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
 
             try
             {
-                var tests = measurements.Select(m => CreateTest(sweepSettings, m, id => RegisterSequenceId(id, m))).ToList();
+                var waitingTime = GlobalDataManager?.Get<GeneralSettingsManager>()?.GeneralTestSettings?.WaitingTimeBetweenMeasurements ?? 0.0;
+                var tests = measurements.Select(m => CreateTest(sweepSettings, m, id => RegisterSequenceId(id, m), waitingTime)).ToList();
                 var completion = new TaskCompletionSource<bool>();
                 executionCompleted = completion;
 
@@ -369,9 +371,10 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
         /// Builds the device test of a measurement: the sweep settings of the file together with
         /// the measurement's own settings (voltages, depolarisation, noise suppression and the
         /// pre-measurement checks). <paramref name="sequenceIdSent"/> gets the sequence id the
-        /// device gives the measurement.
+        /// device gives the measurement. The pre-measurement delay is the
+        /// <paramref name="waitingTime"/> followed by the measurement's start delay.
         /// </summary>
-        internal static MidLayerTest CreateTest(SweepSettings sweepSettings, Measurement measurement, Action<int> sequenceIdSent)
+        internal static MidLayerTest CreateTest(SweepSettings sweepSettings, Measurement measurement, Action<int> sequenceIdSent, double waitingTime = 0.0)
         {
             var settings = measurement.Settings;
 
@@ -386,6 +389,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             setup.Channel1.Capacitance = MeasurementCapacitance.None;
             setup.Channel2.Mode = SolbeLor.SpectanoEngine.Data.MeasurementMode.Current;
             setup.Channel2.Capacitance = MeasurementCapacitance.Range_20nF;
+            setup.PreMeasurementDelayTime = waitingTime;
 
             if (settings != null)
             {
@@ -393,7 +397,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
                 if (settings.OutputVoltageDirectCurrent.HasValue) setup.OutputVoltagePdc = settings.OutputVoltageDirectCurrent.Value;
 
                 setup.PreMeasurementSignalQualityCheck = settings.CheckForNoiseAndConnectivityProblems;
-                setup.PreMeasurementDelayTime = settings.CheckPreMeasurementTime ? settings.DelayMeasurementStartTime ?? 0.0 : 0.0;
+                setup.PreMeasurementDelayTime += settings.CheckPreMeasurementTime ? settings.DelayMeasurementStartTime ?? 0.0 : 0.0;
                 setup.PreMeasurementCurrentCheckLimit = settings.CheckPreMeasurementCurrent ? settings.DelayMeasurementStartCurrent ?? 0.0 : 0.0;
             }
 
@@ -451,7 +455,9 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
         {
             if (e.Value == null) return;
 
-            foreach (var engineMeasurement in e.Value.Where(m => m != null))
+            // Only the sample's channel (2, the current) belongs in the trace; channel 1 measures the
+            // voltage (CreateTest). Loaded from the device, every active input comes.
+            foreach (var engineMeasurement in e.Value.Where(m => m != null && m.MeasurementChannelIndex == 2))
             {
                 Measurement measurement;
                 lock (measurementsBySequenceId)
