@@ -144,9 +144,10 @@ namespace SolbeLor.SpectanoEngine.Engine
         private uint measurementStartTime;
         private uint currentStageStartTime;
         private Task playbackTask;
-        private bool requestCancellation;
+        private readonly ManualResetEventSlim stopRequested = new ManualResetEventSlim();
         private MeasurementResults results;
         private string fileLockerKey = string.Empty;
+        private DateTime savedFileTime;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="VirtualDiranaDevice"/> class.
@@ -359,7 +360,7 @@ namespace SolbeLor.SpectanoEngine.Engine
             // Non-FDS steps carry 0xFF.
             this.fdsPointIndex = 0;
 
-            this.requestCancellation = false;
+            this.stopRequested.Reset();
 
             this.GenerateMeasurementSequence();
 
@@ -368,34 +369,35 @@ namespace SolbeLor.SpectanoEngine.Engine
             Status.Runtime.MeasurementRunning = true;
 
             // The task is created and its continuation attached before Start, so the continuation
-            // cannot miss completion.
-            playbackTask = new Task(this.PlaybackSequence);
-            playbackTask.ContinueWith((t) => {
-                // The continuation waits 3.5 s before clearing MeasurementRunning, which gives
-                // readers time to collect the last results. Steps still queued at this point mean
-                // the loop exited early, so the run is marked aborted.
-                Thread.Sleep(3500);
-
-                Status.Runtime.MeasurementRunning = false;
+            // cannot miss completion. playbackTask is the continuation: the playback has ended
+            // when it has.
+            var playback = new Task(this.PlaybackSequence);
+            playbackTask = playback.ContinueWith((t) => {
+                // The continuation waits 3.5 s (cut short by a stop) before clearing
+                // MeasurementRunning, which gives readers time to collect the last results. Steps
+                // still queued at this point mean the loop exited early, so the run is marked
+                // aborted.
+                stopRequested.Wait(3500);
 
                 // Was playback aborted prematurely? -> Probably cancelled
                 if (this.measurementSequence.Count > 0)
                     Status.Runtime.MeasurementAborted = true;
 
+                // Cleared before the run counts as ended, so a next start keeps its sequence.
                 measurementSequence.Clear();
-            });
-            playbackTask.Start();
+                Status.Runtime.MeasurementRunning = false;
+            }, TaskScheduler.Default);
+            playback.Start(TaskScheduler.Default);
         }
 
         public void StopMeasurementSimulation()
         {
-            // MeasurementRunning is cleared immediately only on a repeated stop or when no
-            // playback is active. Otherwise the task continuation clears it after the loop notices
-            // the request.
-            if (requestCancellation || (playbackTask == null) || playbackTask.IsCompleted)
-                Status.Runtime.MeasurementRunning = false;
+            // The request ends the current step's wait and the tail at once; the playback is let
+            // end before the stop returns, so a next start does not share the sequence with it.
+            stopRequested.Set();
+            playbackTask?.Wait();
 
-            requestCancellation = true;
+            Status.Runtime.MeasurementRunning = false;
         }
 
         public void Save()
@@ -415,6 +417,7 @@ namespace SolbeLor.SpectanoEngine.Engine
                         throw new TimeoutException("Timeout waiting for exclusive write access!");
 
                     DiranaDeviceConfigFile.SaveDeviceConfiguration(fileName, new DiranaDeviceConfig(this));
+                    savedFileTime = File.GetLastWriteTimeUtc(fileName);
                 }
                 catch (AbandonedMutexException)
                 {
@@ -476,9 +479,11 @@ namespace SolbeLor.SpectanoEngine.Engine
             if (e.FullPath == fileName && e.ChangeType == WatcherChangeTypes.Changed)
             {
                 // The short delay gives the writer time to finish before the reload. A failed read
-                // is swallowed as an IOException.
+                // is swallowed as an IOException. The device's own save is not read back: it may
+                // have moved on since (a measurement started).
                 Thread.Sleep(500);
-                Load();
+                if (File.GetLastWriteTimeUtc(fileName) != savedFileTime)
+                    Load();
             }
 
         }
@@ -711,11 +716,10 @@ namespace SolbeLor.SpectanoEngine.Engine
             // A counter to off-delay setting results.present flag 
             byte PDC_Count = 0;
 
-            // Cancellation is checked only between steps, so a stop waits for the current step's
-            // sleep to end.
-            while (IsPlaybackRunning && !requestCancellation)
+            // A stop ends the current step's wait at once; that step stays queued (no result).
+            while (IsPlaybackRunning && !stopRequested.IsSet)
             {
-                var step = measurementSequence.Dequeue();
+                var step = measurementSequence.Peek();
 
                 // Update time information
 
@@ -727,7 +731,9 @@ namespace SolbeLor.SpectanoEngine.Engine
 
                 fdsPointIndex = step.FdsPointIndex;
 
-                Thread.Sleep(step.LengthInMilliSeconds);
+                if (stopRequested.Wait(step.LengthInMilliSeconds))
+                    break;
+                measurementSequence.Dequeue();
 
                 if (step.Data != null)
                 {
