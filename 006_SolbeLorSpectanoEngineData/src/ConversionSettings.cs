@@ -317,7 +317,9 @@ namespace SolbeLor.SpectanoEngine.Data
             {
                 try
                 {
-                    var devices = new DiranaDeviceManager();
+                    // It only reads the active device: it takes no part in reconnecting it (the
+                    // manager subscribes to the shared device, with reconnecting on by default).
+                    var devices = new DiranaDeviceManager { AutoReconnect = false };
                     devices.ActiveDevice.UploadVersionInformation();
                     if (((IDiranaDeviceDataProvider)devices.ActiveDevice).VersionInformation.DIRANA_HW == 0x00)
                         return 1e4;

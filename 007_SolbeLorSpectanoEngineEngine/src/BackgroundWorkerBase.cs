@@ -10,8 +10,10 @@ namespace SolbeLor.SpectanoEngine.Engine
     /// </summary>
     internal abstract class BackgroundWorkerBase : IDiranaBackgroundWorker
     {
+        private readonly object runLock = new object();
         private CancellationTokenSource cancellation = new CancellationTokenSource();
         private volatile bool isBusy;
+        private TaskScheduler nextRun;
 
         public DiranaDevice Device { get; protected set; }
 
@@ -23,22 +25,58 @@ namespace SolbeLor.SpectanoEngine.Engine
 
         protected CancellationToken CancellationToken => cancellation.Token;
 
+        /// <summary>
+        /// Starts a run. A run that was told to stop is let complete first (a caller may be one of
+        /// its own reports, which it waits for); the worker then runs again.
+        /// </summary>
         public void RunWorkerAsync()
         {
-            if (isBusy)
-            {
-                throw new InvalidOperationException("The worker is already running.");
-            }
-            isBusy = true;
-            cancellation = new CancellationTokenSource();
-            SynchronizationContext = IsUserInterfaceContext(System.Threading.SynchronizationContext.Current)
+            var scheduler = IsUserInterfaceContext(System.Threading.SynchronizationContext.Current)
                 ? TaskScheduler.FromCurrentSynchronizationContext()
                 : TaskScheduler.Default;
+            lock (runLock)
+            {
+                if (isBusy)
+                {
+                    if (!CancellationPending)
+                    {
+                        throw new InvalidOperationException("The worker is already running.");
+                    }
+                    nextRun = scheduler;
+                    return;
+                }
+                isBusy = true;
+            }
+            Run(scheduler);
+        }
+
+        private void Run(TaskScheduler scheduler)
+        {
+            cancellation = new CancellationTokenSource();
+            SynchronizationContext = scheduler;
             Task.Factory.StartNew(DoWork, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default)
                 .ContinueWith(task =>
                 {
-                    isBusy = false;
-                    WorkCompleted(task);
+                    // The run is completed (with its own cancellation) before the worker counts as
+                    // free or runs again.
+                    try
+                    {
+                        WorkCompleted(task);
+                    }
+                    finally
+                    {
+                        TaskScheduler again;
+                        lock (runLock)
+                        {
+                            again = nextRun;
+                            nextRun = null;
+                            isBusy = again != null;
+                        }
+                        if (again != null)
+                        {
+                            Run(again);
+                        }
+                    }
                 }, TaskScheduler.Default);
         }
 
@@ -55,6 +93,10 @@ namespace SolbeLor.SpectanoEngine.Engine
 
         public void CancelAsync()
         {
+            lock (runLock)
+            {
+                nextRun = null;
+            }
             cancellation.Cancel();
         }
 

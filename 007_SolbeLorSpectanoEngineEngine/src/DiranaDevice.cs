@@ -23,6 +23,12 @@ namespace SolbeLor.SpectanoEngine.Engine
     {
         private static DiranaDevice instance;
 
+        /// <summary>
+        /// One simulated device per device file, shared by every device connected to it (a probe
+        /// and the active device): two instances of one file would reload each other's saved state.
+        /// </summary>
+        private static readonly Dictionary<string, VirtualDiranaDevice> virtualDevices = new Dictionary<string, VirtualDiranaDevice>();
+
         private readonly StatusPollingBackgroundWorker statusPollingWorker;
         private readonly UploadResultsBackgroundWorker uploadResultsWorker;
         private readonly object communicationLock = new object();
@@ -358,7 +364,18 @@ namespace SolbeLor.SpectanoEngine.Engine
         {
             if (VirtualDiranaDevice.IsVirtualDeviceSerialNumber(serialNumber))
             {
-                VirtualDiranaDevice = new VirtualDiranaDevice(VirtualDiranaDevice.GetVirtualDeviceIndex(serialNumber));
+                int index = VirtualDiranaDevice.GetVirtualDeviceIndex(serialNumber);
+                string key = Path.Combine(VirtualDiranaDevice.VirtualDiranaDevicePath, index.ToString());
+                lock (virtualDevices)
+                {
+                    if (!virtualDevices.TryGetValue(key, out var virtualDevice))
+                    {
+                        virtualDevices[key] = virtualDevice = new VirtualDiranaDevice(index);
+                    }
+                    // The last disconnect powered it off.
+                    virtualDevice.IsPoweredOn = true;
+                    VirtualDiranaDevice = virtualDevice;
+                }
                 command = new VirtualEngineCommand(VirtualDiranaDevice);
             }
             else
@@ -382,12 +399,8 @@ namespace SolbeLor.SpectanoEngine.Engine
 
         public bool StartStatusPollingWorker()
         {
-            // A worker that was just told to stop is let finish, so that polling starts again.
-            if (statusPollingWorker.IsBusy && statusPollingWorker.CancellationPending)
-            {
-                SpinWait.SpinUntil(() => !statusPollingWorker.IsBusy, TryReconnectTimer + StatusPollingTimer + 1000);
-            }
-            if (statusPollingWorker.IsBusy)
+            // A worker that was just told to stop polls again once it has completed.
+            if (statusPollingWorker.IsBusy && !statusPollingWorker.CancellationPending)
             {
                 return false;
             }
@@ -728,16 +741,19 @@ namespace SolbeLor.SpectanoEngine.Engine
             return DownloadFirmware(File.OpenRead(fwFilePath));
         }
 
+        /// <summary>
+        /// The simulated device takes no firmware.
+        /// </summary>
         public bool DownloadFirmware(Stream fwFileStream)
         {
+            if (IsVirtualDevice)
+            {
+                return false;
+            }
             List<FirmwareMessage> messages = new Firmware(fwFileStream).CreateFirmwareMessages();
             if (messages == null)
             {
                 return false;
-            }
-            if (IsVirtualDevice)
-            {
-                return true;
             }
             return messages.All(SendCommand);
         }
