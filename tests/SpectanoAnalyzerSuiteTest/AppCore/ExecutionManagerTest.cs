@@ -22,9 +22,6 @@ namespace SpectanoAnalyzerSuiteTest.AppCore
     [Collection(VirtualDeviceCollection.Name)]
     public class ExecutionManagerTest : IDisposable
     {
-        private const string StoppedRunLeavesTheVirtualDeviceBusy =
-            "After a stopped run, the engine's VirtualDeviceTest run next in the same process hangs (passes alone: --filter FullyQualifiedName~AppCore)";
-
         private readonly string folder;
         private readonly SpectanoMeasurementTaskHandler handler;
         private readonly ExecutionManager manager;
@@ -62,7 +59,7 @@ namespace SpectanoAnalyzerSuiteTest.AppCore
             Assert.Null(manager.ActiveMeasurements);
         }
 
-        [Fact(Skip = StoppedRunLeavesTheVirtualDeviceBusy)]
+        [Fact]
         public async Task StoppingARunningMeasurementEndsIt()
         {
             var measurement = new Measurement { Trace = new DataTrace() };
@@ -92,7 +89,7 @@ namespace SpectanoAnalyzerSuiteTest.AppCore
             Assert.True(measurement.Trace.RawValues.FdsValues.Count < 5);
         }
 
-        [Fact(Skip = StoppedRunLeavesTheVirtualDeviceBusy)]
+        [Fact]
         public async Task SecondJobIsRefusedWhileOneRuns()
         {
             var first = new Measurement { Trace = new DataTrace() };

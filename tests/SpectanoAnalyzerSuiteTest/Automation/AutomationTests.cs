@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Numerics;
 using System.Threading;
@@ -55,7 +54,7 @@ namespace SpectanoAnalyzerSuiteTest.Automation
             Assert.Equal(ExecutionState.Ok, sweep.ExecuteMeasurement());
 
             var results = sweep.Results;
-            Assert.Equal(new[] { 100.0, 200.0, 1000.0 }, results.FrequencyPoints.OrderBy(f => f));
+            Assert.Equal(settings.SamplingPoints.OrderBy(f => f), results.FrequencyPoints.OrderBy(f => f));
             for (int i = 0; i < results.FrequencyPoints.Length; i++)
             {
                 Assert.Equal(Capacitance, results.ComplexCapacitance[i].Real, 15);
@@ -64,25 +63,7 @@ namespace SpectanoAnalyzerSuiteTest.Automation
         }
 
         [Fact]
-        public void PdcMeasurementGivesPolarisationCurrents()
-        {
-            var sweep = Connect().Sweep.CreateFrequencySweepMeasurement();
-            sweep.FrequencySweepSettings.ConfigurePdcFrequencyRange(0.099, 0.05, 1);
-            sweep.MeasurementSettings.PdcOutputVoltage = 100;
-            sweep.MeasurementSettings.DepolarizationTime = 10;
-            sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
-            sweep.TestCellSample.SampleThickness = 0.001;
-
-            Assert.Equal(ExecutionState.Ok, sweep.ExecuteMeasurement());
-
-            var results = sweep.Results;
-            Assert.NotEmpty(results.PolarizationCurrent);
-            Assert.Equal(results.PolarizationTime.Length, results.PolarizationCurrent.Length);
-            Assert.All(results.PolarizationCurrent, current => Assert.True(current > 0));
-        }
-
-        [Fact]
-        public void PreMeasurementWaitsTheDelayAndReportsEachCheckBeforeTheSweep()
+        public void PdcMeasurementWaitsTheDelayReportsEachCheckAndGivesPolarisationCurrents()
         {
             var sweep = Connect().Sweep.CreateFrequencySweepMeasurement();
             sweep.FrequencySweepSettings.ConfigurePdcFrequencyRange(0.099, 0.05, 1);
@@ -117,7 +98,10 @@ namespace SpectanoAnalyzerSuiteTest.Automation
             Assert.Equal(PreMeasurementState.Completed, lastDelayState);
             // The PDC checks of the PmChecks resource, all passed on the simulated device.
             Assert.Equal(new[] { "Depolarisation current Passed 3", "Polarisation current Passed 3", "Preparation Passed 3" }, checks.OrderBy(c => c));
-            Assert.NotEmpty(sweep.Results.PolarizationCurrent);
+            var results = sweep.Results;
+            Assert.NotEmpty(results.PolarizationCurrent);
+            Assert.Equal(results.PolarizationTime.Length, results.PolarizationCurrent.Length);
+            Assert.All(results.PolarizationCurrent, current => Assert.True(current > 0));
         }
 
         [Fact]
@@ -160,6 +144,7 @@ namespace SpectanoAnalyzerSuiteTest.Automation
             Assert.True(received.Wait(20000));
             Assert.Equal(StopState.Stopped, recorder.StopRecording());
 
+            // The shipped VirtualDirana000.ddmoni's 50 Hz row: C' 100 pF, C'' 1 pF.
             Assert.Equal(50, frequency);
             Assert.Equal(TanDelta, tanDelta, 6);
             Assert.Equal(RecorderState.Idle, recorder.CurrentRecorderStatus);
@@ -194,20 +179,33 @@ namespace SpectanoAnalyzerSuiteTest.Automation
             Assert.Throws<ArgumentException>(() => new Spectano100());
         }
 
+        [Fact]
+        public void WithoutADeviceTheInterfaceStaysOfflineAndASweepDoesNotRun()
+        {
+            File.Delete(Path.Combine(folder, "VirtualDirana000.ddconf"));
+            spectano = new Spectano100();
+
+            Assert.False(spectano.IsOnlineDelayed(1000));
+            Assert.Equal(DeviceStatus.Offline, spectano.CurrentDeviceStatus);
+            var sweep = spectano.Sweep.CreateFrequencySweepMeasurement();
+            sweep.FrequencySweepSettings.ConfigureFdsFrequencyRange(1000, 100, 1);
+            sweep.MeasurementSettings.FdsOutputVoltage = 200;
+            sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
+            sweep.TestCellSample.SampleThickness = 0.001;
+            Assert.Equal(ExecutionState.Stopped, sweep.ExecuteMeasurement());
+            Assert.Empty(sweep.Results.FrequencyPoints);
+        }
+
         private Spectano100 Connect()
         {
             spectano = new Spectano100();
             Assert.True(spectano.IsOnlineDelayed(10000));
-            // Opening saves the simulated device's file (the probe device powers off), and the
-            // active device reloads it a moment later, status included; a sweep started before
-            // that reload is seen as ended at once. The wait lets the reload pass first.
-            Thread.Sleep(3000);
             return spectano;
         }
 
         /// <summary>
         /// The sample device with a PlaybackData block of its own: FDS points of the capacitor and a
-        /// decaying polarisation current on both inputs.
+        /// decaying polarisation current on both inputs; the recorder's data is the shipped sample's.
         /// </summary>
         private static void WriteDevice(string targetFolder)
         {
@@ -225,20 +223,8 @@ namespace SpectanoAnalyzerSuiteTest.Automation
             document.Root.Add(playback);
             document.Save(Path.Combine(targetFolder, "VirtualDirana000.ddconf"));
 
-            // The recorder's data for a simulated device: a header, then frequency;C';C'' rows.
-            using (var archive = ZipFile.Open(Path.Combine(targetFolder, "VirtualDirana000.ddmoni"), ZipArchiveMode.Create))
-            {
-                using (var writer = new StreamWriter(archive.CreateEntry("DiranaMonitorFDS.log").Open()))
-                {
-                    writer.WriteLine("Frequency;C1;C2");
-                    writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "50;{0};{1}", Capacitance, Capacitance * TanDelta));
-                }
-                using (var writer = new StreamWriter(archive.CreateEntry("DiranaMonitorPDC.log").Open()))
-                {
-                    writer.WriteLine("Time;Current");
-                    writer.WriteLine("1;1E-09");
-                }
-            }
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddmoni"),
+                Path.Combine(targetFolder, "VirtualDirana000.ddmoni"));
         }
 
         private static XElement PdcPoint(int time)

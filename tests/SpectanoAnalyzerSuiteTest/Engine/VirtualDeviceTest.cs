@@ -120,13 +120,8 @@ namespace SpectanoAnalyzerSuiteTest.Engine
             try
             {
                 Assert.True(manager.ConnectToDevice("VirtualDirana0", false));
-                // A device an earlier test left online raises no change. A client an earlier test
-                // shut down may still take the device over once; then it is connected again.
-                if (!SpinWait.SpinUntil(() => online.IsSet || device.IsOnline, 10000))
-                {
-                    Assert.True(manager.ConnectToDevice("VirtualDirana0", false));
-                    Assert.True(SpinWait.SpinUntil(() => online.IsSet || device.IsOnline, 20000));
-                }
+                // A device an earlier test left online raises no change.
+                Assert.True(SpinWait.SpinUntil(() => online.IsSet || device.IsOnline, 10000));
             }
             finally
             {
