@@ -128,6 +128,30 @@ namespace SpectanoAnalyzerSuiteTest.Automation
         }
 
         [Fact]
+        public void TwoReferencesAreInterpolatedAtTheSampleThickness()
+        {
+            var sweep = Connect().Sweep.CreateFrequencySweepMeasurement();
+            sweep.FrequencySweepSettings.ConfigureFdsFrequencyRange(1000, 100, 1);
+            sweep.MeasurementSettings.FdsOutputVoltage = 200;
+            sweep.ReferenceMeasurements.MeasurementSettings.FdsOutputVoltage = 200;
+            sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
+            sweep.TestCellSample.SampleThickness = 0.0015;
+            sweep.ReferenceMeasurements.ReferenceMeasurement1.TestCellSampleReference.SampleThickness = 0.002;
+            sweep.ReferenceMeasurements.ReferenceMeasurement2.TestCellSampleReference.SampleThickness = 0.001;
+
+            Assert.Equal(ExecutionState.Ok, sweep.ReferenceMeasurements.ReferenceMeasurement1.ExecuteMeasurement());
+            Assert.Equal(ExecutionState.Ok, sweep.ReferenceMeasurements.ReferenceMeasurement2.ExecuteMeasurement());
+            Assert.Equal(ExecutionState.Ok, sweep.ExecuteMeasurement());
+
+            // A = pi/4 * 0.05^2 = 1.9635e-3 m^2: C0 = 8.6924 pF at 2 mm, 17.385 pF at 1 mm. Halfway
+            // between the gaps the stray capacitance (reference minus its C0) is the mean of the two,
+            // so what is left of the sample is the mean of the two C0, 13.04 pF.
+            var corrected = sweep.CorrectedResults;
+            Assert.NotEmpty(corrected.FrequencyPoints);
+            Assert.All(corrected.ComplexCapacitance, c => Assert.Equal(13.04, 1e12 * c.Real, 2));
+        }
+
+        [Fact]
         public void RecordingDeliversResultsAndStops()
         {
             var recorder = Connect().Recording.CreateRecorder();
