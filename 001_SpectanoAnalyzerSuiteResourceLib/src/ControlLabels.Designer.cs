@@ -953,6 +953,12 @@ namespace SpectanoAnalyzerSuite.ResourceLibrary {
             }
         }
         
+        public static string NegativeLogWarning {
+            get {
+                return ResourceManager.GetString("NegativeLogWarning", resourceCulture);
+            }
+        }
+        
         public static string New {
             get {
                 return ResourceManager.GetString("New", resourceCulture);

@@ -2337,7 +2337,7 @@ namespace SolbeLor.MaterialAnalyzer
             // The same counts mean nothing new arrived, so the conversion is skipped.
             if (includeDepolData && measurement.DepolData.Count != depolData.Count)
             {
-                measurement.DepolData.ValueSource = CurvePointSource.CreatedFromDevice;
+                measurement.DepolData.ValueSource = CurvePointSource.Measurement;
                 measurement.DepolData.AddPoints(depolData);
             }
 
@@ -2347,7 +2347,7 @@ namespace SolbeLor.MaterialAnalyzer
             }
             else
             {
-                measurement.PolData.ValueSource = CurvePointSource.CreatedFromDevice;
+                measurement.PolData.ValueSource = CurvePointSource.Measurement;
                 measurement.PolData.AddPoints(polData);
             }
 

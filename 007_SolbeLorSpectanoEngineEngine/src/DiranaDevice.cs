@@ -433,7 +433,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         /// </summary>
         public bool SupportsLogging => !IsVirtualDevice;
 
-        public bool IsMeasurementRunning => IsVirtualDevice ? VirtualDiranaDevice.IsMeasurementRunning : Status.Runtime.MeasurementRunning;
+        public bool IsMeasurementRunning => Status.Runtime.MeasurementRunning;
 
         public bool IsVirtualDevice => VirtualDiranaDevice != null;
 
@@ -459,7 +459,9 @@ namespace SolbeLor.SpectanoEngine.Engine
         {
             if (IsVirtualDevice)
             {
+                // The simulated device answers with its status, as the device does.
                 VirtualDiranaDevice.StartMeasurementSimulation();
+                DeviceStatus.SetStatus(VirtualDiranaDevice.Status);
                 return true;
             }
             return SendCommand(new SimpleMessage(EngineCommonDefs.StartMeasurementID));

@@ -358,7 +358,7 @@ namespace SpectanoAnalyzerSuite.Manager
             // Incoherence: MVVM Main Window Manager Commands are static.
             this.PrepareCommands();
 
-            // Moves the HasContentChanged subscription from the old container to the new one, so
+            // Moves the PropertyChanged subscription from the old container to the new one, so
             // the title follows only the current file.
             this.fileContainerChangedEventHandler = new GlobalEventHandler<ValueChangedEventArgs<SolbeLor.Tools.FileManagement.Interfaces.IFileContainer>>(
                 this,
@@ -1773,7 +1773,9 @@ namespace SpectanoAnalyzerSuite.Manager
 
         private void FileContent_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(SolbeLor.Tools.FileManagement.Interfaces.IFileContainer.HasContentChanged))
+            if (e.PropertyName == nameof(SolbeLor.Tools.FileManagement.Interfaces.IFileContainer.HasContentChanged) ||
+                e.PropertyName == nameof(SolbeLor.Tools.FileManagement.Interfaces.IFileContainer.Path) ||
+                e.PropertyName == nameof(SolbeLor.Tools.FileManagement.Interfaces.IFileContainer.IsReadOnly))
             {
                 this.UpdateWindowTitle();
             }

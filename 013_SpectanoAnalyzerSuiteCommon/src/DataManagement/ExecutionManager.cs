@@ -474,11 +474,18 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
 
         /// <summary>
         /// Writes the device's values into the measurement's raw trace values: FDS values by
-        /// frequency, polarisation and depolarisation currents by time.
+        /// frequency, polarisation and depolarisation currents by time. FDS values at frequencies
+        /// the engine's curve no longer holds (a later PDC conversion dropped them) are removed.
         /// </summary>
         internal static void AddResults(Measurement measurement, EngineMeasurement engineMeasurement, double? vacuumCapacitance, GlobalDataManager globalDataManager)
         {
             var rawValues = measurement.Trace.RawValues;
+
+            if (engineMeasurement.CurveData != null)
+            {
+                rawValues.FdsValues.Keys.Except(engineMeasurement.CurveData.Select(value => value.Frequency)).ToList()
+                    .ForEach(frequency => rawValues.FdsValues.Remove(frequency));
+            }
 
             engineMeasurement.CurveData?.ToList().ForEach(value =>
                 rawValues.FdsValues.AddOrReplace(value.Frequency, new FdsMeasurementResult(vacuumCapacitance, globalDataManager, value)));

@@ -803,10 +803,10 @@ namespace SpectanoAnalyzerSuite.Common.Settings
             }
             if (PdcModeStartPoint.HasValue)
             {
-                // In PDC-only mode the FDS end frequency is 0 Hz. In other modes it is
+                // In FDS-only mode the FDS end frequency is 0 Hz. In other modes it is
                 // PdcModeStartPoint, for example 0.1 Hz. A null start point leaves the value
                 // unset.
-                measurement.MeasurementSetup.SweepSettings.FDSEndFrequency = TestMode != TestMode.PdcOnly ? ConvertValue(PdcModeStartPoint.Value, "Hz") : ConvertValue(0, "Hz");
+                measurement.MeasurementSetup.SweepSettings.FDSEndFrequency = TestMode != TestMode.FdsOnly ? ConvertValue(PdcModeStartPoint.Value, "Hz") : ConvertValue(0, "Hz");
             }
             measurement.MeasurementSetup.SweepSettings.SameTimeForPolarizationAndDepolarization = false;
         }

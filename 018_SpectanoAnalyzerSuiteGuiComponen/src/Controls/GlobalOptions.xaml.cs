@@ -277,14 +277,14 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
             }
 
             // Only the comma case reacts here. Setting the field separator re-enters
-            // OnFieldSeparatorChanged, which does nothing for Comma, so the callbacks stop after
+            // OnFieldSeparatorChanged, which does nothing for Semicolon, so the callbacks stop after
             // one step.
             var decimalSeparatorString = ((DecimalSeparator)e.NewValue).ToCharacterString();
             if (decimalSeparatorString==",")
             {
-                if (view.SelectedFieldSeparator == FieldSeparator.Semicolon)
+                if (view.SelectedFieldSeparator == FieldSeparator.Comma)
                 {
-                    view.SelectedFieldSeparator = FieldSeparator.Comma;
+                    view.SelectedFieldSeparator = FieldSeparator.Semicolon;
                 }
             }
         }
@@ -299,10 +299,10 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
 
             var decimalSeparator = view.SelectedDecimalSeparator.ToCharacterString();
 
-            // Picking Semicolon while the decimal separator is a comma switches the decimal
+            // Picking Comma while the decimal separator is a comma switches the decimal
             // separator to Dot. That re-enters OnDecimalSeparatorChanged, which does nothing for a
             // dot, so the two callbacks cannot bounce back and forth.
-            if ((FieldSeparator)e.NewValue == FieldSeparator.Semicolon && decimalSeparator == ",")
+            if ((FieldSeparator)e.NewValue == FieldSeparator.Comma && decimalSeparator == ",")
             {
                 view.SelectedDecimalSeparator = DecimalSeparator.Dot;
             }
@@ -410,8 +410,8 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
         {
             // The change callbacks run during these two assignments. The field separator is set
             // first, so the stored decimal separator always survives; the field separator can come
-            // back different from the stored one, e.g. a stored Semicolon with a stored Comma
-            // decimal loads as Comma, and Save then counts it as changed.
+            // back different from the stored one, e.g. a stored Comma with a stored Comma
+            // decimal loads as Semicolon, and Save then counts it as changed.
             SelectedFieldSeparator = Common.Properties.Settings.Default.FieldSeparator;
             SelectedDecimalSeparator = Common.Properties.Settings.Default.DecimalSeparator;
         }

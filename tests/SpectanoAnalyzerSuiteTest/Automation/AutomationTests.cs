@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Numerics;
 using System.Threading;
-using System.Xml.Linq;
 using SolbeLor.MaterialAnalyzer.AutomationInterface;
 using SolbeLor.MaterialAnalyzer.AutomationInterface.Enumerations;
 using SolbeLor.SpectanoEngine.Engine;
@@ -32,7 +29,7 @@ namespace SpectanoAnalyzerSuiteTest.Automation
         {
             folder = Path.Combine(Path.GetTempPath(), "AutomationTest" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            WriteDevice(folder);
+            VirtualDeviceCollection.WriteDevice(folder, Capacitance, TanDelta, PlaybackFrequencies, time => 1e-9 / Math.Sqrt(time + 1));
             DiranaDeviceManager.VirtualDiranaDevicePath = folder;
         }
 
@@ -225,47 +222,6 @@ namespace SpectanoAnalyzerSuiteTest.Automation
             spectano = new Spectano100();
             Assert.True(spectano.IsOnlineDelayed(10000));
             return spectano;
-        }
-
-        /// <summary>
-        /// The sample device with a PlaybackData block of its own: FDS points of the capacitor and a
-        /// decaying polarisation current on both inputs; the recorder's data is the shipped sample's.
-        /// </summary>
-        private static void WriteDevice(string targetFolder)
-        {
-            var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddconf"));
-            document.Root.Elements("PlaybackData").Remove();
-            var playback = new XElement(document.Root.Element("MeasurementResults")) { Name = "PlaybackData" };
-            foreach (var channel in new[] { "FDS_Ch1", "FDS_Ch2" })
-            {
-                playback.Element(channel).Add(PlaybackFrequencies.Select(FdsPoint));
-            }
-            foreach (var channel in new[] { "PC_Ch1", "PC_Ch2" })
-            {
-                playback.Element(channel).Add(Enumerable.Range(0, 100).Select(PdcPoint));
-            }
-            document.Root.Add(playback);
-            document.Save(Path.Combine(targetFolder, "VirtualDirana000.ddconf"));
-
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddmoni"),
-                Path.Combine(targetFolder, "VirtualDirana000.ddmoni"));
-        }
-
-        private static XElement PdcPoint(int time)
-        {
-            return new XElement("PDCResultPoint",
-                new XElement("Time", time),
-                new XElement("Current", (1e-9 / Math.Sqrt(time + 1)).ToString("R", CultureInfo.InvariantCulture)));
-        }
-
-        private static XElement FdsPoint(double frequency)
-        {
-            // Z = 1 / (jωC(1 - j tan δ))
-            var impedance = Complex.One / (Complex.ImaginaryOne * 2 * Math.PI * frequency * Capacitance * new Complex(1, -TanDelta));
-            return new XElement("FDSResultPoint",
-                new XElement("Frequency", frequency.ToString("R", CultureInfo.InvariantCulture)),
-                new XElement("Real", impedance.Real.ToString("R", CultureInfo.InvariantCulture)),
-                new XElement("Imag", impedance.Imaginary.ToString("R", CultureInfo.InvariantCulture)));
         }
     }
 }

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Numerics;
 using System.Threading;
+using System.Xml.Linq;
 using SolbeLor.SpectanoEngine.Engine;
 using Xunit;
 
@@ -163,5 +166,42 @@ namespace SpectanoAnalyzerSuiteTest.Engine
             DiranaDeviceManager.VirtualDiranaDevicePath = folder;
             return folder;
         }
+
+        /// <summary>
+        /// Writes the sample device into the folder with a PlaybackData block of its own: at each
+        /// frequency the FDS point of a lossy capacitor, and a polarisation current over time
+        /// (whole seconds), on both inputs; the recorder's data is the shipped sample's.
+        /// </summary>
+        public static void WriteDevice(string folder, double capacitance, double tanDelta, IEnumerable<double> frequencies, Func<int, double> polarisationCurrent)
+        {
+            var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddconf"));
+            document.Root.Elements("PlaybackData").Remove();
+            var playback = new XElement(document.Root.Element("MeasurementResults")) { Name = "PlaybackData" };
+            foreach (var channel in new[] { "FDS_Ch1", "FDS_Ch2" })
+            {
+                playback.Element(channel).Add(frequencies.Select(frequency =>
+                {
+                    // Z = 1 / (jωC(1 - j tan δ))
+                    var impedance = Complex.One / (Complex.ImaginaryOne * 2 * Math.PI * frequency * capacitance * new Complex(1, -tanDelta));
+                    return new XElement("FDSResultPoint", new XElement("Frequency", Text(frequency)),
+                        new XElement("Real", Text(impedance.Real)), new XElement("Imag", Text(impedance.Imaginary)));
+                }));
+            }
+            foreach (var channel in new[] { "PC_Ch1", "PC_Ch2" })
+            {
+                playback.Element(channel).Add(Enumerable.Range(0, 100).Select(time => new XElement("PDCResultPoint",
+                    new XElement("Time", time), new XElement("Current", Text(polarisationCurrent(time))))));
+            }
+            document.Root.Add(playback);
+            document.Save(Path.Combine(folder, "VirtualDirana000.ddconf"));
+
+            string monitorData = Path.Combine(folder, "VirtualDirana000.ddmoni");
+            if (!File.Exists(monitorData))
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddmoni"), monitorData);
+            }
+        }
+
+        private static string Text(double value) => value.ToString("R", CultureInfo.InvariantCulture);
     }
 }

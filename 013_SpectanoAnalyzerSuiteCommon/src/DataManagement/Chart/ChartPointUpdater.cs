@@ -601,8 +601,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Chart
                         Optimizer.ChartSettings.CurrentAxisSettings.YAxisResultScale);
                     double valueRight = point.GetResultValue(Optimizer.ChartSettings.DataResultView, 1,
                         Optimizer.ChartSettings.CurrentAxisSettings.YAxisRightResultScale);
-                    PointSeries[0].UpdateData(index, point.Result.Frequency, value);
-                    PointSeries[1].UpdateData(index, point.Result.Frequency, valueRight);
+                    PointSeries[0].UpdateData(index, point.GetResultValue(resultView, 2), value);
+                    PointSeries[1].UpdateData(index, point.GetResultValue(resultView, 2), valueRight);
                 });
                 Optimizer.EndDataCollecting();
             });
