@@ -401,7 +401,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
                 setup.PreMeasurementCurrentCheckLimit = settings.CheckPreMeasurementCurrent ? settings.DelayMeasurementStartCurrent ?? 0.0 : 0.0;
             }
 
-            // Only a combined sweep calculates FDS values from the PDC currents.
+            // Only a combined sweep converts the PDC currents beyond the frequencies they cover.
             engineMeasurement.ConversionSettings = new ConversionSettings
             {
                 PreferredLookAhead = sweepSettings.TestMode == TestMode.Combined
