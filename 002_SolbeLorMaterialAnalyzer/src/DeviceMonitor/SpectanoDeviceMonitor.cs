@@ -22,10 +22,11 @@ namespace SolbeLor.MaterialAnalyzer.DeviceMonitor
     public class SpectanoDeviceMonitor
     {
         /// <summary>
-        /// Replaced with a fresh source after every loop task completes, so a monitor can be
+        /// Replaced with a fresh source before every loop task starts, so a monitor can be
         /// started again after a stop.
         /// </summary>
         private CancellationTokenSource cancellationTokenSource;
+        private readonly object startLock = new object();
         private CircularBuffer<double> channel1PdcData;
         private CircularBuffer<double> channel2PdcData;
         private MonitorStatus currentMonitorStatus = MonitorStatus.Done;
@@ -84,11 +85,15 @@ namespace SolbeLor.MaterialAnalyzer.DeviceMonitor
         {
             try
             {
-                // Refuses a second start while a loop is still active; the caller gets false.
-                if (IsRunning)
-                    return false;
-                // The continuation runs once the loop ends, whether it succeeded or threw.
-                Task.Run(() => PdcMonitor(polarize, pdcVoltage)).ContinueWith(t => cancellationTokenSource = new CancellationTokenSource());
+                lock (startLock)
+                {
+                    // Refuses a second start while a loop is still active; the caller gets false.
+                    if (IsRunning)
+                        return false;
+                    CurrentMonitorStatus = MonitorStatus.Initializing;
+                    cancellationTokenSource = new CancellationTokenSource();
+                }
+                Task.Run(() => PdcMonitor(polarize, pdcVoltage));
                 
                 return true;
             }
@@ -102,9 +107,14 @@ namespace SolbeLor.MaterialAnalyzer.DeviceMonitor
         {
             try
             {
-                if (IsRunning)
-                    return false;
-                Task.Run(() => FdsMonitor(channel, frequency, fdsAmplitude)).ContinueWith(t => cancellationTokenSource = new CancellationTokenSource());
+                lock (startLock)
+                {
+                    if (IsRunning)
+                        return false;
+                    CurrentMonitorStatus = MonitorStatus.Initializing;
+                    cancellationTokenSource = new CancellationTokenSource();
+                }
+                Task.Run(() => FdsMonitor(channel, frequency, fdsAmplitude));
 
                 return true;
             }
@@ -140,7 +150,7 @@ namespace SolbeLor.MaterialAnalyzer.DeviceMonitor
             FdsCurveValue fds;
             if (IsVirtualDevice)
             {
-                // An empty recording yields null, and the caller reads TangentDelta from it.
+                // An empty recording yields null, which the caller treats as no valid value yet.
                 if (virtualFdsResults.Count > 0)
                 {
                     fds = virtualFdsResults[virtualResultIndex++];
@@ -202,7 +212,7 @@ namespace SolbeLor.MaterialAnalyzer.DeviceMonitor
                     var fds = ReadFdsData(ref amplitude);
                     // NaN means the instrument has not produced a valid value yet, so the status
                     // stays at Initializing.
-                    if (float.IsNaN(amplitude) || double.IsNaN(fds.TangentDelta))
+                    if (float.IsNaN(amplitude) || fds == null || double.IsNaN(fds.TangentDelta))
                         CurrentMonitorStatus = MonitorStatus.Initializing;
                     else
                     {
@@ -212,13 +222,19 @@ namespace SolbeLor.MaterialAnalyzer.DeviceMonitor
                     }
                 }
 
-                // Sent only when the loop ends normally; if an exception escapes, the finally
-                // block still sets Done but this stop is skipped.
-                MeasurementTaskHandler.QuickMeasurementStop();
             }
             finally
             {
-                CurrentMonitorStatus = MonitorStatus.Done;
+                // Sent whether the loop ends normally or an exception escapes; Done is set even
+                // if the stop itself fails.
+                try
+                {
+                    MeasurementTaskHandler.QuickMeasurementStop();
+                }
+                finally
+                {
+                    CurrentMonitorStatus = MonitorStatus.Done;
+                }
             }
         }
 
@@ -371,6 +387,8 @@ namespace SolbeLor.MaterialAnalyzer.DeviceMonitor
             try
             {
                 CurrentMonitorStatus = MonitorStatus.Initializing;
+                channel1PdcData = new CircularBuffer<double>(MaximumTime);
+                channel2PdcData = new CircularBuffer<double>(MaximumTime);
 
                 // A measurement still running on the device is stopped first and given half a
                 // second to settle.
