@@ -52,10 +52,10 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.Extensions
             if (index > 0)
             {
                 // Check for correct characters for file names
-                foreach (var part in parts.Skip(index).ToArray())
+                foreach (var part in parts.Skip(index).Concat(new[] { Path.GetFileName(path) }).ToArray())
                 {
-                    // Only the parts after the counted folders are checked for invalid file name
-                    // characters.
+                    // The parts after the counted folders and the final file name are checked for
+                    // invalid file name characters.
                     if (Path.GetInvalidFileNameChars().Cast<char?>().FirstOrDefault(c => part.Contains(c.Value)) != null)
                     {
                         return false;
