@@ -278,11 +278,11 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements
                         {
                             if (this.channel1)
                             {
-                                this.results.Add(1, new List<double>());
+                                this.results[1] = new List<double>();
                             }
                             if (this.channel2)
                             {
-                                this.results.Add(2, new List<double>());
+                                this.results[2] = new List<double>();
                             }
                         }
                         else
@@ -338,6 +338,7 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements
                                     break;
                                 }
                                 FdsCurveValue[] measurements = new FdsCurveValue[this.countOrTime];
+                                retries = 4;
                                 do
                                 {
                                     if (this.MeasurementTaskHandler.QuickMeasurementStart(ch, this.frequency, this.amplitude))
