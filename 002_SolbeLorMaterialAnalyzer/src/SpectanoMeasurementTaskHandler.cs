@@ -366,7 +366,7 @@ namespace SolbeLor.MaterialAnalyzer
             {
                 if (suites.Any())
                 {
-                    suites.ForEach(async s => await s.StopAsync().ConfigureAwait(false));
+                    await Task.WhenAll(suites.Select(s => s.StopAsync())).ConfigureAwait(false);
                 }
                 else
                 {
