@@ -305,7 +305,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
             var state = await PerformUploadFromDeviceAsync(referenceMeasurement).ConfigureAwait(false);
             // Returns after the first NewFdsResultAvailable for this run, which is raised once per
             // incoming result batch.
-            manualResetEvent?.WaitOne();
+            if (state) manualResetEvent?.WaitOne();
             manualResetEvent?.Reset();
             ReleaseUploadResultsFromDeviceListeners(referenceMeasurement);
             return state ? UploadState.Ok : UploadState.UploadFromDeviceFailed;
@@ -824,7 +824,14 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
                     () => MeasurementCompleted(measurementImplementation, referenceMeasurement),
                     id =>
                     {
-                        measurementImplementation.MeasurementSequenceIdInDevice = id;
+                        if (referenceMeasurement != null)
+                        {
+                            referenceMeasurement.MeasurementSequenceIdInDevice = id;
+                        }
+                        else
+                        {
+                            measurementImplementation.MeasurementSequenceIdInDevice = id;
+                        }
                         Measurement.MeasurementSequenceId = id;
                     })
             { RelatedObject = measurementImplementation };
@@ -1108,7 +1115,15 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
                 executionState = ExecutionState.Error;
                 Log.Write(() => "Runtime error occured (" + args.MessageShortText + "). Execution will be stopped!",
                     LogLevel.Error);
-                await StopMeasurementAsync().ConfigureAwait(false);
+                var runningReference = runningOnAir;
+                if (runningReference != null)
+                {
+                    await StopAirReferenceMeasurementAsync(runningReference).ConfigureAwait(false);
+                }
+                else
+                {
+                    await StopMeasurementAsync().ConfigureAwait(false);
+                }
             };
             MeasurementTaskHandler.NewResultAvailable += (sender, args) =>
             {
