@@ -271,7 +271,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
         private bool FinalizeRecording()
         {
             SpectanoDevice.ActiveTask = null;
-            return runningRecorders.Signal();
+            return runningRecorders.CurrentCount == 0 || runningRecorders.Signal();
         }
 
         private async Task PrepareStartupAsync()
