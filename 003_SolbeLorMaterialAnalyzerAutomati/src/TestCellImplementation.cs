@@ -244,12 +244,13 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface
         }
 
         /// <summary>
-        /// Uses diameter plus guard gap as the effective electrode diameter; for cells without a
-        /// guard ring the gap keeps whatever value was last set.
+        /// Uses diameter plus guard gap as the effective electrode diameter; cells without a
+        /// guard ring use the diameter alone.
         /// </summary>
         internal double CalculateDiskCellArea()
         {
-            return (Math.PI / 4.0) * Math.Pow(Diameter + GuardGap, 2);
+            var guardGap = TestCellType == TestCellType.DiskElectrodesWithGuardRing ? GuardGap : 0.0;
+            return (Math.PI / 4.0) * Math.Pow(Diameter + guardGap, 2);
         }
 
         private static void CheckSampleThickness(double sampleThickness)
