@@ -143,8 +143,8 @@ namespace SolbeLor.Spectano.Common
             var pureFrequencies = frequencyList.Where(f => (f < 40 || f > 70) && (f <= 91 || f > 130)).ToList();
             // The first and last entries give the max and min because the input is descending. An
             // empty input gives 0 for both, so no fixed point is added.
-            double maxValue = pureFrequencies.FirstOrDefault();
-            double minValue = pureFrequencies.LastOrDefault();
+            double maxValue = frequencyList.FirstOrDefault();
+            double minValue = frequencyList.LastOrDefault();
 
             criticalFrequencies = criticalFrequencies.Where(f => f <= maxValue && f >= minValue).ToList();
             pureFrequencies.AddRange(criticalFrequencies);
