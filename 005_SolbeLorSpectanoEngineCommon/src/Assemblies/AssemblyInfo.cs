@@ -98,7 +98,11 @@ namespace SolbeLor.SpectanoEngine.Common.Assemblies
                     AssemblyInformationalVersionAttribute v = GetAttribute<AssemblyInformationalVersionAttribute>();
                     if ( v != null )
                     {
-                        informationalVersion = new Version( v.InformationalVersion );
+                        string s = v.InformationalVersion ?? string.Empty;
+                        int cut = s.IndexOfAny( new[] { '-', '+' } );
+                        Version parsed;
+                        if ( Version.TryParse( cut >= 0 ? s.Substring( 0, cut ) : s, out parsed ) )
+                            informationalVersion = parsed;
                     }
                 }
 
