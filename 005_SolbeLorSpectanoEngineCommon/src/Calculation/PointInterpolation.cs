@@ -108,6 +108,8 @@ namespace SolbeLor.SpectanoEngine.Common.Calculation
                 // real x before lookup.
                 var xVal = log ? Math.Pow( 10, x ) : x; 
                 result.Add( xVal, GetInterpolatedValue( xVal, log ) );
+                if ( delta == 0 )
+                    break;
             }
 
             // Pre-calculation wouldn't have added the last element to the result
