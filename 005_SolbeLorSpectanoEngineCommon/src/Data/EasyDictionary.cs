@@ -4,6 +4,7 @@ namespace SolbeLor.SpectanoEngine.Common.Data
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Runtime.Serialization;
     using Tools.Common.Data;
 
     /// <summary>
@@ -20,11 +21,19 @@ namespace SolbeLor.SpectanoEngine.Common.Data
         private Dictionary<T1, T2> internalDictionary;
 
         /// <summary>
-        /// Not serialized, so after deserialization auto-creation is off even when the constructor
-        /// would have turned it on.
+        /// Not serialized; after deserialization it is set as the constructor would have set it.
         /// </summary>
         [NonSerialized]
         private bool autocreateValue;
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            if (typeof(T2).GetInterfaces().Contains(typeof(IEasyDictionary)))
+            {
+                this.autocreateValue = true;
+            }
+        }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="EasyDictionary{T1, T2}"/> class.
