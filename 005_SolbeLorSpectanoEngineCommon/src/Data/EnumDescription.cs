@@ -66,8 +66,14 @@ namespace SolbeLor.SpectanoEngine.Common.Data
             }
 
             // GetField(value.ToString()) returns null for combined flags or undefined numeric
-            // values, which then throws here.
-            DescriptionAttribute[] attributes = (DescriptionAttribute[])(value.GetType().GetField(value.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false));
+            // values, so the plain string form is returned for those.
+            System.Reflection.FieldInfo field = value.GetType().GetField(value.ToString());
+            if(field == null)
+            {
+                return value.ToString();
+            }
+
+            DescriptionAttribute[] attributes = (DescriptionAttribute[])(field.GetCustomAttributes(typeof(DescriptionAttribute), false));
 
             if(attributes.Length == 0)
             {
