@@ -114,8 +114,8 @@ namespace SolbeLor.SpectanoEngine.Common.Data
         {
             var buffer = new byte[length];
 
-            // Only a range lying wholly inside one block matches; a span that crosses a block
-            // boundary gives an empty sequence, not null.
+            // Every block overlapping the range matches, in ascending Position order; a valid
+            // range gives a sequence, not null.
             var cbas = this.FindCompressedByteArrays(index, length);
 
             // Null means the range goes past Count.
@@ -127,8 +127,10 @@ namespace SolbeLor.SpectanoEngine.Common.Data
             long pos = 0;
             foreach(var cba in cbas)
             {
-                cba.CopyToArray(buffer, pos);
-                pos += cba.UncompressedLength;
+                var offset = Math.Max(0, index - cba.Position);
+                var count = Math.Min(cba.UncompressedLength - offset, length - pos);
+                Array.Copy(cba.UncompressedData, offset, buffer, pos, count);
+                pos += count;
             }
             return buffer;
         }
@@ -140,8 +142,8 @@ namespace SolbeLor.SpectanoEngine.Common.Data
 
             if(index < count && endIndex <= count)
             {
-                // The filter tests containment of the whole range, not overlap with it.
-                return this.data.Where(cba => index >= cba.Position && endIndex <= cba.Position + cba.UncompressedLength);
+                // The filter tests overlap with the range.
+                return this.data.Where(cba => cba.Position < endIndex && cba.Position + cba.UncompressedLength > index);
             }
 
             return null;
@@ -358,9 +360,14 @@ namespace SolbeLor.SpectanoEngine.Common.Data
                 {
                     using(var stream = new GZipStream(memory, CompressionMode.Decompress))
                     {
-                        // A single Read call with no loop, and the count is cast to int, so a
+                        // Reads repeat until the block is filled, and the count is cast to int, so a
                         // block is assumed to be at most int.MaxValue bytes.
-                        stream.Read(buffer, 0, (int)originalLength);
+                        int total = 0;
+                        int n;
+                        while(total < originalLength && (n = stream.Read(buffer, total, (int)originalLength - total)) > 0)
+                        {
+                            total += n;
+                        }
                         stream.Close();
                     }
                 }
