@@ -406,7 +406,7 @@ namespace SolbeLor.SpectanoEngine.Common.Data
         public static T FromFile<T>(string fileName, SerializationType serializationType, SerializationBinder binder)
         {
             T x;
-            using (FileStream fileStream = new FileStream(fileName, FileMode.Open))
+            using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 x = DeSerialize<T>(fileStream, serializationType, binder);
                 fileStream.Close();
