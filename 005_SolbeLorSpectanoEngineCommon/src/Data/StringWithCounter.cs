@@ -51,7 +51,7 @@ namespace SolbeLor.SpectanoEngine.Common.Data
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return data == null ? 0 : data.GetHashCode();
         }
 
         public static implicit operator string(StringWithCounter stringWithCounter)
