@@ -38,12 +38,13 @@ namespace SolbeLor.SpectanoEngine.Common.Types
         private double imag;
         private const string format = "{0} {1}{2}{3}{4}";
         /// <summary>
-        /// Group 1 is the real part and group 4 is the signed imaginary part. The imaginary sign is
+        /// Group 1 is the real part and group 4 is the signed imaginary part, which may carry the
+        /// imaginary unit between the sign and the digits. The imaginary sign is
         /// required, so a plain real number does not match. The pattern is not anchored, so a match
         /// may cover only part of the input.
         /// </summary>
         public const string ComplexNumberPattern =
-            @"([+-]?[0-9]+(.[0-9]+)?([eE][+-]?[0-9]+)?) ?[ij]?([-+][0-9]+(.[0-9]+)?([eE][+-]?[0-9]+)?)[ij]?";
+            @"([+-]?[0-9]+(.[0-9]+)?([eE][+-]?[0-9]+)?) ?([-+][ij]?[0-9]+(.[0-9]+)?([eE][+-]?[0-9]+)?)[ij]?";
 
         public Complex( double real, double imag )
         {
@@ -59,7 +60,7 @@ namespace SolbeLor.SpectanoEngine.Common.Types
             if( match.Success )
             {
                 real = TypeConversionExtensions.ToDouble( match.Groups[1].Value, true );
-                imag = TypeConversionExtensions.ToDouble( match.Groups[4].Value, true  );
+                imag = TypeConversionExtensions.ToDouble( match.Groups[4].Value.Replace( "i", "" ).Replace( "j", "" ), true  );
             }
             // Handle the creation of an invalid/undefined complex number
             else if( numberAsString.Contains( "n. def." ) || numberAsString.Contains( "NaN" ) )
