@@ -159,6 +159,7 @@ namespace SolbeLor.SpectanoEngine.Common.Types
                     if (amax == 0.0)
                     {
                         fail = true;
+                        Imax = j;
                     }
                     // Swaps the pivot row into place, and carries the scale weight along with it
                     // so later pivot choices still use the right row weights.
