@@ -128,6 +128,7 @@ namespace SolbeLor.SpectanoEngine.Common.Types
                         }
                     }
                     amax = 0.0m;
+                    Imax = j;
                     i = j;
                     for (; i <= n; i++)
                     {
