@@ -73,6 +73,10 @@ namespace SolbeLor.SpectanoEngine.Common.Types
                 {
                     SetRange(from, m.Groups[1].Value == "[", to, m.Groups[4].Value == "]");
                 }
+                else
+                {
+                    throw new ArgumentException();
+                }
             }
             else if (boundaryValues2.IsMatch(intervalString))
             {
@@ -154,18 +158,23 @@ namespace SolbeLor.SpectanoEngine.Common.Types
         }
 		public void ExpandRange(double value, bool including)
 		{
-			// A value inside the range changes nothing. A value equal to a boundary replaces that
-			// boundary's flag, so [1; 5] expanded by (1, false) becomes ]1; 5]. For a single-value
-			// range only the lower branch runs.
-			if (value <= lowerBoundary)
+			// A value inside the range changes nothing. A value equal to a boundary can only add
+			// that boundary, so [1; 5[ expanded by (5, true) becomes [1; 5]. For a single-value
+			// range both flags are updated.
+			if (value < lowerBoundary)
 			{
 				lowerBoundary = value;
 				includingLower = including;
 			}
-			else if (value >= upperBoundary)
+			else if (value > upperBoundary)
 			{
 				upperBoundary = value;
 				includingUpper = including;
+			}
+			else
+			{
+				if (value == lowerBoundary) includingLower |= including;
+				if (value == upperBoundary) includingUpper |= including;
 			}
 		}
 
@@ -265,7 +274,29 @@ namespace SolbeLor.SpectanoEngine.Common.Types
 				// Same point count as the log branch. For example [0; 10] with 5 gives step 2 and
 				// the values 0, 2, 4, 6, 8, 10.
 				double step = (upperBoundary - lowerBoundary) / numberOfValues;
-				return ValueList(step);
+				if (!(step > 0))
+				{
+					return ValueList(step);
+				}
+
+				List<double> result = new List<double>();
+
+				for (int k = 0; k <= numberOfValues; k++)
+				{
+					result.Add(k == numberOfValues ? upperBoundary : lowerBoundary + k * step);
+				}
+
+				if (!includingLower)
+				{
+					result.RemoveAt(0);
+				}
+
+				if (!includingUpper)
+				{
+					result.RemoveAt(result.Count - 1);
+				}
+
+				return result;
 			}
 		}
 
@@ -404,7 +435,8 @@ namespace SolbeLor.SpectanoEngine.Common.Types
 
 			foreach (Interval intervallum in intervals)
 			{
-				// Each input joins the first result entry it overlaps. The inputs are copied
+				// Each input joins the first result entry it overlaps, which then absorbs any other
+				// entry it has come to overlap. The inputs are copied
 				// before they are stored, so expanding a result entry never changes a caller's
 				// interval.
 				var actInterval = result.FirstOrDefault(i => i.Overlaps(intervallum));
@@ -418,6 +450,13 @@ namespace SolbeLor.SpectanoEngine.Common.Types
 				{
 					actInterval.ExpandRange(intervallum.LowerBoundary, intervallum.LowerBoundaryIncluded);
 					actInterval.ExpandRange(intervallum.UpperBoundary, intervallum.UpperBoundaryIncluded);
+
+					var absorbed = result.Where(i => !ReferenceEquals(i, actInterval) && i.Overlaps(actInterval)).ToList();
+					foreach (Interval other in absorbed)
+					{
+						actInterval.Merge(other);
+					}
+					result.RemoveAll(i => absorbed.Any(a => ReferenceEquals(a, i)));
 				}
 			}
 
@@ -559,7 +598,8 @@ namespace SolbeLor.SpectanoEngine.Common.Types
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return lowerBoundary.GetHashCode() ^ upperBoundary.GetHashCode() ^
+				   includingLower.GetHashCode() ^ (includingUpper.GetHashCode() << 1);
 		}
 
 		#endregion
