@@ -56,7 +56,9 @@ namespace SolbeLor.SpectanoEngine.Common.Units
 				}
 			}
 
-			sb.Append("])? *(.*)(\\@)?");
+			// A prefix letter counts only when something follows it, so "m" alone is the metre and an
+			// empty unit text still reads as unitless.
+			sb.Append("](?=.))? *(.*)(\\@)?");
 
 			validUnitString = new Regex(sb.ToString());
 			sb.Insert(0, "("+CommonRegularExpressions.NumberPattern+") ?");
@@ -175,7 +177,7 @@ namespace SolbeLor.SpectanoEngine.Common.Units
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return baseUnit == null ? 0 : baseUnit.GetHashCode();
 		}
 
 		#endregion
@@ -288,7 +290,7 @@ namespace SolbeLor.SpectanoEngine.Common.Units
 
 		static string ExtractUnitPart(string valueWithUnit)
 		{
-			return Regex.Replace(valueWithUnit, CommonRegularExpressions.NumberPattern, "");
+			return Regex.Replace(valueWithUnit, CommonRegularExpressions.NumberPattern, "").Trim();
 		}
 
 		#endregion
@@ -370,15 +372,16 @@ namespace SolbeLor.SpectanoEngine.Common.Units
 			set
 			{
 				
-				foreach (UnitPrefix pre in validPrefixes) {
+				// Keys run from the largest factor down: the first valid prefix not above value is
+				// taken, and a value below all of them keeps the smallest valid prefix.
+				foreach (UnitPrefix pre in multiplicator.Keys) {
 					double factor = multiplicator[pre][(int)unitType];
-					if( value < factor) {
+					if (validPrefixes.Contains(pre)) {
 						currentPrefix = pre;
-						return;
+						if (value >= factor)
+							return;
 					}
 				}
-				
-				currentPrefix = validPrefixes[validPrefixes.Count-1];
 				
 				
 			}
@@ -415,6 +418,7 @@ namespace SolbeLor.SpectanoEngine.Common.Units
 				baseUnit = u.baseUnit;
 				validPrefixes = u.validPrefixes;
 				unitType = u.unitType;
+				currentPrefix = u.currentPrefix;
 			}
 		}
 		#endregion
