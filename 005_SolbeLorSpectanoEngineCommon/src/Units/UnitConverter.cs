@@ -23,6 +23,9 @@ namespace SolbeLor.SpectanoEngine.Common.Units
             /// </summary>
             internal readonly bool IsDefaultConversion;
 
+            internal Unit Unit1 { get { return unit1; } }
+            internal Unit Unit2 { get { return unit2; } }
+
             public UnitConversion(Unit unit1, Unit unit2, double factor)
             {
                 this.unit1 = unit1;
@@ -103,9 +106,9 @@ namespace SolbeLor.SpectanoEngine.Common.Units
             AddUnitConversion(new Unit("°C"), new Unit("°F"), 1.8, 32.0, true);
             AddUnitConversion(new Unit("°C"), new Unit("K"), 1, 273.15, true);
             AddUnitConversion(new Unit("K"), new Unit("°R"), 1.8, 0, true);
-            AddUnitConversion(new Unit("s"), new Unit("min"), 60, true);
-            AddUnitConversion(new Unit("\""), new Unit("'"), 60, true);
-            AddUnitConversion(new Unit("s"), new Unit("h"), 3600, true);
+            AddUnitConversion(new Unit("min"), new Unit("s"), 60, true);
+            AddUnitConversion(new Unit("'"), new Unit("\""), 60, true);
+            AddUnitConversion(new Unit("h"), new Unit("s"), 3600, true);
             AddUnitConversion(new Unit("B"), new Unit("b"), 8, true);
             AddUnitConversion(new Unit("VA"), new Unit("W"), 1, true);
         }
@@ -161,6 +164,7 @@ namespace SolbeLor.SpectanoEngine.Common.Units
             {
                 conversions.Remove(item);
             }
+            RebuildConversionGraph();
         }
         public static void RemoveAllDefaultConversions()
         {
@@ -175,6 +179,29 @@ namespace SolbeLor.SpectanoEngine.Common.Units
             foreach (UnitConversion item in toBeRemoved)
             {
                 conversions.Remove(item);
+            }
+            RebuildConversionGraph();
+        }
+
+        private static void RebuildConversionGraph()
+        {
+            convDict.Clear();
+            foreach (UnitConversion conv in conversions)
+            {
+                LinkBaseUnits(conv.Unit1.BaseUnit, conv.Unit2.BaseUnit);
+                LinkBaseUnits(conv.Unit2.BaseUnit, conv.Unit1.BaseUnit);
+            }
+        }
+
+        private static void LinkBaseUnits(string from, string to)
+        {
+            if (!convDict.ContainsKey(from))
+            {
+                convDict.Add(from, new List<string>());
+            }
+            if (!convDict[from].Contains(to))
+            {
+                convDict[from].Add(to);
             }
         }
 
@@ -265,6 +292,7 @@ namespace SolbeLor.SpectanoEngine.Common.Units
                         {
                             result.Add(item);
                         }
+                        return result;
                     }
                 }
             }
