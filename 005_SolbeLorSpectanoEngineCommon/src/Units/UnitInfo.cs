@@ -521,10 +521,12 @@ namespace SolbeLor.SpectanoEngine.Common.Units
                         else
                         {
                             // When the text does not end with this symbol, the first dictionary
-                            // key it starts with still sets the factor. A later symbol that does
+                            // key it starts with that ValidMultipliers allows still sets the
+                            // factor. A later symbol that does
                             // fit can replace it. For Watt, "2 kVA" first gets a factor from "k"
                             // while checking "W", then again from "VA".
-                            var containsMultiplier = multipliers.Where(x => unitPart.StartsWith(x.Key)).FirstOrDefault();
+                            string[] allowedMultipliers = ValidMultipliers;
+                            var containsMultiplier = multipliers.Where(x => unitPart.StartsWith(x.Key) && allowedMultipliers != null && allowedMultipliers.Contains(x.Key)).FirstOrDefault();
                             if (containsMultiplier.Key != null)
                                 factor = containsMultiplier.Value[(int)MultiplierType];
                         }
@@ -555,7 +557,7 @@ namespace SolbeLor.SpectanoEngine.Common.Units
         {
             // Only the end of the untrimmed text is compared, so trailing spaces prevent a match.
             // Any symbol of the unit counts, not only the primary one.
-            if (validInputExpression.IsMatch(text.Trim()))
+            if (validInputExpression.IsMatch(text.Trim()) && symbols != null)
                 foreach (string symbol in symbols)
                     if (text.EndsWith(symbol))
                         return true;
@@ -654,14 +656,15 @@ namespace SolbeLor.SpectanoEngine.Common.Units
                 int index = (int)MultiplierType;
 
                 var validMultipliers = multipliers.Where(m => allValisMultipliers.Contains(m.Key));
-                // The smallest allowed factor that is at least the value is chosen, read from the
-                // column given by MultiplierType. If none is large enough, the last allowed entry
-                // in the dictionary's enumeration order is used.
-                var multiplier = validMultipliers.Where(m => m.Value[index] >= value).OrderBy(m => m.Value[index]).FirstOrDefault();
-                if (multiplier.Key == null)
+                // The largest allowed factor that is at most the magnitude of the value is chosen,
+                // read from the column given by MultiplierType. If none fits, or a prefix below 1
+                // would be used for a magnitude of at least 1, no prefix is used.
+                double magnitude = Math.Abs(value);
+                var multiplier = validMultipliers.Where(m => m.Value[index] <= magnitude).OrderByDescending(m => m.Value[index]).FirstOrDefault();
+                if (multiplier.Key == null || (magnitude >= 1.0 && multiplier.Value[index] < 1.0))
                 {
-                    multiplierString = validMultipliers.Last().Key;
-                    factor = validMultipliers.Last().Value[index];
+                    multiplierString = null;
+                    factor = 1.0;
                 }
                 else
                 {
