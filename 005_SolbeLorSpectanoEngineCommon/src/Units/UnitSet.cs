@@ -36,6 +36,7 @@ namespace SolbeLor.SpectanoEngine.Common.Units
         {
             DimensionName = dimensions;
             DimensionSymbol = symbol;
+            conversionRules = new Dictionary<UnitInfo, ConversionRule>();
         }
 
         public string DimensionName { get; internal set; }
