@@ -171,7 +171,9 @@ namespace SolbeLor.SpectanoEngine.Common.Units {
             return obj as ValueWithUnit == this;
         }
         public override int GetHashCode() {
-            return base.GetHashCode();
+            // Equal values may be held in different units, so the hash cannot depend on the unit
+            // or the stored number.
+            return 0;
         }
         /// <summary>
         /// Takes in a string expression and returns a value with the unit
@@ -478,7 +480,8 @@ namespace SolbeLor.SpectanoEngine.Common.Units {
 			}
 			// v2 is converted into v1's unit, and the numbers are then compared with exact double
 			// equality.
-			return v1.value == v2.ConvertTo(v1.unit).value;
+			ValueWithUnit converted = v2.ConvertTo(v1.unit);
+			return (object) converted != null && v1.value == converted.value;
 		}
 		public static bool operator !=(ValueWithUnit v1, ValueWithUnit v2) {
 			return !(v1 == v2);
