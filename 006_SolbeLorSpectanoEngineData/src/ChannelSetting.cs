@@ -99,7 +99,10 @@ namespace SolbeLor.SpectanoEngine.Data
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return (mode.GetHashCode() * 397) ^ capacitance.GetHashCode();
+            }
         }
         public static bool operator ==(ChannelSetting s1, ChannelSetting s2)
         {
