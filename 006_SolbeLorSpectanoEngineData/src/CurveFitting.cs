@@ -505,6 +505,7 @@ namespace SolbeLor.SpectanoEngine.Data
       }
 
       currentValues.OilConductivity = scalarBase;
+      RecalculateModelCurve(partType);
 
     }
 
@@ -641,9 +642,9 @@ namespace SolbeLor.SpectanoEngine.Data
       }
 
       // Refines oil conductivity once more, starting from the best combination found.
+      currentValues = bestValues.Clone() as AssessmentData;
       if (currentValues.AutoConductivity)
       {
-        currentValues = bestValues.Clone() as AssessmentData;
         CalculateBestOilConductivity(importantPartForOilCalculation);
       }
 
