@@ -308,7 +308,7 @@ namespace SolbeLor.SpectanoEngine.Data
                 }
             }
 
-            if (oil.StartX != oil.EndX)
+            if (oil.StartX < oil.EndX)
             {
                 sections.Add(oil.Type, oil);
             }
@@ -491,7 +491,7 @@ namespace SolbeLor.SpectanoEngine.Data
                 {
                     Trace.WriteLine("[" + point.Position.ToString() + "] " + point.Type.ToString() + " " + ValueWithUnit.Format(point.X, "Hz", 3) + "/" + Math.Round(point.Y, 5).ToString() + ": " + point.DirectionToNext.ToString() + " " + point.SlopeToNext.ToString());
 
-                    if (point.Type == CurvePointType.NormalPoint && point.PreviousPoint.DirectionToNext == point.DirectionToNext)
+                    if (point.Type == CurvePointType.NormalPoint && point.PreviousPoint != null && point.PreviousPoint.DirectionToNext == point.DirectionToNext)
                     {
                         if (((!ascending || isFirstTurningPoint && point.DirectionToNext == CurvePointDirection.Descending) &&
                                 (point.PreviousPoint.SlopeToNext > point.SlopeToNext && point.SlopeToNext < point.NextPoint.SlopeToNext)) ||
