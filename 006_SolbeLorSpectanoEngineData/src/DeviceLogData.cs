@@ -141,7 +141,11 @@ namespace SolbeLor.SpectanoEngine.Data
                     // Assigning null or an empty array removes the signal instead of storing an
                     // empty collection.
                     if (value == null || value.Length == 0)
+                    {
                         data.Remove(type);
+                        if (this.tempFilePath != null && System.IO.File.Exists(System.IO.Path.Combine(this.tempFilePath, type.ToString().ToLowerInvariant())))
+                            System.IO.File.Delete(System.IO.Path.Combine(this.tempFilePath, type.ToString().ToLowerInvariant()));
+                    }
                     else if(data.ContainsKey(type))
                             data[type].SetArray(value);
                         else
@@ -364,6 +368,7 @@ namespace SolbeLor.SpectanoEngine.Data
         {
             lock (lockObject)
             {
+                this.RestoreFromDisk();
                 LargeByteCollection data = null;
                 if (this.data != null && this.data.TryGetValue(LoggingDataType.FDS, out data) && data != null && data.Count > 0)
                     return new LoggingInformationFds(data.GetArray());
@@ -376,6 +381,7 @@ namespace SolbeLor.SpectanoEngine.Data
         {
             lock (lockObject)
             {
+                this.RestoreFromDisk();
                 LargeByteCollection data = null;
                 if (this.data != null && this.data.TryGetValue(LoggingDataType.PC, out data) && data != null && data.Count > 0)
                     return new LoggingInformationPdc(data.GetArray());
@@ -386,6 +392,7 @@ namespace SolbeLor.SpectanoEngine.Data
 
         private string GetSerializedString(LoggingDataType type)
         {
+            this.RestoreFromDisk();
             if (this.data != null && this.data.ContainsKey(type))
             {
                 try
