@@ -394,8 +394,9 @@ namespace SolbeLor.SpectanoEngine.Data
                     curveValue.ParentCurve = this;
                 }
                 // Unlike Add, these points keep their ValueSource on a reference curve, and
-                // isSorted is not updated. The collection is enumerated twice.
+                // isSorted is cleared. The collection is enumerated twice.
                 fdsDataTable.AddRange(collection);
+                isSorted = false;
             }
         }
         public void AddRange(System.Collections.ObjectModel.ReadOnlyCollection<FDSResultPoint> collection)
@@ -724,10 +725,10 @@ namespace SolbeLor.SpectanoEngine.Data
 
             foreach (double frequencyValue in frequencyList)
             {
-                // Exact matches are the original curve's point objects, and Add sets their
+                // Exact matches are copies of the original curve's points, and Add sets their
                 // ParentCurve to the new curve. Points follow the order of frequencyList and are
                 // not sorted.
-                interpolatedCurve.Add(GetValueAtFrequency(frequencyValue));
+                interpolatedCurve.Add(GetValueAtFrequency(frequencyValue).Clone() as FdsCurveValue);
             }
             return interpolatedCurve;
         }
@@ -932,19 +933,22 @@ namespace SolbeLor.SpectanoEngine.Data
 
                 if (skipCount != 0)
                 {
-                    // The end points added here are the original instances; those added in the
-                    // loop are clones.
-                    result.Add(this.fdsDataTable[0]);
+                    // All points are clones, so the originals keep their ParentCurve.
+                    result.Add(this.fdsDataTable[0].Clone() as FdsCurveValue);
                 }
 
-                for (int i = skipCount / 2; i < this.Count; i += difference)
+                for (int i = skipCount / 2; i < this.Count && result.Count < numberOfPoints - (skipCount != 0 ? 1 : 0); i += difference)
                 {
+                    if (skipCount != 0 && i == 0)
+                    {
+                        continue;
+                    }
                     result.Add(this.fdsDataTable[i].Clone() as FdsCurveValue);
                 }
 
                 if (skipCount != 0)
                 {
-                    result.Add(this.fdsDataTable[this.fdsDataTable.Count - 1]);
+                    result.Add(this.fdsDataTable[this.fdsDataTable.Count - 1].Clone() as FdsCurveValue);
                 }
 
                 return result;
@@ -1035,7 +1039,7 @@ namespace SolbeLor.SpectanoEngine.Data
             int from = fdsDataTable.FindIndex(cv => cv.Frequency >= fromFrequency);
             int to = fdsDataTable.FindLastIndex(cv => cv.Frequency <= toFrequency);
             IEnumerable<Complex> selection = fdsDataTable.Select(cv => cv.ComplexValue);
-            for (int i = from; i < to; i++)
+            for (int i = from; from >= 0 && i <= to; i++)
             {
                 newPoints[i].ComplexValue = Averaging.Average(selection, i, smoothingValue, true);
             }
