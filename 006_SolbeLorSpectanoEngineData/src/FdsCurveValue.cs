@@ -207,7 +207,7 @@ namespace SolbeLor.SpectanoEngine.Data
 		/// </summary>
 		public double C1
 		{
-			set { this.value.Real = value; if (this.ValueType == CurveValueType.Epsilon) this.value.Imag /= GetC0(); this.ValueType = CurveValueType.ComplexC; }
+			set { this.value.Real = value; if (this.ValueType == CurveValueType.Epsilon) this.value.Imag *= GetC0(); this.ValueType = CurveValueType.ComplexC; }
 			get { return this.ComplexC.Real; }
 		}
 		/// <summary>
@@ -215,7 +215,7 @@ namespace SolbeLor.SpectanoEngine.Data
 		/// </summary>
 		public double C2
 		{
-			set { this.value.Imag = value; if (this.ValueType == CurveValueType.Epsilon) this.value.Real /= GetC0();  }
+			set { this.value.Imag = value; if (this.ValueType == CurveValueType.Epsilon) this.value.Real *= GetC0(); this.ValueType = CurveValueType.ComplexC; }
 			get { return this.ComplexC.Imag; }
 		}
 		/// <summary>
@@ -331,7 +331,7 @@ namespace SolbeLor.SpectanoEngine.Data
 		public static implicit operator FdsCurveValue(FDSResultPoint p)
 		{
 			// A point converted from a result point is marked as a measurement.
-			return new FdsCurveValue(p.Frequency, p.Real, p.Imag, FdsCurveValue.CurveValueType.ComplexC) { ValueSource = CurvePointSource.Measurement };
+			return new FdsCurveValue(p.Frequency, p.Real, -p.Imag, FdsCurveValue.CurveValueType.ComplexC) { ValueSource = CurvePointSource.Measurement };
 		}
 		/*==================================================*/
 		public override string ToString()
