@@ -22,7 +22,7 @@ namespace SolbeLor.SpectanoEngine.Data {
 						   algorithm,
 						   lookAhead,
 						   ConversionSettings.ApplyFilterCorrection.auto,
-						   0,
+						   -1,
 						   SweepSettings.MaximumNumberOfPdcPoints,
 						   async,
 						   actionDescription,
@@ -53,7 +53,7 @@ namespace SolbeLor.SpectanoEngine.Data {
 				AveragingFilterPasses = applyAveragingFilterN,
 				FilterCorrection = applyFilterCorrection,
 			};
-			return Convert(measurement,conversionSettings,async,actionDescription);
+			return Convert(measurement,conversionSettings,async,actionDescription,currentsFrom,currentsTo);
 		}
 
 		[DiranaTestable]
@@ -179,7 +179,7 @@ namespace SolbeLor.SpectanoEngine.Data {
 			for(int i=0;i<frequencyList.Length;i++) {
 				double frequency=frequencyList[i];
 				int currentsFrom=Array.IndexOf(measurement.PolData.Times,measurement.PolData.GetNearestTime(1/frequency));
-				if(!KaufmannConverter.Convert(measurement,new [] { frequency },ConversionSettings.ApplyFilterCorrection.auto,ConversionSettings.DefaultResistanceCorrection,currentsFrom,averagingFilterN,smoothingFilterValues)) {
+				if(!KaufmannConverter.Convert(measurement,new [] { frequency },applyFilterCorrection,ConversionSettings.DefaultResistanceCorrection,currentsFrom,averagingFilterN,smoothingFilterValues)) {
 					return false;
 				}
 			}
