@@ -384,10 +384,10 @@ namespace SolbeLor.SpectanoEngine.Data
                 case 3:
                     p = a[2] - SimpleMath.Square(a[1]) / 3;
                     q = 2 * SimpleMath.Cube(a[1]) / 27 - a[1] * a[2] / 3 + a[3];
-                    // q now holds the discriminant of the depressed cubic; only a negative value,
+                    // disc holds the discriminant of the depressed cubic; only a negative value,
                     // meaning three distinct real roots, is accepted.
-                    q = SimpleMath.Cube(p / 3) + SimpleMath.Square(q / 2);
-                    if (q >= 0)
+                    double disc = SimpleMath.Cube(p / 3) + SimpleMath.Square(q / 2);
+                    if (disc >= 0)
                     {
                         return false;
                     }
