@@ -451,6 +451,10 @@ namespace SolbeLor.SpectanoEngine.Data
             {
                 tau = TimeConstants.TimeContantSet(setIndex);
                 Vector akTemp = CalculateCoefficients();
+                if (calculationCancelled)
+                {
+                    return;
+                }
                 ak = new Vector(akTemp);
                 // An empty tau means every coefficient was negative, so no model exists.
                 if (tau.Count == 0)
@@ -483,6 +487,10 @@ namespace SolbeLor.SpectanoEngine.Data
                 // s. A factor of 0 disables blocking.
                 int delaySeconds = Math.Min((int)(conversionTimespan.TotalSeconds * (double)RestartDelayFactor), MaximumRestartDelayInSeconds);
                 restartBlocked.Add(measurement, conversionEndTime + new TimeSpan(0, 0, delaySeconds));
+            }
+            if (e.Error != null)
+            {
+                calculationError = true;
             }
             if (calculationCancelled || calculationError)
             {
@@ -523,7 +531,7 @@ namespace SolbeLor.SpectanoEngine.Data
             Vector Realpart = new Vector(frequencies.Dimension);
             Vector Imaginarypart = new Vector(frequencies.Dimension);
             Vector omega = 2.0 * Math.PI * frequencies;
-            for (int i = 1; i < E.Count; i++)
+            for (int i = 1; i <= E.Count; i++)
             {
                 // (ω·τ)² per frequency. Example: τ = 100 s at 0.01 Hz gives ω ≈ 0.0628, ωτ ≈ 6.28,
                 // a square of about 39.5 and a denominator of about 40.5.
@@ -624,7 +632,7 @@ namespace SolbeLor.SpectanoEngine.Data
 
         public bool AddModelCurve()
         {
-            if (measurement.MeasurementResultList == null)
+            if (measurement.MeasurementResultList == null || frequencies.Dimension == 0)
             {
                 return false;
             }
@@ -790,21 +798,27 @@ namespace SolbeLor.SpectanoEngine.Data
 
         public static double GetLastStablePoint(Measurement measurement, double allowedDeviation)
         {
-            if (!stabilityInformation.ContainsKey(measurement))
+            lock (stabilityInformation)
             {
-                // Records stay until DisposeStatibilityInformation is called for the measurement.
-                stabilityInformation.Add(measurement, new StatibilityInformation(allowedDeviation, measurement.SwitchFrequency));
+                if (!stabilityInformation.ContainsKey(measurement))
+                {
+                    // Records stay until DisposeStatibilityInformation is called for the measurement.
+                    stabilityInformation.Add(measurement, new StatibilityInformation(allowedDeviation, measurement.SwitchFrequency));
+                }
+                StatibilityInformation info = stabilityInformation[measurement];
+                info.AddNewValues(measurement.CurveData);
+                return info.GetMinStableFrequency();
             }
-            StatibilityInformation info = stabilityInformation[measurement];
-            info.AddNewValues(measurement.CurveData);
-            return info.GetMinStableFrequency();
         }
 
         public static void DisposeStatibilityInformation(Measurement measurement)
         {
-            if (stabilityInformation.ContainsKey(measurement))
+            lock (stabilityInformation)
             {
-                stabilityInformation.Remove(measurement);
+                if (stabilityInformation.ContainsKey(measurement))
+                {
+                    stabilityInformation.Remove(measurement);
+                }
             }
         }
 
