@@ -149,6 +149,10 @@ namespace SolbeLor.SpectanoEngine.Data
 			{
 				LoggingInformationFDS = new LoggingInformationFds(logData[LoggingDataType.BeforeExecution]).Blocks;
 			}
+			else
+			{
+				LoggingInformationFDS = new LoggingInformationFds.FdsLogStruct[] {};
+			}
 		}
 	}
 }
