@@ -19,6 +19,8 @@ namespace SolbeLor.SpectanoEngine.Data
 
         private FdsCurve lastCurve;
 
+        private FdsCurve[] lastCurves = new FdsCurve[2];
+
         private List<double>[] errors = new List<double>[]
         {
             new List<double>(),
@@ -54,6 +56,7 @@ namespace SolbeLor.SpectanoEngine.Data
         {
             errors = null;
             lastCurve = null;
+            lastCurves = new FdsCurve[2];
             GC.Collect();
             errors = new List<double>[]
             {
@@ -92,15 +95,16 @@ namespace SolbeLor.SpectanoEngine.Data
                     PdcToFds.ReConvert(measurement, ConversionSettings.LookAhead.Full, 0, false);
 
                     // The first curve only sets the baseline. NaN errors are not stored.
-                    if (lastCurve != null)
+                    if (lastCurves[i] != null)
                     {
-                        double error = FdsCurves.CalculateError(lastCurve, measurement.CurveData);
+                        double error = FdsCurves.CalculateError(lastCurves[i], measurement.CurveData);
                         if (!double.IsNaN(error))
                         {
                             errors[i].Add(error);
                         }
                     }
                     lastCurve = measurement.CurveData;
+                    lastCurves[i] = lastCurve;
                     measurement.CurveData = null;
                     measurement = null;
 
@@ -212,7 +216,7 @@ namespace SolbeLor.SpectanoEngine.Data
 
         public double AverageTargetReached()
         {
-            if (errors.Length < this.observeSteps / 2)
+            if (errors.All(e => e.Count == 0) || errors.Any(e => e.Count > 0 && e.Count < this.observeSteps / 2))
             {
                 return 0;
             }
