@@ -192,12 +192,9 @@ namespace SolbeLor.SpectanoEngine.Data
         {
             get
             {
-                // Rebuilt only when the number of entries differs from the cached length. Callers
-                // receive the cached array itself, not a copy.
-                if (timesCached == null || timesCached.Length != pdcDataTable.Count)
-                {
-                    timesCached = pdcDataTable.Keys.ToArray();
-                }
+                // Rebuilt from the table on every call, since keys can change without a change in
+                // count. Callers receive the cached array itself, not a copy.
+                timesCached = pdcDataTable.Keys.ToArray();
 
                 return timesCached;
             }
@@ -905,7 +902,7 @@ namespace SolbeLor.SpectanoEngine.Data
             List<Interval> noisyAreaQuantities = new List<Interval>();
             Interval currentInterval = null;
 
-            for (int i = 1; i < noisyAreas.Count; i++)
+            for (int i = 0; i < noisyAreas.Count; i++)
             {
                 // Each flagged time is widened by half the interval size on both sides and snapped
                 // to the next existing sample. Past the end, GetNearestTime gives −1 and EndTime
@@ -1199,7 +1196,7 @@ namespace SolbeLor.SpectanoEngine.Data
                         return pdcDataTable[times[0]];
                     }
 
-                    double t1 = times[k], t2 = times[k + 1];
+                    double t1 = times[k - 1], t2 = times[k];
                     double lambda = (t - t1) / (t2 - t1);
                     return Averaging.WeightedAverage(pdcDataTable[t1], pdcDataTable[t2], lambda, false);
                 }
