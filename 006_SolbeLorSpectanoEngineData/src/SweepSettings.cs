@@ -115,8 +115,9 @@ namespace SolbeLor.SpectanoEngine.Data
           samplingPoints.Add(new ValueWithUnit(Math.Round(mp.Frequency, 7), "Hz"));
         samplingPoints.Sort();
         samplingPoints.Reverse();
-        startFrequency = samplingPoints[0];
-        stopFrequency = samplingPoints[samplingPoints.Count - 1];
+        startFrequency = samplingPoints[0].Clone() as ValueWithUnit;
+        stopFrequency = samplingPoints[samplingPoints.Count - 1].Clone() as ValueWithUnit;
+        switchToPdc = new ValueWithUnit(switchFrequency, "Hz");
       }
       #endregion
       #region Public properties
@@ -369,7 +370,7 @@ namespace SolbeLor.SpectanoEngine.Data
           //otherwise round off the total number of decades, to calculate
           //a number of decades which will describe the frequency range,
           //so that decades will be equidistant
-          decimal decadeStepSize = logTotal / totalRangeInDecades;
+          decimal decadeStepSize = totalRangeInDecades == 0 ? 1 : logTotal / totalRangeInDecades;
           decimal step = (decimal)decadeStepSize / (decimal)pointsPerDecade;
           // The threshold sits a tenth of a step above logStart so that decimal rounding in the
           // accumulated p still yields a last point at the start frequency. For example, 5000 Hz
@@ -660,7 +661,7 @@ namespace SolbeLor.SpectanoEngine.Data
         // Fields marked OptionalField may be missing from a serialized stream. Field initializers
         // don't run during deserialization, so a missing start frequency is null here and is
         // replaced with 5 kHz. A missing depolarizationTime stays 0.
-        if (startFrequency == null) startFrequency = MaximumFrequency;
+        if (startFrequency == null) startFrequency = MaximumFrequency.Clone() as ValueWithUnit;
       }
 
       private static List<ValueWithUnit> defaultSamplingPoints;
@@ -677,6 +678,11 @@ namespace SolbeLor.SpectanoEngine.Data
         newSettings.samplingPoints.Clear();
         foreach (ValueWithUnit v in samplingPoints)
           newSettings.samplingPoints.Add(new ValueWithUnit(v.Value, v.Unit));
+        newSettings.startFrequency = startFrequency.Clone() as ValueWithUnit;
+        newSettings.stopFrequency = stopFrequency.Clone() as ValueWithUnit;
+        newSettings.switchToPdc = (switchToPdc == null ? null : switchToPdc.Clone()) as ValueWithUnit;
+        newSettings.depolarizationTime = depolarizationTime;
+        newSettings.sameDepolarizationAsPolarizationTime = sameDepolarizationAsPolarizationTime;
         return newSettings;
       }
 
