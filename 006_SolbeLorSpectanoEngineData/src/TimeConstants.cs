@@ -42,8 +42,8 @@ namespace SolbeLor.SpectanoEngine.Data {
 			double step=rangeElement.Attributes["step"].Value.ToDouble();
 			// Step must be positive. Accumulated steps can miss the end value, so it is appended
 			// below. For 1 to 2 step 0.3 the set is 1, 1.3, 1.6, 1.9, 2.
-			for(double d=from;d<=to;d+=step) {
-				list.Add(d);
+			for(decimal d=(decimal)from;d<=(decimal)to;d+=(decimal)step) {
+				list.Add((double)d);
 			}
 			if(!list.Contains(to)) list.Add(to);
 		}
