@@ -142,7 +142,18 @@ namespace SolbeLor.SpectanoEngine.Engine
             }
             set
             {
+                if (fdsCalibrationInfo != null)
+                {
+                    fdsCalibrationInfo.PropertyChanged -= fdsCalibrationInfo_PropertyChanged;
+                }
+
                 fdsCalibrationInfo = value;
+
+                if (fdsCalibrationInfo != null)
+                {
+                    fdsCalibrationInfo.PropertyChanged += fdsCalibrationInfo_PropertyChanged;
+                }
+
                 RaisePropertyChanged("FdsCalibrationInfo");
             }
         }
@@ -159,7 +170,18 @@ namespace SolbeLor.SpectanoEngine.Engine
             }
             set
             {
+                if (pdcCalibrationInfo != null)
+                {
+                    pdcCalibrationInfo.PropertyChanged -= pdcCalibrationInfo_PropertyChanged;
+                }
+
                 pdcCalibrationInfo = value;
+
+                if (pdcCalibrationInfo != null)
+                {
+                    pdcCalibrationInfo.PropertyChanged += pdcCalibrationInfo_PropertyChanged;
+                }
+
                 RaisePropertyChanged("PdcCalibrationInfo");
             }
         }
@@ -173,7 +195,18 @@ namespace SolbeLor.SpectanoEngine.Engine
             }
             set
             {
+                if (outputCalibration != null)
+                {
+                    outputCalibration.PropertyChanged -= outputCalibration_PropertyChanged;
+                }
+
                 outputCalibration = value;
+
+                if (outputCalibration != null)
+                {
+                    outputCalibration.PropertyChanged += outputCalibration_PropertyChanged;
+                }
+
                 RaisePropertyChanged("OutputCalibration");
             }
         }
@@ -249,7 +282,18 @@ namespace SolbeLor.SpectanoEngine.Engine
             }
             set
             {
+                if (internalCalibration != null)
+                {
+                    internalCalibration.PropertyChanged -= internalCalibration_PropertyChanged;
+                }
+
                 internalCalibration = value;
+
+                if (internalCalibration != null)
+                {
+                    internalCalibration.PropertyChanged += internalCalibration_PropertyChanged;
+                }
+
                 RaisePropertyChanged("InternalMeasurementCalibration");
             }
         }
@@ -265,7 +309,7 @@ namespace SolbeLor.SpectanoEngine.Engine
             set
             {
                 pdcCalibration[0] = value;
-                RaisePropertyChanged("PdcCalibration");
+                RaisePropertyChanged("PdcCalibrationCH1");
             }
         }
 
@@ -279,7 +323,7 @@ namespace SolbeLor.SpectanoEngine.Engine
             set
             {
                 pdcCalibration[1] = value;
-                RaisePropertyChanged("PdcCalibration");
+                RaisePropertyChanged("PdcCalibrationCH2");
             }
         }
         #endregion
@@ -296,6 +340,7 @@ namespace SolbeLor.SpectanoEngine.Engine
                 this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
 
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
         #endregion
     }
