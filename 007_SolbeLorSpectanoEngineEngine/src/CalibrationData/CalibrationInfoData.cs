@@ -103,9 +103,9 @@ namespace SolbeLor.SpectanoEngine.Engine.CalibrationData
         {
             get
             {
-                // The DateTime constructor throws ArgumentOutOfRangeException for a day past the
-                // end of the month, e.g. month 2 with day 30.
-                return new DateTime(year, month, day);
+                // A day past the end of the month, e.g. month 2 with day 30, reads as the month's
+                // last day.
+                return new DateTime(year, month, Math.Min(day, DateTime.DaysInMonth(year, month)));
             }
             set
             {
