@@ -203,8 +203,8 @@ namespace SolbeLor.SpectanoEngine.Engine.CalibrationData
 
 
         /// <summary>
-        /// The target receives this array instance itself, so later CorrectionFactorN edits through
-        /// either object show in both. The fields are written directly, so the target raises no
+        /// The target receives a copy of this array, so later CorrectionFactorN assignments through
+        /// either object do not affect the other. The fields are written directly, so the target raises no
         /// PropertyChanged. Returns false for null or another type.
         /// </summary>
         public bool CopyTo(ICalibrationData data)
@@ -213,7 +213,7 @@ namespace SolbeLor.SpectanoEngine.Engine.CalibrationData
             if (targetData == null)
                 return false;
 
-            targetData.correctionFactors = this.correctionFactors;
+            targetData.correctionFactors = (CorrectionFactor[])this.correctionFactors.Clone();
             targetData.gain = this.gain;
             targetData.offset = this.offset;
             return true;
