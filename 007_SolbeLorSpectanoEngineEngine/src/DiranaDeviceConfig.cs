@@ -146,14 +146,16 @@ namespace SolbeLor.SpectanoEngine.Engine
             diranaDeviceData.Calibration.PdcCalibrationCH2 = Calibration.PdcCalibrationCH2;
             diranaDeviceData.MainCalibration = MainCalibration;
             diranaDeviceData.PdcCalibration = PdcCalibration;
-            // DeviceStatus must be non-null here, which a file written from a device with a null
-            // status would not satisfy.
-            diranaDeviceData.Status.SetStatus(DeviceStatus.ToStatus());
+            // A file written from a device with a null status carries no DeviceStatus, so the
+            // device status is then left as it is.
+            if (DeviceStatus != null)
+                diranaDeviceData.Status.SetStatus(DeviceStatus.ToStatus());
             if(excludeResults == false)
             {
-                // MeasurementResults is converted without a null check, so results may only be
-                // included when the file holds them.
-                diranaDeviceData.Results.SetResults(MeasurementResults.ToMeasurementResults());
+                // MeasurementResults is converted only when the file holds them; otherwise the
+                // device results are left as they are.
+                if (MeasurementResults != null)
+                    diranaDeviceData.Results.SetResults(MeasurementResults.ToMeasurementResults());
                 IPlaybackDataProvider pdp = diranaDeviceData as IPlaybackDataProvider;
                 if (pdp != null)
                 {
