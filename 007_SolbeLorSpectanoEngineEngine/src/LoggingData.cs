@@ -138,7 +138,9 @@ namespace SolbeLor.SpectanoEngine.Engine
 
 		internal void AppendDataFromMessage(LoggingInfoMessage loggingInfoMessage)
 		{
+			int oldLength = rawData.Length;
 			Array.Resize(ref rawData, rawData.Length + loggingInfoMessage.Data.Length);
+			Array.Copy(loggingInfoMessage.Data, 0, rawData, oldLength, loggingInfoMessage.Data.Length);
 		}
 
 		internal void SetLoggingInfoFromMessage(LoggingInfoMessage loggingInfoMessageData)
