@@ -26,8 +26,8 @@ namespace SolbeLor.SpectanoEngine.Engine
         private ConfigurationLogStruct configPc;
 
         /// <summary>
-        /// Stays null when the constructor received no bytes, so reading IsSequencevalid then would
-        /// fail on the null array.
+        /// Stays null when the constructor received no bytes, and IsSequencevalid then treats it as
+        /// an empty array.
         /// </summary>
         private PdcValueLogStruct[] valuesPc;
 
@@ -104,7 +104,7 @@ namespace SolbeLor.SpectanoEngine.Engine
                 {
                     // The check runs only once, because the arrays are not changed after
                     // construction.
-                    int l = this.valuesPc.Length;
+                    int l = this.valuesPc == null ? 0 : this.valuesPc.Length;
                     this.isSequenceValid = true;
                     for (int i = 0; i < l; i++)
                     {
