@@ -518,6 +518,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.New
                 // The header must be parsed first, because its data type byte chooses the struct
                 // type for the data block.
                 messageStructure.Header = (CalibrationMessageStructureHeader)EngineHelper.SetStructureBytes(calibrationMessageStructureHeaderBytes, messageStructure.Header.GetType());// stuct type
+                dataType = (Calibration.DataType)messageStructure.Header.CalibrationDataType;
 
                 // Reads the data block from bytes 6–507. The received CRC is taken from bytes
                 // 510–511 and is not compared with a computed one here.
