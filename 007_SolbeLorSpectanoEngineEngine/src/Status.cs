@@ -27,6 +27,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         [System.ComponentModel.TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
         public class RuntimeStatus : System.ComponentModel.INotifyPropertyChanged
         {
+            [field: NonSerialized]
             public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
             private int runtimeStatus;
