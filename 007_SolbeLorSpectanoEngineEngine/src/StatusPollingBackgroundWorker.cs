@@ -96,8 +96,8 @@ namespace SolbeLor.SpectanoEngine.Engine
                             else
                             {
                                 EngineLogging.WriteError("StatusPollingBackgroundWorker.DoWork: Status polling failed!");
-                                // Throwing ends the loop; the catch below only traces it, and
-                                // WorkCompleted then marks the device offline.
+                                // Throwing ends the loop; the catch below traces and rethrows it,
+                                // and WorkCompleted then reports the error and marks the device offline.
                                 throw new Exception("Status polling failed.");
                             }
                         }
@@ -151,6 +151,7 @@ namespace SolbeLor.SpectanoEngine.Engine
             catch (Exception exception)
             {
                 Trace.WriteLine("statusPollingWorker_DoWork in the Catch Block: CancellationPending = " + exception);
+                throw;
             }
             finally
             {
@@ -170,8 +171,8 @@ namespace SolbeLor.SpectanoEngine.Engine
             }
             else if (task.Exception != null || task.IsFaulted)
             {
-                // DoWork catches its own exceptions, so this branch only runs if the task itself
-                // faulted.
+                // DoWork traces and rethrows its exceptions, so this branch runs when polling
+                // failed or the task itself faulted.
                 EngineLogging.WriteError("StatusPollingBackgroundWorker.WorkCompleted: " + task.Exception.Message + " Status: " + Device.DeviceStatus.GetStatusString());
 
                 // The polling-error handler runs on its own task so that completion is not blocked
