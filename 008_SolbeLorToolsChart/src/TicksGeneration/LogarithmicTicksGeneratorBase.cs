@@ -79,6 +79,15 @@ namespace SolbeLor.Tools.Chart.TicksGeneration {
         public virtual void Dispose() {
             // The stored handler stays null until the axes are initialized.
             this.Chart.ScaleTypeChanged?.Remove(this.scaleTypeChangedHandler);
+            this.Chart.Chart.Loaded -= this.Chart_Loaded;
+            foreach(AxisX item in this.Chart.View.XAxes.ToArray()) {
+                item.RangeChanged -= this.RangeChanged;
+                item.FormatValueLabel -= this.FormatValueLabel;
+            }
+            foreach(AxisY item in this.Chart.View.YAxes.ToArray()) {
+                item.RangeChanged -= this.RangeChanged;
+                item.FormatValueLabel -= this.FormatValueLabel;
+            }
         }
 
         /// <summary>
@@ -118,10 +127,12 @@ namespace SolbeLor.Tools.Chart.TicksGeneration {
                     this.BeginChartUpdate();
                 }
 
+                this.Chart.ScaleTypeChanged?.Remove(this.scaleTypeChangedHandler);
                 this.scaleTypeChangedHandler = new GlobalEventHandler<EventArgs<AxisXYBase>>(this, this.ScalingTypeChanged, 100, false);
                 this.Chart.ScaleTypeChanged.Subscribe(this.scaleTypeChangedHandler);
 
                 //X
+                this.Chart.View.XAxes[0].RangeChanged -= this.RangeChanged;
                 this.Chart.View.XAxes[0].RangeChanged += this.RangeChanged;
 
                 // Removing the handler before adding it keeps it attached at most once.
@@ -139,6 +150,7 @@ namespace SolbeLor.Tools.Chart.TicksGeneration {
                 foreach(AxisY item in this.Chart.View.YAxes.ToArray()) {
                     this.nonCustomDeltas[item] = item.DeltaMajorTick();
 
+                    item.RangeChanged -= this.RangeChanged;
                     item.RangeChanged += this.RangeChanged;
                     item.FormatValueLabel -= this.FormatValueLabel;
                     if(item.ScaleType != ScaleType.Logarithmic) {
