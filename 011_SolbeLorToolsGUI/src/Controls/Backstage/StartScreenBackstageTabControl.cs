@@ -59,6 +59,11 @@ namespace SolbeLor.Tools.GUI.Controls.Backstage
             TitleBar.MouseMove += (s, e) =>
             {
                 Window? window = Window.GetWindow(this);
+                if (e.LeftButton != System.Windows.Input.MouseButtonState.Pressed)
+                {
+                    isDragging = false;
+                }
+
                 if (!isDragging || window?.WindowState != WindowState.Maximized)
                 {
                     return;
