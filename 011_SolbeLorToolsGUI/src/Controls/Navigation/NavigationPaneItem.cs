@@ -201,7 +201,10 @@ namespace SolbeLor.Tools.GUI.Controls.Navigation
             // the previous item.
             if (item.Content == null && item.Items.Count <= 0)
             {
-                ChangeSelection(previousSelection);
+                if (previousSelection != null)
+                {
+                    ChangeSelection(previousSelection);
+                }
                 return;
             }
             
