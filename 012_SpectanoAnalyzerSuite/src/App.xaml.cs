@@ -197,7 +197,7 @@ namespace SpectanoAnalyzerSuite
 
             // The key must be set before telemetry is initialized or asked about.
             TelemetrySettings.Default.InstrumentationKey = AppSettings.Default.ReleaseInstrumentationKey;
-            await InitializeTelemetryAsync().ConfigureAwait(false);
+            await InitializeTelemetryAsync().ConfigureAwait(true);
 
             await OpenFileAsync(fileName, backupFile).ConfigureAwait(true);
         }
@@ -399,8 +399,8 @@ namespace SpectanoAnalyzerSuite
 
             // Test cell plugins load before export plugins, and PluginsLoaded is raised only after
             // both groups.
-            await LoadPluginsAsync<TestCellPluginAttribute>(status).ConfigureAwait(false);
-            await LoadPluginsAsync<ExportPluginAttribute>(status).ConfigureAwait(false);
+            await LoadPluginsAsync<TestCellPluginAttribute>(status).ConfigureAwait(true);
+            await LoadPluginsAsync<ExportPluginAttribute>(status).ConfigureAwait(true);
 
             PluginsLoaded.Raise(this);
         }
