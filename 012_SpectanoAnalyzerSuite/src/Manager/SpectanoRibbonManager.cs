@@ -547,12 +547,13 @@ namespace SpectanoAnalyzerSuite.Manager
 
             openActionButton.Command = FileCommands.OpenFile;
 
-            // The open button is placed only through the quick access toolbar, not in a ribbon
-            // group.
+            // The open button is placed in the open group and on the quick access toolbar.
             AddToQuickAccess(openActionButton);
 
             var openGroup = new RibbonGroupBox { Header = string.Empty };
             TabFile.Groups.Add(openGroup);
+
+            openGroup.Items.Add(openActionButton);
 
             var saveActionButton = new Button
             {
