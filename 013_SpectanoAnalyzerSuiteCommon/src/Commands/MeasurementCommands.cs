@@ -1070,9 +1070,9 @@ namespace SpectanoAnalyzerSuite.Common.Commands
             }
 
             // device needs to contain data
-            if (spectanoApp.GlobalDataManager.MeasurementSuite.MeasurementTaskHandler.CurrentDeviceStatus.HasData())
+            if (!spectanoApp.GlobalDataManager.MeasurementSuite.MeasurementTaskHandler.CurrentDeviceStatus.HasData())
             {
-                return true;
+                return false;
             }
 
             // The busy-device check is skipped here, so only an executing run blocks loading.
