@@ -127,7 +127,10 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
       {
         // Each item is run with notify false, and a single notification for all traces is fired
         // afterwards.
-        meas.ForEach(m => CalibrateMeasurement(m, false, calibrateFdsValues, calibratePdcValues));
+        lock (calibrationLock)
+          {
+          meas.ForEach(m => CalibrateMeasurement(m, false, calibrateFdsValues, calibratePdcValues));
+          }
       }).ConfigureAwait(false);
 
       // ConfigureAwait(false) means this notification can fire off the UI thread.
@@ -584,7 +587,10 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
         return;
         }
 
-      CalibratePolarizationValue(activeMeasurement, point, point.Result.Time);
+      lock (calibrationLock)
+        {
+        CalibratePolarizationValue(activeMeasurement, point, point.Result.Time);
+        }
       }
 
     private void AddOrReplaceDepolarizationPointsToCalibratedValues(PdcMeasurementResult point)
@@ -596,7 +602,10 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
         return;
         }
 
-      CalibrateDepolarizationValue(activeMeasurement, point, point.Result.Time);
+      lock (calibrationLock)
+        {
+        CalibrateDepolarizationValue(activeMeasurement, point, point.Result.Time);
+        }
       }
 
     private void AddOrReplaceFdsPointsToCalibratedValues(FdsMeasurementResult point)
@@ -608,7 +617,10 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
         return;
         }
 
-      CalibrateFdsValue(activeMeasurement, point, point.Result.Frequency);
+      lock (calibrationLock)
+        {
+        CalibrateFdsValue(activeMeasurement, point, point.Result.Frequency);
+        }
       }
 
     private bool CheckForBothAirReferenceMeasurements(Measurement measurement)
@@ -705,6 +717,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
     private AirReferenceMeasurements airReferenceMeasurements;
 
     private readonly List<IDisposable> valueChangedSubscribers = new List<IDisposable>();
+
+    private readonly object calibrationLock = new object();
 
     #endregion
     }
