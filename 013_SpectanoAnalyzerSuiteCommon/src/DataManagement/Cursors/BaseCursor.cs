@@ -108,6 +108,11 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Cursors
         /// </summary>
         private Measurement measurement;
 
+        /// <summary>
+        /// Removes the polarization index handler from the raw values it was added to.
+        /// </summary>
+        private Action detachRawValuesHandler;
+
         #endregion
 
         #region Property definitions
@@ -567,9 +572,12 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Cursors
             PdcValues = measurement?.Trace?.CorrectedValues?.PolarizationValues;
             PolarizationIndex = measurement?.Trace?.RawValues?.PolarizationIndex;
             // The handler keeps PolarizationIndex in step when the raw values recompute it.
+            detachRawValuesHandler?.Invoke();
+            detachRawValuesHandler = null;
             if (measurement?.Trace?.RawValues != null)
             {
-                measurement.Trace.RawValues.PropertyChanged += (sender, args) =>
+                var rawValues = measurement.Trace.RawValues;
+                PropertyChangedEventHandler rawValuesHandler = (sender, args) =>
                 {
                     if (args.PropertyName == nameof(TraceValues.PolarizationIndex))
                     {
@@ -577,6 +585,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Cursors
                         PolarizationIndex = measurement.Trace?.RawValues?.PolarizationIndex;
                     }
                 };
+                rawValues.PropertyChanged += rawValuesHandler;
+                detachRawValuesHandler = () => rawValues.PropertyChanged -= rawValuesHandler;
             }
 
             DpdcValues = measurement?.Trace?.CorrectedValues?.DepolarizationValues;
