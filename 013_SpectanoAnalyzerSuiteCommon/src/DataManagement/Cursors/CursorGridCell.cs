@@ -328,6 +328,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Cursors
             // cell then shows no value, even before the column is checked.
             if (!this.lowerTestPoint.HasValue || !this.upperTestPoint.HasValue)
             {
+                this.AsString = null;
                 this.Value = null;
                 return;
             }
@@ -498,9 +499,12 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Cursors
         private void UpdatePdcIpolValues(bool usePdc = true)
         {
             this.Value = GetPdcResultValue(usePdc);
-            // On a missing value, the previous formatter and display resolution stay as they were.
+            // On a missing value, the formatter is cleared and the display resolution stays as it was.
             if (!this.Value.HasValue)
+            {
+                this.AsString = null;
                 return;
+            }
 
             this.DisplayResolution = this.column.DisplayResolution;
             if (this.Value.HasValue && this.column.FormatString.Length > 0)
