@@ -119,11 +119,11 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             if (testCellSettingsId == null || testCellSettingsId == Guid.Empty)
                 return false;
 
-            // A settings id that matches no cell makes GetTestCellType return null, so reading Id
-            // here throws; the same holds for the other type checks. The lookup also runs twice
-            // when the first comparison fails. DSH100 cells count as disk type, so IsDiskType is
-            // true for both kinds.
-            return GetTestCellType(testCellSettingsId).Id == CommonDefinitions.DiskElectrodesPluginId || GetTestCellType(testCellSettingsId).Id == CommonDefinitions.Dsh100ElectrodesPluginId;
+            // A settings id that matches no cell makes GetTestCellType return null, which is
+            // answered with false; the same holds for the other type checks. DSH100 cells count
+            // as disk type, so IsDiskType is true for both kinds.
+            var type = GetTestCellType(testCellSettingsId);
+            return type != null && (type.Id == CommonDefinitions.DiskElectrodesPluginId || type.Id == CommonDefinitions.Dsh100ElectrodesPluginId);
         }
 
         /// <summary>
@@ -136,7 +136,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             if (testCellSettingsId == null || testCellSettingsId == Guid.Empty)
                 return false;
 
-            return GetTestCellType(testCellSettingsId).Id == CommonDefinitions.Dsh100ElectrodesPluginId;
+            var type = GetTestCellType(testCellSettingsId);
+            return type != null && type.Id == CommonDefinitions.Dsh100ElectrodesPluginId;
         }
 
         /// <summary>
@@ -147,7 +148,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             if (testCellSettingsId == null || testCellSettingsId == Guid.Empty)
                 return false;
 
-            return GetTestCellType(testCellSettingsId).Id == CommonDefinitions.OthersPluginId;
+            var type = GetTestCellType(testCellSettingsId);
+            return type != null && type.Id == CommonDefinitions.OthersPluginId;
         }
 
         /// <summary>
@@ -158,7 +160,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             if (testCellSettingsId == null || testCellSettingsId == Guid.Empty)
                 return false;
 
-            return GetTestCellType(testCellSettingsId).Id == CommonDefinitions.CylindricalElectrodesPluginId;
+            var type = GetTestCellType(testCellSettingsId);
+            return type != null && type.Id == CommonDefinitions.CylindricalElectrodesPluginId;
         }
 
         /// <summary>
@@ -198,9 +201,11 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
                 return Enumerable.Empty<ITestCell<ITestCellSettings>>();
 
             // search for test cell settings
+            var cells = TestCells.FirstOrDefault(t => t.Key.Id.Equals(testCellTypeId)).Value;
+            if (cells == null)
+                return Enumerable.Empty<ITestCell<ITestCellSettings>>();
             return
-                TestCells.FirstOrDefault(t => t.Key.Id.Equals(testCellTypeId))
-                    .Value
+                cells
                     .Where(c => c.IsCoated == isCoated && c.HasGuardRing == hasGuardRing);
 
         }
