@@ -571,28 +571,35 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Traces
         /// <summary>
         /// Each assignment goes through its setter, so it is ordered against the partner's value at
         /// that moment and raises its own notifications. Null values in range clear the matching
-        /// ends. The parametric max is assigned before its min.
+        /// ends. The max of a pair is assigned first when the new min is not below the current max.
         /// </summary>
         public void SetRange(AxisSettings range)
         {
-            Xmin = range.Xmin;
-            Xmax = range.Xmax;
+            SetOrdered(range.Xmin, range.Xmax, Xmax, v => Xmin = v, v => Xmax = v);
 
-            XminLog = range.XminLog;
-            XmaxLog = range.XmaxLog;
+            SetOrdered(range.XminLog, range.XmaxLog, XmaxLog, v => XminLog = v, v => XmaxLog = v);
 
-            Ymin = range.Ymin;
-            Ymax = range.Ymax;
-            YminLog = range.YminLog;
-            YmaxLog = range.YmaxLog;
+            SetOrdered(range.Ymin, range.Ymax, Ymax, v => Ymin = v, v => Ymax = v);
+            SetOrdered(range.YminLog, range.YmaxLog, YmaxLog, v => YminLog = v, v => YmaxLog = v);
 
-            YminRight = range.YminRight;
-            YmaxRight = range.YmaxRight;
-            YminRightLog = range.YminRightLog;
-            YmaxRightLog = range.YmaxRightLog;
+            SetOrdered(range.YminRight, range.YmaxRight, YmaxRight, v => YminRight = v, v => YmaxRight = v);
+            SetOrdered(range.YminRightLog, range.YmaxRightLog, YmaxRightLog, v => YminRightLog = v, v => YmaxRightLog = v);
 
-            ParametricParameterMax = range.ParametricParameterMax;
-            ParametricParameterMin = range.ParametricParameterMin;
+            SetOrdered(range.ParametricParameterMin, range.ParametricParameterMax, ParametricParameterMax, v => ParametricParameterMin = v, v => ParametricParameterMax = v);
+        }
+
+        private static void SetOrdered(double? min, double? max, double? currentMax, Action<double?> setMin, Action<double?> setMax)
+        {
+            if (min >= currentMax)
+            {
+                setMax(max);
+                setMin(min);
+            }
+            else
+            {
+                setMin(min);
+                setMax(max);
+            }
         }
         
         /// <summary>
