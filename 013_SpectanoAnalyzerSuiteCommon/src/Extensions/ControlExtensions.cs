@@ -20,7 +20,7 @@ namespace SpectanoAnalyzerSuite.Common.Extensions
 		public static bool IsMouseOverAdditionalItems(this SpectanoAnalyzerSuite.NavigationPane.Controls.NavigationPane navigationPane)
 		{
 			var directlyOverElement = Mouse.DirectlyOver;
-			return navigationPane.AdditionalItems.Any(item => directlyOverElement.Equals(item));
+			return directlyOverElement != null && navigationPane.AdditionalItems.Any(item => directlyOverElement.Equals(item));
 		}
 
 		/// <summary>
