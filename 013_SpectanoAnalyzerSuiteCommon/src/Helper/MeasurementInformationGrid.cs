@@ -90,6 +90,13 @@ namespace SpectanoAnalyzerSuite.Common.Helper
         /// </summary>
         public void Clear()
         {
+            if (Rows != null)
+            {
+                foreach (var row in Rows)
+                {
+                    row.Dispose();
+                }
+            }
             Rows?.Clear();
         }
 
