@@ -284,8 +284,8 @@ namespace SpectanoAnalyzerSuite.Common.Settings
 
         /// <summary>
         /// The stored range comes first. For non-Nyquist views, missing ends are filled from the
-        /// sweep defaults. The check uses DataResultView, while the defaults use the resultView
-        /// argument, so a non-sweep resultView can throw here. Null axisSettings gives null for
+        /// sweep defaults. The check and the defaults both use the resultView
+        /// argument. Null axisSettings gives null for
         /// both ends before any fallback.
         /// </summary>
         public Tuple<double?, double?> GetDefaultX(AxisSettings axisSettings, ResultView resultView)
@@ -293,7 +293,7 @@ namespace SpectanoAnalyzerSuite.Common.Settings
             var xMin = axisSettings?.CalculateXMin(axisSettings.XAxisResultScale);
             var xMax = axisSettings?.CalculateXMax(axisSettings.XAxisResultScale);
 
-            if (!DataResultView.IsOfTypeNyquist())
+            if (!resultView.IsOfTypeNyquist())
             {
                 Tuple<double?, double?> sweepSettings = GetDefaultSweepSettings(resultView);
                 if (xMin == null) xMin = sweepSettings.Item1;
