@@ -211,7 +211,7 @@ namespace SpectanoAnalyzerSuite.Common.Settings
 
         public Measurement Clone()
         {
-            // Settings and Trace must both be non-null, because both are cloned unconditionally.
+            // Settings must be non-null, because it is cloned unconditionally; Trace is optional.
             return new Measurement()
                        {
                            MeasurementName = MeasurementName,
@@ -220,7 +220,7 @@ namespace SpectanoAnalyzerSuite.Common.Settings
                            MeasurementSequenceIdInDevice = MeasurementSequenceIdInDevice,
                            IsCompleted = IsCompleted,
                            Settings = Settings.Clone(),
-                           Trace = Trace.Clone()
+                           Trace = Trace?.Clone()
                        };
         }
 
