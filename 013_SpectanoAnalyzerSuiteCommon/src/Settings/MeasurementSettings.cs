@@ -448,7 +448,7 @@ namespace SpectanoAnalyzerSuite.Common.Settings
         /// Gets the minimum temperature in kelvin
         /// </summary>
         [XmlIgnore]
-        public double MinimumTemperature => -273.15.CelsiusToKelvin();
+        public double MinimumTemperature => (-273.15).CelsiusToKelvin();
 
         /// <summary>
         /// Gets the maximum temperature in kelvin
@@ -693,9 +693,10 @@ namespace SpectanoAnalyzerSuite.Common.Settings
             VacuumCapacitanceBase selectedVacuumCapacitance)
         {
             // Same rules as CloneSampleThicknesses: this dictionary is cleared and refilled, an
-            // empty source gets the selected item added to it, and the last copy of the selected
-            // type is returned, or null.
+            // empty source gets the selected item added to it, and the copy of the selected object
+            // is returned, else the last copy of the selected type, or null.
             VacuumCapacitanceBase selected = null;
+            var exactMatch = false;
             vacuumCapacitances.Clear();
 
             if (!vacuumCapacitanceToBeCloned.Any() && selectedVacuumCapacitance != null)
@@ -710,7 +711,12 @@ namespace SpectanoAnalyzerSuite.Common.Settings
             {
                 var clone = keyType.Value.Clone();
 
-                if (selectedVacuumCapacitance != null && clone.GetType() == selectedVacuumCapacitance.GetType())
+                if (selectedVacuumCapacitance != null && ReferenceEquals(keyType.Value, selectedVacuumCapacitance))
+                {
+                    selected = clone;
+                    exactMatch = true;
+                }
+                else if (!exactMatch && selectedVacuumCapacitance != null && clone.GetType() == selectedVacuumCapacitance.GetType())
                 {
                     selected = clone;
                 }
@@ -733,10 +739,11 @@ namespace SpectanoAnalyzerSuite.Common.Settings
         {
             // Fills this instance's dictionary with copies of every entry of the given one. The
             // keys come from a dictionary, so Add never meets a duplicate. The returned item is
-            // the last copy whose runtime type equals that of the selected item, not necessarily
-            // the copy of the selected object itself. With no selection or no type match it is
-            // null.
+            // the copy of the selected object itself if the source holds it, otherwise the last
+            // copy whose runtime type equals that of the selected item. With no selection or no
+            // type match it is null.
             SampleThicknessBase selected = null;
+            var exactMatch = false;
             sampleThicknesses.Clear();
 
             // With an empty source and a selection, the selection is inserted into the caller's
@@ -752,7 +759,12 @@ namespace SpectanoAnalyzerSuite.Common.Settings
                 // A null entry is stored as null and can never become the selection.
                 var clone = keyType.Value?.Clone();
 
-                if (selectedSampleThickness != null && clone != null && clone.GetType() == selectedSampleThickness.GetType())
+                if (selectedSampleThickness != null && ReferenceEquals(keyType.Value, selectedSampleThickness))
+                {
+                    selected = clone;
+                    exactMatch = true;
+                }
+                else if (!exactMatch && selectedSampleThickness != null && clone != null && clone.GetType() == selectedSampleThickness.GetType())
                 {
                     selected = clone;
                 }
