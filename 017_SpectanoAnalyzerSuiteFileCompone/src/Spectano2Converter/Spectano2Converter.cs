@@ -138,9 +138,9 @@ namespace SpectanoAnalyzerSuite.FileComponents.Spectano2Converter
                 var nextPosition = measurements.Max(f => f.Position);
                 var c0References = new List<double?> { oldAirReferenceMeasurements.C0OtherReference1 , oldAirReferenceMeasurements.C0OtherReference2 };
                 var c0ReferencesIndex = 0;
-                // Only the air reference with the lowest position is moved, taking the first C0
+                // The air references are moved in position order, each taking its own C0
                 // reference value.
-                airReferenceMeasurements.OrderBy(a => a.Position).Take(1).ToList().ForEach(a =>
+                airReferenceMeasurements.OrderBy(a => a.Position).Take(c0References.Count).ToList().ForEach(a =>
                 {
                     // Empty references are not copied, but the index still advances so each
                     // reference keeps its own C0 value.

@@ -247,7 +247,7 @@ namespace SpectanoAnalyzerSuiteTest.Files
         }
 
         [WpfFact]
-        public async Task Version2OthersCellAirReferenceBecomesAMeasurementWithItsC0()
+        public async Task Version2OthersCellAirReferencesBecomeMeasurementsWithTheirC0()
         {
             GlobalDataManager.InitializeSerializers();
             var file = manager.CreateFile();
@@ -258,6 +258,7 @@ namespace SpectanoAnalyzerSuiteTest.Files
             var oldAir = file.GetOrCreateFile<Version2.AirReferenceMeasurements>();
             oldAir.ActiveAirReference = true;
             oldAir.C0OtherReference1 = 5e-12;
+            oldAir.C0OtherReference2 = 7e-12;
             oldAir.MaterialKinds[CommonDefinitions.OthersPluginId] = "Oil";
             var air = file.OpenContainer(MeasurementsManager.AirReferenceMeasurementsContainerName);
             for (var i = 1; i <= 2; i++)
@@ -276,11 +277,12 @@ namespace SpectanoAnalyzerSuiteTest.Files
             Assert.False(reopened.GetFile<AirReferenceMeasurements>().ActiveAirReference);
             Assert.Empty(reopened.OpenContainer(MeasurementsManager.AirReferenceMeasurementsContainerName).GetFiles());
             var read = ReadMeasurements(reopened, MeasurementsManager.MeasurementsContainerName);
-            Assert.Equal(new[] { "M1", "Reference 1" }, read.Select(m => m.MeasurementName));
+            Assert.Equal(new[] { "M1", "Reference 1", "Reference 2" }, read.Select(m => m.MeasurementName));
             Assert.Equal(2, read[1].Position);
             Assert.Equal("Oil", read[1].Settings.MaterialKind);
             Assert.Equal(5e-12, ((OtherVacuumCapacitance)read[1].Settings.VacuumCapacitance).VacuumCapacity);
             Assert.Equal(1e-12, read[1].Trace.RawValues.FdsValues[10.0].Result.Real, 1e-24);
+            Assert.Equal(7e-12, ((OtherVacuumCapacitance)read[2].Settings.VacuumCapacitance).VacuumCapacity);
         }
 
         private async Task<IFileContainer> SaveAndOpenAsync(IFileContainer file)
