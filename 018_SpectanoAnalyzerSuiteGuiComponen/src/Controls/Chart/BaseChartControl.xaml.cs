@@ -1047,6 +1047,21 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls.Chart
         {
             if (chart != null)
             {
+                SpectanoAnalyzerSuite.Common.Properties.Settings.Default.PropertyChanged -= DefaultSettings_PropertyChanged;
+                calibrationManager.PropertyChanged -= CalibrationManager_PropertyChanged;
+                chartManager.ChartStructureHasChanged.Remove(chartStructureHasChangedHandler);
+                chartSettings.PropertyChanged -= ChartSettings_PropertyChanged;
+                chartSettings.AxesSettings.ToList()
+                    .ForEach(a => a.Value.PropertyChanged -= CurrentAxisSettings_PropertyChanged);
+                sweepSettings.PropertyChanged -= SweepSettings_PropertyChanged;
+                cursorGridManager.MeasurementCursor.PropertyChanged -= Cursor_PropertyChanged;
+                cursorGridManager.AirReferenceCursor.PropertyChanged -= Cursor_PropertyChanged;
+                generalSettingsManager.TestCellSettings.PropertyChanged -= TestCellSettings_PropertyChanged;
+                measurementsManager.Measurements.MeasurementCollection.CollectionChanged -=
+                    MeasurementCollection_CollectionChanged;
+                chartManager.Traces.Values.ToList()
+                    .ForEach(t => t.Measurement.PropertyChanged -= Measurement_PropertyChanged);
+
                 // After disposal the field is null, and Chart then returns null.
                 chart.Dispose();
                 chart = null;
