@@ -162,7 +162,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Controls
                         content.Inlines.ToList().ForEach(r => textBlock.Inlines.Add(r));
                     }
                 }
-                else if(!string.IsNullOrEmpty(bottomInformation.HyperLinkPlaceHolder))
+                else if(!string.IsNullOrEmpty(bottomInformation.HyperLinkPlaceHolder) && value.IndexOf(bottomInformation.HyperLinkPlaceHolder, StringComparison.Ordinal) >= 0)
                 {
                     // Splits the text at the first ordinal match of the placeholder and puts the
                     // hyperlink there. For example, "See X now" with placeholder "X" becomes "See
