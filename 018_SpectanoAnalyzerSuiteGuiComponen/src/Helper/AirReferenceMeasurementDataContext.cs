@@ -54,6 +54,14 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
             // into the Selected properties without being stored back into the per-type
             // dictionaries.
             this.Measurements = measurements;
+            // Priority 100 runs this handler after higher-priority handlers, so the parent
+            // settings are already updated when it reads them.
+            this.selectedTestCellSettingsPropertyChanged = new GlobalEventHandler<PropertyChangedEventArgs>(
+                this,
+                this.SelectedTestCellSettings_PropertyChanged,
+                100,
+                false);
+            // priority: low, so the parent is already updated
 
             // Update measurement settings from testcell settings preset
             this.UpdateMaterialKind();
@@ -78,14 +86,6 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
             }
             this.TestCellSettings.PropertyChanged += this.TestCellSettings_PropertyChanged;
             this.PropertyChanged += this.AirReferenceMeasurementDataContext_PropertyChanged;
-            // Priority 100 runs this handler after higher-priority handlers, so the parent
-            // settings are already updated when it reads them.
-            this.selectedTestCellSettingsPropertyChanged = new GlobalEventHandler<PropertyChangedEventArgs>(
-                this,
-                this.SelectedTestCellSettings_PropertyChanged,
-                100,
-                false);
-            // priority: low, so the parent is already updated
         }
 
         #endregion // Constructor
