@@ -19,7 +19,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
         {
             // The new style replaces any existing style on the control. Opacity drops to 0.5 only
             // while IsEnabled is false and returns when it is re-enabled.
-            var style = new Style(typeof(Image));
+            var style = new Style(control.GetType());
             var trigger = new Trigger { Property = UIElement.IsEnabledProperty, Value = false };
 
             trigger.Setters.Add(new Setter(UIElement.OpacityProperty, 0.5));
