@@ -293,6 +293,10 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
 						this.MeasurementSettings.PropertyChanged -= MeasurementSettings_PropertyChanged;
 					this.TestCellSettings.PropertyChanged -= TestCellSettingOverview_PropertyChanged;
 					this.SweepSettings.PropertyChanged -= SweepSettings_PropertyChanged;
+					if (this.MeasurementSettings?.SampleThickness != null)
+						this.MeasurementSettings.SampleThickness.AttributeChanged -= this.SampleThickness_AttributeChanged;
+					if (this.MeasurementSettings?.VacuumCapacitance != null)
+						this.MeasurementSettings.VacuumCapacitance.AttributeChanged -= VacuumCapacitance_AttributeChanged;
 
 					// Cleared only after the handler is detached, so the unsubscribe above reaches
 					// the instance that was subscribed.
