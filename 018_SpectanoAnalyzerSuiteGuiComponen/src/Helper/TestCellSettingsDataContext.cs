@@ -713,7 +713,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
             {
                 //Check if already used configuration matches the requested configuration
                 var alreadyUsed = manager.GetTestCell(TestCellSettings.SelectedTestCellSettings[testCellType.Id]);
-                if (alreadyUsed.HasGuardRing == hasGuardRing && alreadyUsed.IsCoated == isCoated)
+                if (alreadyUsed != null && alreadyUsed.HasGuardRing == hasGuardRing && alreadyUsed.IsCoated == isCoated)
                 {
                     return alreadyUsed;
                 }
