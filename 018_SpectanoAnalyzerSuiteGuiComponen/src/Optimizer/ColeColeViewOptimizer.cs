@@ -86,6 +86,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
 				var index = 0;
 				foreach (var point in seriesPoints)
 				{
+					if (double.IsNaN(point.Y)) { index++; continue; }
 					UpdateValue(index, point.X, XValuesList[pointLineSeries], SortedXValues[pointLineSeries]);
 					UpdateValue(index, point.Y, YValuesList[pointLineSeries], SortedYValues[pointLineSeries]);
 					index++;
