@@ -57,23 +57,26 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Optimizer
         {
             get
             {
-                return ValuesList.Keys
-                    .Where(k => k.Visible && k.PointCount > 0 && IsLogarithmic(k))
-                    .ToArray()
-                    .Where(l =>
-                    {
-                        // A series is checked unless its tag is a HasValidDataTag whose value is
-                        // false.
-                        if (!(l.Tag is HasValidDataTag tag) || tag.Value == true)
+                lock (valuesLock)
+                {
+                    return ValuesList.Keys
+                        .Where(k => k.Visible && k.PointCount > 0 && IsLogarithmic(k))
+                        .ToArray()
+                        .Where(l =>
                         {
-                            // The default double comparer orders NaN before every number, so a
-                            // single NaN shows up as the first item. An empty raw bag yields 0,
-                            // which counts as non-positive.
-                            double firstValue = SortedRawValues[l].FirstOrDefault();
-                            return firstValue <= 0 || double.IsNaN(firstValue);
-                        }
-                        return false;
-                    }).Any();
+                            // A series is checked unless its tag is a HasValidDataTag whose value is
+                            // false.
+                            if (!(l.Tag is HasValidDataTag tag) || tag.Value == true)
+                            {
+                                // The default double comparer orders NaN before every number, so a
+                                // single NaN shows up as the first item. An empty raw bag yields 0,
+                                // which counts as non-positive.
+                                double firstValue = SortedRawValues[l].FirstOrDefault();
+                                return firstValue <= 0 || double.IsNaN(firstValue);
+                            }
+                            return false;
+                        }).Any();
+                }
             }
         }
 
