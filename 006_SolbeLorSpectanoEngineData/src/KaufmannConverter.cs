@@ -266,6 +266,7 @@ namespace SolbeLor.SpectanoEngine.Data
                         }
                     }
                     big = 0;
+                    imax = j;
                     for (i = j; i <= n; i++)
                     {
                         sum = A[i, j];

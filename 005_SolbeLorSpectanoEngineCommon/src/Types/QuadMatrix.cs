@@ -192,6 +192,7 @@ namespace SolbeLor.SpectanoEngine.Common.Types
                     }
 
                     big = 0.0;
+                    imax = j;
                     for (i = j; i <= n; i++)
                     {
                         sum = A[i, j];
