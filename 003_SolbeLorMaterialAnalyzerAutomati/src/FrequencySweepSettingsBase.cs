@@ -301,7 +301,7 @@ namespace SolbeLor.MaterialAnalyzer.AutomationInterface {
             }
             else switch (SamplingPointsSettings) {
                 case CombinedSamplingPointsSettingsBorders _:
-                    data = SamplingPointsCalculator.CalculateCombinedFrequencies(StartFrequency, StopFrequency, PdcModeSwitchFrequency, PdcPointsPerDecade, FdsPointsPerDecade);
+                    data = SamplingPointsCalculator.CalculateCombinedFrequencies(StartFrequency, StopFrequency, PdcModeSwitchFrequency, FdsPointsPerDecade, PdcPointsPerDecade);
                     break;
                 case PdcSamplingPointsSettingsBorders _:
                     data = SamplingPointsCalculator.CalculateFrequencies(StartFrequency, StopFrequency, PdcPointsPerDecade);
