@@ -43,10 +43,18 @@ namespace SpectanoAnalyzerSuiteTest.Automation
         public void FdsSweepGivesOneResultPerFrequencyFromTheDeviceData()
         {
             var sweep = Connect().Sweep.CreateFrequencySweepMeasurement();
+            // A combined sweep takes its FDS points per decade above the switch frequency and its
+            // PDC points per decade below it.
+            var combined = sweep.FrequencySweepSettings.ConfigureCombinedFrequencyRange(1000, 0.001, 0.1, 1, 3);
+            Assert.Equal(new[] { 0.02, 0.002, 0.001 }, combined.SamplingPoints.Where(f => f < 0.1));
             var settings = sweep.FrequencySweepSettings.ConfigureFdsFrequencyRange(1000, 100, 1);
             sweep.MeasurementSettings.FdsOutputVoltage = 200;
+            // A disk without guard ring keeps no guard gap of an earlier configuration:
+            // C0 = 8.854e-12 * pi/4 * 0.05^2 / 0.001 = 17.385 pF.
+            sweep.TestCell.ConfigureDiskElectrodeWithGuardRingTestCell(0.05, 0.001);
             sweep.TestCell.ConfigureDiskElectrodeWithoutGuardRingTestCell(0.05);
             sweep.TestCellSample.SampleThickness = 0.001;
+            Assert.Equal(17.385, 1e12 * sweep.TestCellSample.VacuumCapacitance, 3);
 
             Assert.Equal(ExecutionState.Ok, sweep.ExecuteMeasurement());
 
@@ -161,6 +169,8 @@ namespace SpectanoAnalyzerSuiteTest.Automation
                 received.Set();
             };
 
+            // A stop while nothing records is answered, and the recording after it still runs.
+            Assert.Equal(StopState.Stopped, recorder.StopRecording());
             Assert.Equal(ApplyState.Started, recorder.ApplyContinuousWaveSettings(50, 10));
             Assert.True(received.Wait(20000));
             Assert.Equal(StopState.Stopped, recorder.StopRecording());

@@ -50,6 +50,21 @@ namespace SpectanoAnalyzerSuiteTest.Engine
         }
 
         [Fact]
+        public void DeviceFileWithoutStatusAndResultsStillGivesItsVersion()
+        {
+            var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddconf"));
+            document.Root.Elements("DeviceStatus").Remove();
+            document.Root.Elements("MeasurementResults").Remove();
+            var device = new DiranaDevice();
+            using (var reader = new System.Xml.XmlTextReader(new StringReader(document.ToString())))
+            {
+                device.Deserialize(reader);
+            }
+
+            Assert.Equal("VD000T", device.VersionInformation.DIRANA.SerialNumberString);
+        }
+
+        [Fact]
         public void ConnectsAndTakesTheConfiguration()
         {
             IDiranaDevice device = ConnectAndWaitOnline();

@@ -75,6 +75,42 @@ namespace SpectanoAnalyzerSuiteTest.EngineData
         }
 
         [Fact]
+        public void ExponentialFitFindsTheDecayRatiosOfASumOfExponentials()
+        {
+            const int L = 60;
+            double[] ratios = { 0.95, 0.85, 0.7 }, amplitudes = { 3, 2, 1 };
+            var currents = Enumerable.Range(0, L + 1)
+                .Select(k => 0.1 + Enumerable.Range(0, 3).Sum(i => amplitudes[i] * Math.Pow(ratios[i], k))).ToArray();
+
+            KaufmannConverter.BasicExponentialApproximation(currents, L, 1e-12, out double d0, out int m, out Vector zi, out Vector di, false);
+
+            Assert.Equal(3, m);
+            Assert.Equal(new[] { 0.7, 0.85, 0.95 }, zi.ToArray().OrderBy(r => r).Select(r => Math.Round(r, 4)));
+        }
+
+        [Fact]
+        public void CurrentBetweenTwoSamplesIsInterpolatedFromTheSamplesAroundIt()
+        {
+            var curve = new PdcCurve(new double[] { 16, 8, 4, 2, 1 }, 0);
+
+            Assert.Equal(new double[] { 16, 12, 8, 6 }, curve.GetCurrents(0.5).Take(4));
+        }
+
+        [Fact]
+        public void CurveWhoseFirstTwoPointsHaveTheSameTanDeltaIsSectioned()
+        {
+            var curve = new FdsCurve();
+            double[] frequencies = { 0.001, 0.01, 0.1, 1, 10, 100, 1000 };
+            double[] tanDelta = { 0.1, 0.1, 0.05, 0.02, 0.01, 0.008, 0.01 };
+            for (int i = 0; i < frequencies.Length; i++)
+            {
+                curve.Add(new FdsCurveValue(frequencies[i], 4.0, 4.0 * tanDelta[i]));
+            }
+
+            Assert.NotEmpty(CurveSection.GetCurveSections(curve));
+        }
+
+        [Fact]
         public void LookAheadNamesOfTheOtherLayersConvertLikeTheMemberTheyStandFor()
         {
             var setup = new MeasurementSetup();

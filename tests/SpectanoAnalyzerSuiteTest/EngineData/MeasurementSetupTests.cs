@@ -70,6 +70,17 @@ namespace SpectanoAnalyzerSuiteTest.EngineData
         }
 
         [Fact]
+        public void SweepEndingInTheMainsBandGetsTheFixedPointInsteadOfItsGridPoints()
+        {
+            // 10 points per decade from 1 kHz to 45 Hz: 63.1 Hz and 50.1 Hz lie between 40 and
+            // 70 Hz and give way to 70 Hz; the stop point stays.
+            var points = SolbeLor.Spectano.Common.SamplingPointsCalculator.CalculateFrequencies(1000, 45, 10);
+
+            Assert.Contains(70.0, points);
+            Assert.DoesNotContain(points, f => f > 45 && f < 70);
+        }
+
+        [Fact]
         public void SetupReadBackFromTheDeviceRunsTheSameSweep()
         {
             var setup = CombinedSetup();
