@@ -7,18 +7,18 @@ namespace SpectanoAnalyzerSuite.Common.VacuumCapacitance {
   /// validation.
   /// </summary>
   public class CylindricalVacuumCapacitance : VacuumCapacitanceBase {
-    private double? hc;
+    private double? vacuumCapacity;
 
     [TestCellSettingNumericalParameter("VacuumCapacitance", "VacuumCapacitanceShort", 0, 1, 1, true, "F", DisplayCategories.VacuumCapacitance, "F2")]
     public override double? VacuumCapacity {
-      get => this.hc;
+      get => this.vacuumCapacity;
       set {
         // Skips the change notification when the value is unchanged; the base handler would
         // otherwise re-run validation.
-        if (Equals(this.hc, value))
+        if (Equals(this.vacuumCapacity, value))
           return;
 
-        this.hc = value;
+        this.vacuumCapacity = value;
 
         this.OnPropertyChanged("VacuumCapacity");
       }

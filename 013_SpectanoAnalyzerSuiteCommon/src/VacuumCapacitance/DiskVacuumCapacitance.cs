@@ -7,16 +7,16 @@ namespace SpectanoAnalyzerSuite.Common.VacuumCapacitance {
   /// validation.
   /// </summary>
   public class DiskVacuumCapacitance : VacuumCapacitanceBase {
-    private double? hd;
+    private double? vacuumCapacity;
 
     [TestCellSettingNumericalParameter("VacuumCapacitance", "VacuumCapacitanceShort", 0, 1, 1, true, "F", DisplayCategories.VacuumCapacitance, "F2")]
     public override double? VacuumCapacity {
-      get => this.hd;
+      get => this.vacuumCapacity;
       set {
-        if (Equals(this.hd, value))
+        if (Equals(this.vacuumCapacity, value))
           return;
 
-        this.hd = value;
+        this.vacuumCapacity = value;
 
         this.OnPropertyChanged("VacuumCapacity");
       }

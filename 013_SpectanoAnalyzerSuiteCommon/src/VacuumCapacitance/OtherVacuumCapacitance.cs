@@ -10,7 +10,7 @@ namespace SpectanoAnalyzerSuite.Common.VacuumCapacitance {
   /// settings supply an area.
   /// </summary>
   public class OtherVacuumCapacitance : VacuumCapacitanceBase {
-    private double? he;
+    private double? vacuumCapacity;
 
     /// <summary>
     /// Errors are recorded through AddError and RemoveError, so the returned result is always
@@ -41,12 +41,12 @@ namespace SpectanoAnalyzerSuite.Common.VacuumCapacitance {
     [CustomValidation(typeof(OtherVacuumCapacitance), nameof(ValidateVacuumCapacitance))]
     [Required(ErrorMessageResourceName = nameof(ErrorMessages.FieldIsMandatory),ErrorMessageResourceType = typeof(ErrorMessages))]
     public override double? VacuumCapacity {
-      get => this.he;
+      get => this.vacuumCapacity;
       set {
-        if (Equals(this.he, value))
+        if (Equals(this.vacuumCapacity, value))
           return;
 
-        this.he = value;
+        this.vacuumCapacity = value;
 
         this.OnPropertyChanged(nameof(VacuumCapacity));
       }

@@ -16,7 +16,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Traces {
         /// </summary>
         private bool disposed;
         private TraceValues correctedValues;
-        private MeasurementType art;
+        private MeasurementType measurementType;
 
         /// <summary>
         /// Gets or sets the type of the measurement.
@@ -26,15 +26,15 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Traces {
         /// </value>
         public MeasurementType MeasurementType {
             get {
-                return this.art;
+                return this.measurementType;
             }
             set {
                 // Returns early on an unchanged type so no PropertyChanged event is raised for a
                 // no-op assignment.
-                if ( this.art == value ) {
+                if ( this.measurementType == value ) {
                     return;
                 }
-                this.art = value;
+                this.measurementType = value;
 
                 this.OnPropertyChanged( "MeasurementType" );
             }
