@@ -490,7 +490,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
                 measurementsManager.ChartSettings.PropertyChanged -= ChartSettings_PropertyChanged;
                 measurementsManager.ChartSettings.AxesSettings.PropertyChanged -= AxesSettings_PropertyChanged;
                 measurementsManager.ReferenceChartSettings.PropertyChanged -= ReferenceChartSettings_PropertyChanged;
-                measurementsManager.ReferenceChartSettings.AxesSettings.PropertyChanged -= ReferenceAxesSettings_PropertyChanged1;
+                measurementsManager.ReferenceChartSettings.AxesSettings.PropertyChanged -= ReferenceAxesSettings_PropertyChanged;
                 Rows?.Clear();
                 Columns?.Clear();
                 SpectanoApp.Current.GlobalDataManagerReady.Remove(this.globalDataManagerReadyHandler);
@@ -1258,12 +1258,12 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             measurementsManager.ChartSettings.PropertyChanged += ChartSettings_PropertyChanged;
             measurementsManager.ChartSettings.AxesSettings.PropertyChanged += AxesSettings_PropertyChanged;
             measurementsManager.ReferenceChartSettings.PropertyChanged += ReferenceChartSettings_PropertyChanged;
-            measurementsManager.ReferenceChartSettings.AxesSettings.PropertyChanged += ReferenceAxesSettings_PropertyChanged1;
+            measurementsManager.ReferenceChartSettings.AxesSettings.PropertyChanged += ReferenceAxesSettings_PropertyChanged;
 
             generalSettingsManager = GlobalDataManager.Get<GeneralSettingsManager>();
         }
 
-        private void ReferenceAxesSettings_PropertyChanged1(object sender, PropertyChangedEventArgs e)
+        private void ReferenceAxesSettings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (RequiresDefaultCursorPositionCalculation(e))
             {

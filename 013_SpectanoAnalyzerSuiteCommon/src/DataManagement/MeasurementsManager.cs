@@ -213,8 +213,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
 
                     // Every test cell's settings are watched, not only the selected one's. Any
                     // change to them recomputes the vacuum capacitance.
-                    foreach (var mp in this.testCells) {
-                        mp.Value.ForEach(t => t.Settings.PropertyChanged += this.TestCell_PropertyChanged);
+                    foreach (var pluginCells in this.testCells) {
+                        pluginCells.Value.ForEach(t => t.Settings.PropertyChanged += this.TestCell_PropertyChanged);
                     }
                 }, EventPriorities.MeasurementsManagerInitialize, true);
             SpectanoApp.Current.GlobalDataManagerReady.Subscribe(
@@ -490,8 +490,8 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
 
                 // Test cell handlers are detached using the dictionary captured when the global
                 // data managers were ready.
-                foreach (var mp in testCells) {
-                    mp.Value.ForEach(t => t.Settings.PropertyChanged -= this.TestCell_PropertyChanged);
+                foreach (var pluginCells in testCells) {
+                    pluginCells.Value.ForEach(t => t.Settings.PropertyChanged -= this.TestCell_PropertyChanged);
                 }
             }
             base.Dispose(disposing);

@@ -207,13 +207,13 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
             }
 
             this.Measurements.SelectedAirGapHeight1 = sampleThickness;
-            var mtScv = tcm.GetTestCell(TestCellSettings.SelectedTestCellSettingsId);
+            var testCell = tcm.GetTestCell(TestCellSettings.SelectedTestCellSettingsId);
             var isOthersTestCell = tcm.IsOthersType(TestCellSettings.SelectedTestCellSettingsId);
             // CalculateVacuumCapacity receives the possibly null height just assigned.
             this.Measurements.SelectedVacuumCapacitance1 =
                     isOthersTestCell ? // Capacitance for others is manual input
                         (double?)null :
-                        mtScv.CalculateVacuumCapacity(this.Measurements.SelectedAirGapHeight1);
+                        testCell.CalculateVacuumCapacity(this.Measurements.SelectedAirGapHeight1);
 
         }
 
@@ -228,12 +228,12 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
             }
 
             this.Measurements.SelectedAirGapHeight2 = sampleThickness;
-            var mtScv = tcm.GetTestCell(TestCellSettings.SelectedTestCellSettingsId);
+            var testCell = tcm.GetTestCell(TestCellSettings.SelectedTestCellSettingsId);
             var isOthersTestCell = tcm.IsOthersType(TestCellSettings.SelectedTestCellSettingsId);
             this.Measurements.SelectedVacuumCapacitance2 =
                     isOthersTestCell ? // Capacitance for others is manual input
                         (double?)null :
-                        mtScv.CalculateVacuumCapacity(this.Measurements.SelectedAirGapHeight2);
+                        testCell.CalculateVacuumCapacity(this.Measurements.SelectedAirGapHeight2);
         }
 
         /// <summary>
@@ -247,8 +247,8 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
             var testcellSettings = SpectanoApplication.GlobalDataManager.File.GetFile<TestCellSettings>();
             var tcm = SpectanoApplication.GlobalDataManager.Get<TestCellsManager>();
             var testCellType = tcm.GetTestCellType(testcellSettings.SelectedTestCellSettingsId);
-            var mtScv = tcm.GetTestCell(TestCellSettings.SelectedTestCellSettingsId);
-            if (tcm.IsDiskType(mtScv.Settings.Id) || mtScv.Settings is ITestCellSettingsWithArea twa && twa.Area != null)
+            var testCell = tcm.GetTestCell(TestCellSettings.SelectedTestCellSettingsId);
+            if (tcm.IsDiskType(testCell.Settings.Id) || testCell.Settings is ITestCellSettingsWithArea twa && twa.Area != null)
             {
                 double? air1 = null;
                 double? air2 = null;
@@ -256,18 +256,18 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
                 // from nothing.
                 if (this.Measurements.AirGapHeight1.ContainsKey(testCellType.Id))
                 {
-                    air1 = mtScv.CalculateVacuumCapacity(this.Measurements.AirGapHeight1[testCellType.Id]);
+                    air1 = testCell.CalculateVacuumCapacity(this.Measurements.AirGapHeight1[testCellType.Id]);
                 }
                 if (this.Measurements.AirGapHeight2.ContainsKey(testCellType.Id))
                 {
-                    air2 = mtScv.CalculateVacuumCapacity(this.Measurements.AirGapHeight2[testCellType.Id]);
+                    air2 = testCell.CalculateVacuumCapacity(this.Measurements.AirGapHeight2[testCellType.Id]);
                 }
                 this.Measurements.SelectedVacuumCapacitance1 = air1;
                 this.Measurements.SelectedVacuumCapacitance2 = air2;
             }
             else
             {
-                if (mtScv.Settings is ITestCellSettingsWithArea test && test.Area == null)
+                if (testCell.Settings is ITestCellSettingsWithArea test && test.Area == null)
                 {
                     this.Measurements.SelectedVacuumCapacitance1 = this.Measurements.C0OtherReference1;
                     this.Measurements.SelectedVacuumCapacitance2 = this.Measurements.C0OtherReference2;
@@ -276,7 +276,7 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
                 // cyllindrical
                 if (testCellType is CylindricalElectrodes.CylindricalElectrodes)
                 {
-                    this.Measurements.SelectedVacuumCapacitance1 = mtScv.CalculateVacuumCapacity(null);
+                    this.Measurements.SelectedVacuumCapacitance1 = testCell.CalculateVacuumCapacity(null);
                     this.Measurements.SelectedVacuumCapacitance2 = null;
                 }
             }
@@ -337,12 +337,12 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
                 // value.
                 this.UpdateAirReferenceC0();
                 var tcm = SpectanoApplication.GlobalDataManager.Get<TestCellsManager>();
-                var mtScv = tcm.GetTestCell(TestCellSettings.SelectedTestCellSettingsId);
+                var testCell = tcm.GetTestCell(TestCellSettings.SelectedTestCellSettingsId);
                 var isOthersTestCell = tcm.IsOthersType(TestCellSettings.SelectedTestCellSettingsId);
                 this.Measurements.SelectedVacuumCapacitance1 =
                     isOthersTestCell ? // Capacitance for others is manual input
                         (double?)null :
-                        mtScv.CalculateVacuumCapacity(this.Measurements.SelectedAirGapHeight1);
+                        testCell.CalculateVacuumCapacity(this.Measurements.SelectedAirGapHeight1);
             }
             if (e.PropertyName == nameof(this.Measurements.SelectedAirGapHeight2))
             {
@@ -352,12 +352,12 @@ namespace SpectanoAnalyzerSuite.GuiComponents.Helper
                 AddOrChange(this.Measurements.AirGapHeight2, testCellType.Id, this.Measurements.SelectedAirGapHeight2);
                 this.UpdateAirReferenceC0();
                 var tcm = SpectanoApplication.GlobalDataManager.Get<TestCellsManager>();
-                var mtScv = tcm.GetTestCell(TestCellSettings.SelectedTestCellSettingsId);
+                var testCell = tcm.GetTestCell(TestCellSettings.SelectedTestCellSettingsId);
                 var isOthersTestCell = tcm.IsOthersType(TestCellSettings.SelectedTestCellSettingsId);
                 this.Measurements.SelectedVacuumCapacitance2 =
                     isOthersTestCell ? // Capacitance for others is manual input
                         (double?)null :
-                        mtScv.CalculateVacuumCapacity(this.Measurements.SelectedAirGapHeight2);
+                        testCell.CalculateVacuumCapacity(this.Measurements.SelectedAirGapHeight2);
             }
         }
 
