@@ -17,7 +17,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         /// <summary>
         /// Generator polynomial for the CRC-16 below.
         /// </summary>
-        private static readonly ushort MTT = 0x1021; // MASKTESTTEPS
+        private static readonly ushort Crc16Polynomial = 0x1021;
 
         /// <summary>
         /// Calculate the CRC for a given byte array
@@ -31,7 +31,7 @@ namespace SolbeLor.SpectanoEngine.Engine
             ushort CRC = 0;
             for (int i = startIndex; i < stopIndex; i++)
             {
-                CRC = updcrcr(CRC, p[i], MTT);
+                CRC = UpdateCrc16(CRC, p[i], Crc16Polynomial);
             }
 
             return CRC;
@@ -43,7 +43,7 @@ namespace SolbeLor.SpectanoEngine.Engine
         /// <param name="crc">the given crc start value</param>
         /// <param name="b">data byte</param>
         /// <param name="mask">crc mask</param>
-        private static UInt16 updcrcr(ushort crc, ushort b, UInt16 mask)
+        private static UInt16 UpdateCrc16(ushort crc, ushort b, UInt16 mask)
         {
             // Moves the data byte into the upper 8 bits so its most significant bit lines up with
             // bit 15 of the CRC, feeding bits MSB first.
@@ -53,7 +53,7 @@ namespace SolbeLor.SpectanoEngine.Engine
             {
                 // Checks the top bit of CRC xor data; when set, the shifted CRC is xored with the
                 // polynomial.
-                if (Convert.ToBoolean((crc ^ b) & 0x8000))
+                if (((crc ^ b) & 0x8000) != 0)
                     crc = (ushort)((crc << 1) ^ mask);
                 else
                     crc = (ushort)(crc << 1);
