@@ -204,7 +204,7 @@ namespace SolbeLor.SpectanoEngine.Data {
 	/// Keeps the last 10 tan delta readings for each frequency at or below startFrequency, and
 	/// finds how far down the curve stays stable across repeated curves.
 	/// </summary>
-	class StatibilityInformation {
+	class StabilityInformation {
 		/// <summary>
 		/// The constructor always overwrites this value.
 		/// </summary>
@@ -214,7 +214,7 @@ namespace SolbeLor.SpectanoEngine.Data {
 		private List<double> frequenciesDescending=new List<double>();
 		private readonly double startFrequency;
 
-		public StatibilityInformation(double maxDeviation,double startFrequency) {
+		public StabilityInformation(double maxDeviation,double startFrequency) {
 			this.maxDeviation=maxDeviation;
 			this.startFrequency=startFrequency;
 		}

@@ -108,7 +108,7 @@ namespace SolbeLor.SpectanoEngine.Data
 
         private static readonly List<LeibfriedConverter> activeConversions;
 
-        private static readonly Dictionary<Measurement, StatibilityInformation> stabilityInformation;
+        private static readonly Dictionary<Measurement, StabilityInformation> stabilityInformation;
 
         private static readonly Dictionary<Measurement, DateTime> restartBlocked;
 
@@ -168,7 +168,7 @@ namespace SolbeLor.SpectanoEngine.Data
         static LeibfriedConverter()
         {
             activeConversions = new List<LeibfriedConverter>();
-            stabilityInformation = new Dictionary<Measurement, StatibilityInformation>();
+            stabilityInformation = new Dictionary<Measurement, StabilityInformation>();
             restartBlocked = new Dictionary<Measurement, DateTime>();
             timer = new Timer();
             // Purges expired restart blocks every 60 s. Windows Forms timer ticks arrive through
@@ -802,16 +802,16 @@ namespace SolbeLor.SpectanoEngine.Data
             {
                 if (!stabilityInformation.ContainsKey(measurement))
                 {
-                    // Records stay until DisposeStatibilityInformation is called for the measurement.
-                    stabilityInformation.Add(measurement, new StatibilityInformation(allowedDeviation, measurement.SwitchFrequency));
+                    // Records stay until DisposeStabilityInformation is called for the measurement.
+                    stabilityInformation.Add(measurement, new StabilityInformation(allowedDeviation, measurement.SwitchFrequency));
                 }
-                StatibilityInformation info = stabilityInformation[measurement];
+                StabilityInformation info = stabilityInformation[measurement];
                 info.AddNewValues(measurement.CurveData);
                 return info.GetMinStableFrequency();
             }
         }
 
-        public static void DisposeStatibilityInformation(Measurement measurement)
+        public static void DisposeStabilityInformation(Measurement measurement)
         {
             lock (stabilityInformation)
             {
