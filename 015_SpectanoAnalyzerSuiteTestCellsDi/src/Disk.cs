@@ -111,7 +111,7 @@ namespace SpectanoAnalyzerSuite.TestCells.DiskElectrodes.Cells
             // thickness gives null rather than a failure. For example, d = 0.05 m gives A = 0.25 *
             // pi * 0.0025, about 1.963e-3 m^2, and with h = 0.001 m, C0 = 8.854e-12 * 1.963e-3 /
             // 0.001, about 1.74e-11 F. A thickness of zero is not checked and divides by zero.
-            return Settings.ElectrodeCoatingDiameter == null || sampleThickness == null ? (double?)null : 8.854e-12 * Area / sampleThickness.Value;
+            return Settings.ElectrodeCoatingDiameter == null || sampleThickness == null ? (double?)null : Epsilon0 * Area / sampleThickness.Value;
         }
 
         /// <summary>

@@ -125,7 +125,7 @@ namespace SpectanoAnalyzerSuite.TestCells.DiskElectrodes.Cells
         {
             // This returns null when the diameter or thickness is missing. A zero thickness is not
             // caught here.
-            return Settings.ElectrodeCoatingDiameter == null || sampleThickness == null ? (double?)null : 8.854e-12 * Area / sampleThickness.Value;
+            return Settings.ElectrodeCoatingDiameter == null || sampleThickness == null ? (double?)null : Epsilon0 * Area / sampleThickness.Value;
         }
 
         /// <summary>

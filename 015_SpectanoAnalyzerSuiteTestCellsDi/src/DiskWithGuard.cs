@@ -97,7 +97,7 @@ namespace SpectanoAnalyzerSuite.TestCells.DiskElectrodes.Cells
             // diameter. Any missing input gives null.
             return Settings.ElectrodeCoatingDiameter == null || Settings.GuardGap == null || sampleThickness == null
                 ? (double?)null
-                : 8.854e-12 * Area / sampleThickness.Value;
+                : Epsilon0 * Area / sampleThickness.Value;
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace SpectanoAnalyzerSuite.TestCells.DiskElectrodes.Cells
             // (0.05 + 0.001)^2 * pi/4, about 2.043e-3 m^2.
             return Settings.ElectrodeCoatingDiameter == null || Settings.GuardGap == null || sampleThickness == null
                 ? (double?)null
-                : 8.854e-12 * Area / sampleThickness.Value;
+                : Epsilon0 * Area / sampleThickness.Value;
         }
 
         /// <summary>
