@@ -122,7 +122,7 @@ namespace SolbeLor.SpectanoEngine.Engine
 			{
                 // With 252 allocated, 249 used gives true (3 unused) and 250 used gives false (2
                 // unused).
-                return (ValuesCount < 252) || (ValuesCount-ValuesUsed > 2);
+                return (ValuesCount < EngineCommonDefs.MaxLoggingDataValues) || (ValuesCount-ValuesUsed > 2);
 			}
 		}
 

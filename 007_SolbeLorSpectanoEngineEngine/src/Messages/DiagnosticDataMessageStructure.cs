@@ -26,7 +26,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages
         public Single Vst_Ch2;
         public Single FDS_ADC_peak;
         public Single Reference_ADC_peak;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 7)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = EngineCommonDefs.DiagnosticReservedWords)]
         public UInt16[] Reserved;
         /// <summary>
         /// The checksum is the last field, so anything added must go before it.

@@ -20,7 +20,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages
         /// SizeConst must match the point count the device expects; a shorter managed array fails
         /// to marshal.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 79)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = EngineCommonDefs.MaxNumberOfFrequencyValues)]
         public MeasurementPointStruct[] MeasurementPoints;
         public Single FDS_Amplitude;
         public Single FDS_StopbandFrequency;

@@ -80,7 +80,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages
         /// Reserved space keeps the total message size fixed as fields are added; shrink it by the
         /// bytes of any new field.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 162)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = EngineCommonDefs.TestDataReservedWords)]
         public short[] Reserved;
         public ushort Crc;
     }

@@ -115,7 +115,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.Old
 		/// <summary>
 		/// Reserved for future use
 		/// </summary>
-		[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 49)]
+		[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = EngineCommonDefs.MainCalibrationReservedWords)]
 		public ushort[] Reserved;
 
 		/// <summary>
@@ -240,7 +240,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.Old
 			// The reserved block must be allocated with this fixed size so the marshalled message
 			// size stays consistent with CalibrationMessageLength; leaving it null or changing 49
 			// alters the byte image the device expects.
-			this.messageStructure.Reserved = new ushort[49];
+			this.messageStructure.Reserved = new ushort[EngineCommonDefs.MainCalibrationReservedWords];
 
 			//calculate and store CRC value according to the set data
 			this.messageStructure.Crc = EngineHelper.CalculateCRC(messageStructure);
@@ -275,7 +275,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.Old
 			this.messageStructure.SupplyVoltageCoefficientB = calData.SupplyVoltageCoefficientB;
 			this.messageStructure.SupplyVoltageCoefficientC = calData.SupplyVoltageCoefficientC;
 			// Reserved content is never taken from calData; it is always sent as 49 zero words.
-			this.messageStructure.Reserved = new ushort[49];
+			this.messageStructure.Reserved = new ushort[EngineCommonDefs.MainCalibrationReservedWords];
 
 			//calculate and store CRC value according to the set data
 			this.messageStructure.Crc = EngineHelper.CalculateCRC(messageStructure);

@@ -71,7 +71,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.Old
 		/// <summary>
 		/// Reserved for future use
 		/// </summary>
-		[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 123)]
+		[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = EngineCommonDefs.PdcCalibrationReservedWords)]
 		public ushort[] Reserved;
 
 		/// <summary>
@@ -119,7 +119,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.Old
 
 			// 123 reserved words fill the structure up to CalibrationMessageLength; changing the
 			// number of range blocks means adjusting this count.
-			messageStructure.Reserved = new ushort[123];
+			messageStructure.Reserved = new ushort[EngineCommonDefs.PdcCalibrationReservedWords];
 
 			//calculate and store CRC value according to the set data
 			this.messageStructure.Crc = EngineHelper.CalculateCRC(messageStructure);
@@ -150,7 +150,7 @@ namespace SolbeLor.SpectanoEngine.Engine.Messages.Old
 			messageStructure.PDC_Ch2_10nA = calData.PdcCal_Ch2_10nA.GetStruct();
 
 			// Reserved words are always sent as zeros, whatever calData contains.
-			messageStructure.Reserved = new ushort[123];
+			messageStructure.Reserved = new ushort[EngineCommonDefs.PdcCalibrationReservedWords];
 
 			//calculate and store CRC value according to the set data
 			this.messageStructure.Crc = EngineHelper.CalculateCRC(messageStructure);
