@@ -363,7 +363,7 @@ namespace SolbeLor.SpectanoEngine.Data
           // The loop stops below logStart and the start frequency is appended explicitly
           // afterwards. With start equal to stop, the list holds only that one point.
           for (decimal p = logStop; p < logStart; p += step)
-            samplingPoints.Add(new ValueWithUnit(Math.Round((double)Math.Pow(10, (double)p), roundToDigits), "Hz"));
+            samplingPoints.Add(new ValueWithUnit(Math.Round(Math.Pow(10, (double)p), roundToDigits), "Hz"));
           samplingPoints.Add(new ValueWithUnit(startFrequency, "Hz"));
         }
         else {
@@ -371,14 +371,14 @@ namespace SolbeLor.SpectanoEngine.Data
           //a number of decades which will describe the frequency range,
           //so that decades will be equidistant
           decimal decadeStepSize = totalRangeInDecades == 0 ? 1 : logTotal / totalRangeInDecades;
-          decimal step = (decimal)decadeStepSize / (decimal)pointsPerDecade;
+          decimal step = decadeStepSize / pointsPerDecade;
           // The threshold sits a tenth of a step above logStart so that decimal rounding in the
           // accumulated p still yields a last point at the start frequency. For example, 5000 Hz
           // to 0.0001 Hz spans 7.699 decades, rounded up to 8. With 3 per decade the step is
           // 0.3208 decades, giving 25 points.
-          decimal threshold = logStart + (decimal)step / 10;
+          decimal threshold = logStart + step / 10;
           for (decimal p = logStop; p < threshold; p += step)
-            samplingPoints.Add(new ValueWithUnit(Math.Round((double)Math.Pow(10, (double)p), roundToDigits), "Hz"));
+            samplingPoints.Add(new ValueWithUnit(Math.Round(Math.Pow(10, (double)p), roundToDigits), "Hz"));
         }
 
         //TIP: Reverse the list since it was created in increasing order

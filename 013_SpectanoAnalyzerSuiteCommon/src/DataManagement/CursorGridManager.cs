@@ -561,7 +561,7 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement
             // In percent mode the percent unit and percent resolution from the attribute replace
             // the plain ones.
             var showPercentResults =
-                System.Convert.ToBoolean(Properties.Settings.Default.ConfigCursorResultInpercent);
+                Properties.Settings.Default.ConfigCursorResultInpercent;
             var displayUnit = (showPercentResults)
                 ? attribute.PercentUnit
                 : attribute.Unit;
