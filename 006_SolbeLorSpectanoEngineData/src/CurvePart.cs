@@ -119,8 +119,9 @@ namespace SolbeLor.SpectanoEngine.Data {
 		}
 
 		/// <summary>
-		/// Walks up in frequency through MoistureUpper, Oil, Geometry, MoistureLower, never going
-		/// back, so each type appears at most once. Part bounds come from the resampled copy and
+		/// Walks down in frequency (the resampled copy starts at the highest) through MoistureUpper,
+		/// Oil, Geometry, MoistureLower, never going back, so each type appears at most once. Part
+		/// bounds come from the resampled copy and
 		/// points from the original curve.
 		/// </summary>
 		private static CurvePart[] GetPartsInternal(FdsCurve workingCopy,FdsCurve originalCurve) {

@@ -71,8 +71,8 @@ namespace SolbeLor.SpectanoEngine.Data
         /// Calculates the conductivity of an isulation.
         /// </summary>
         /// <param name="conductivityAtT1">The conductivity value at t1.</param>
-        /// <param name="t1">The lower temperature in °C</param>
-        /// <param name="t2">The higher temperature in °C</param>
+        /// <param name="t1">The lower temperature in K</param>
+        /// <param name="t2">The higher temperature in K</param>
         /// <returns>The insultion conductivity at temperature t2.</returns>
         public static double CalculateConductivity(double conductivityAtT1, double t1, double t2)
         {
@@ -84,8 +84,8 @@ namespace SolbeLor.SpectanoEngine.Data
         /// Calculates the conductivity of an isulation.
         /// </summary>
         /// <param name="conductivityAtT1">The conductivity  value at t1.</param>
-        /// <param name="t1">The lower temperature in °C</param>
-        /// <param name="t2">The higher temperature in °C</param>
+        /// <param name="t1">The lower temperature in K</param>
+        /// <param name="t2">The higher temperature in K</param>
         /// <param name="activationEnergy">The activation energy in eV.</param>
         /// <returns>The insultion conductivity at temperature t2.</returns>
         public static double CalculateConductivity(double conductivityAtT1, double t1, double t2, double activationEnergy)

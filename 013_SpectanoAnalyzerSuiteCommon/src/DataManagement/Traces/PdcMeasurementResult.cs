@@ -84,11 +84,11 @@ namespace SpectanoAnalyzerSuite.Common.DataManagement.Traces {
         /// Gets the result value.
         /// </summary>
         /// <param name="resultView">The result view.</param>
-        /// <param name="axisType">0 for XAxis, 1 for YAxis.</param>
+        /// <param name="axisType">0 for the polarisation current's Y axis, 1 for the depolarisation current's.</param>
         /// <returns></returns>
         public override double GetResultValue( ResultView resultView, int axisType) {
             switch ( axisType ) {
-                // The X axis shows the current as stored.
+                // The polarisation axis shows the current as stored; X is the time.
                 case 0:
                     return this.Result.Current;
                 default:
