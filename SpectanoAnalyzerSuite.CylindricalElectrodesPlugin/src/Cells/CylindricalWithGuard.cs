@@ -66,8 +66,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
                 return null;
             }
 
-            // Uses 8.854e-12, a rounded form of the 8.8541878128e-12 shown in the formula.
-            double epsilonNull = 8.854e-12; //as/Vm
+            // Epsilon0 is 8.854e-12, a rounded form of the 8.8541878128e-12 shown in the formula.
 
             // Effective length is l + g. Example: l = 0.1, g = 0.002 gives 2π·0.102 ≈ 0.641.
             var l = 2 * Math.PI * (Settings.ElectrodeLength + Settings.GuardGap);
@@ -75,7 +74,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
             var dFactor = Math.Log(Settings.OuterSampleDiameter.Value / Settings.InnerSampleDiameter.Value);
             var capacity = l / dFactor;
 
-            return capacity * epsilonNull;
+            return capacity * Epsilon0;
         }
 
         public override bool InitializeFile(IFileContainer file)

@@ -66,8 +66,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
             // null as the result.
             if (Settings.OuterSampleDiameter != null && Settings.InnerSampleDiameter != null)
             {
-                // Uses 8.854e-12, a rounded form of the 8.8541878128e-12 shown in the formula.
-                double epsilonNull = 8.854e-12; //as/Vm
+                // Epsilon0 is 8.854e-12, a rounded form of the 8.8541878128e-12 shown in the formula.
 
                 var l = 2 * Math.PI * Settings.ElectrodeLength;
                 // d2/d1 must exceed 1; equal diameters give ln(1) = 0 and an infinite result.
@@ -75,7 +74,7 @@ namespace SpectanoAnalyzerSuite.CylindricalElectrodes.Cells
                 var dFactor = Math.Log(Settings.OuterSampleDiameter.Value / Settings.InnerSampleDiameter.Value);
                 var capacity = l / dFactor;
 
-                return capacity * epsilonNull;
+                return capacity * Epsilon0;
             }
 
             return null;
