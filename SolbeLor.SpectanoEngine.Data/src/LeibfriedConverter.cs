@@ -5,7 +5,7 @@ using System.Linq;
 using SolbeLor.SpectanoEngine.Common;
 using SolbeLor.SpectanoEngine.Common.Types;
 using SolbeLor.SpectanoEngine.Data.Properties;
-using DoubleList = SolbeLor.SpectanoEngine.Common.Data.List1<double>;
+using DoubleList = SolbeLor.SpectanoEngine.Common.Data.OneBasedList<double>;
 using ObjectCloner = SolbeLor.SpectanoEngine.Common.Data.ObjectCloner;
 using Timer = System.Windows.Forms.Timer;
 

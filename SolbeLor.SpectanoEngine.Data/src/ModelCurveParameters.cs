@@ -20,7 +20,7 @@ namespace SolbeLor.SpectanoEngine.Data
             I0 = i0;
         }
         public ModelCurveParameters(Vector coefficients,
-            List1<double> taus, double i0)
+            OneBasedList<double> taus, double i0)
         {
             Coefficients = new Vector(coefficients);
             Taus = new Vector(taus.Count);

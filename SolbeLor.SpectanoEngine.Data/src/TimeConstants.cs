@@ -8,16 +8,16 @@ namespace SolbeLor.SpectanoEngine.Data {
 	/// Each TauValues element becomes one set, filled from its range elements in document order.
 	/// </summary>
 	public static class TimeConstants {
-		static List<List1<double>> tauValues;
+		static List<OneBasedList<double>> tauValues;
 
 		static TimeConstants() {
-			tauValues=new List<List1<double>>();
+			tauValues=new List<OneBasedList<double>>();
 			System.Xml.XmlDocument doc=new System.Xml.XmlDocument();
 
 			doc.LoadXml(Properties.Resources.TimeConstants);
 
 			foreach(System.Xml.XmlNode node in doc.GetElementsByTagName("TauValues")) {
-				List1<double> set=new List1<double>();
+				OneBasedList<double> set=new OneBasedList<double>();
 				tauValues.Add(set);
 				foreach(System.Xml.XmlNode rangeNode in ((System.Xml.XmlElement)node).GetElementsByTagName("range")) {
 					AddValues(set,((System.Xml.XmlElement)rangeNode));
@@ -25,9 +25,9 @@ namespace SolbeLor.SpectanoEngine.Data {
 			}
 		}
 
-		public static List1<double> TimeContantSet(int index) {
+		public static OneBasedList<double> TimeContantSet(int index) {
 			// Returns a copy, so callers can change it without altering the cached set.
-			return new List1<double>(tauValues[index]);
+			return new OneBasedList<double>(tauValues[index]);
 		}
 
 		public static int NumberOfSets {
@@ -36,7 +36,7 @@ namespace SolbeLor.SpectanoEngine.Data {
 			}
 		}
 
-		private static void AddValues(List1<double> list,System.Xml.XmlElement rangeElement) {
+		private static void AddValues(OneBasedList<double> list,System.Xml.XmlElement rangeElement) {
 			double from=rangeElement.Attributes["from"].Value.ToDouble();
 			double to=rangeElement.Attributes["to"].Value.ToDouble();
 			double step=rangeElement.Attributes["step"].Value.ToDouble();

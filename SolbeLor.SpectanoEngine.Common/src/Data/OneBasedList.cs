@@ -8,22 +8,22 @@ namespace SolbeLor.SpectanoEngine.Common.Data
     /// One-based list.
     /// </summary>
     /// <typeparam name="T">The type of the T.</typeparam>
-    public class List1<T> : List<T>
+    public class OneBasedList<T> : List<T>
     {
         /// <summary>
         /// Every index parameter is one-based (first item is 1); counts are unchanged. Members that
         /// are not redeclared, and calls made through a List&lt;T&gt; reference, stay zero-based.
         /// </summary>
-        public List1()
+        public OneBasedList()
         {
         }
 
-        public List1(IEnumerable<T> collection)
+        public OneBasedList(IEnumerable<T> collection)
             : base(collection)
         {
         }
 
-        public List1(int capacity)
+        public OneBasedList(int capacity)
             : base(capacity)
         {
         }
@@ -157,7 +157,7 @@ namespace SolbeLor.SpectanoEngine.Common.Data
         /// <returns>Sequence.</returns>
         public new List<T> GetRange(int index, int count)
         {
-            // The result is an ordinary zero-based List<T>, not a List1.
+            // The result is an ordinary zero-based List<T>, not a OneBasedList.
             return base.GetRange(index - 1, count);
         }
 
