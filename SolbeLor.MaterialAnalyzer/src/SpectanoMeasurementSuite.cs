@@ -98,8 +98,8 @@ namespace SolbeLor.MaterialAnalyzer {
 
         public async Task ExecuteAllAsync(bool checkIfConfigDownloadDestroysData)
         {
-            // Only a configured TestDataCollection is executed. After ConfigureMeasurement alone,
-            // this method does nothing.
+            // Runs the configured TestDataCollection, or else the single test from
+            // ConfigureMeasurement with its selected measurements and options.
             ThrowOnRunning();
 
             try
@@ -108,7 +108,11 @@ namespace SolbeLor.MaterialAnalyzer {
                 if (TestDataCollection != null)
                 {
                     await MeasurementTaskHandler.RunMultipleMeasurementsAsync(TestDataCollection, ReplaceTemplates, checkIfConfigDownloadDestroysData).ConfigureAwait(false);
-                }       
+                }
+                else if (TestData != null)
+                {
+                    await MeasurementTaskHandler.RunMeasurementAsync(TestData, SelectedMeasurements, SkipQualityChecks, SkipSettlingTime, ReplaceTemplates, checkIfConfigDownloadDestroysData).ConfigureAwait(false);
+                }
             }
             catch (Exception e)
             {

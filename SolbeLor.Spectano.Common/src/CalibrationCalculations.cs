@@ -44,9 +44,8 @@ namespace SolbeLor.Spectano.Common
             double? cL2 = calibration.SecondReferenceCapacitance2;
             
 
-            // Only the first-channel offsets are checked here. A null second reference capacitance
-            // makes the Value read below throw.
-            if (!cH1.HasValue || !cL1.HasValue)
+            // A missing reference capacitance on either channel leaves the raw values unchanged.
+            if (!cH1.HasValue || !cL1.HasValue || !cH2.HasValue || !cL2.HasValue)
                 return (calibration.RawCapacitance1, calibration.RawCapacitance2);
 
             // Example: gaps 2 and 1, offsets 10 and 6, thickness 1.5 gives an offset of 8.

@@ -457,11 +457,13 @@ namespace SolbeLor.SpectanoEngine.Data
     /// Two-stage search for oil conductivity on the given section. The first stage tries the
     /// decades 1e-8 down to 1e-16. The second scans multipliers of the best decade from minOilMag
     /// to 5, in steps of 0.01 below 1 and 0.1 above. With best decade 1e-12 and minOilMag 0.35 it
-    /// tries 3.5e-13 to about 5e-12. Unlike the other searches these calls are not wrapped in try,
-    /// so the section must exist in curveSections.
+    /// tries 3.5e-13 to about 5e-12. A section that was not detected in the measured curve is
+    /// replaced by the whole curve, as the other searches fall back to.
     /// </summary>
     protected void CalculateBestOilConductivity(CurvePart.PartType partType)
     {
+      if (!curveSections.ContainsKey(partType))
+        partType = CurvePart.PartType.Unknown;
       double difMin = double.MaxValue;
 
       double scalarBase, scalar;

@@ -14,8 +14,8 @@ namespace SolbeLor.SpectanoEngine.Data
     public sealed class DeviceLogData : IDisposable
     {
         /// <summary>
-        /// Runs once when the type is first used and removes the whole temp folder, including files
-        /// from earlier runs.
+        /// Runs once when the type is first used and removes this process's temp folder, left by an
+        /// earlier run with the same process id. Other instances keep their own folders.
         /// </summary>
         static DeviceLogData()
         {
@@ -34,7 +34,7 @@ namespace SolbeLor.SpectanoEngine.Data
         [NonSerialized]
         private Dictionary<LoggingDataType, LargeByteCollection> data;
 
-        private static string basePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DiranaDeviceLog");
+        private static string basePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DiranaDeviceLog", System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
 
         private LoggingInformationFds fdsInformationCached = null;
         private LoggingInformationPdc pdcInformationCached = null;

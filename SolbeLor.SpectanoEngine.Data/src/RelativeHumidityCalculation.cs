@@ -50,10 +50,7 @@ namespace SolbeLor.SpectanoEngine.Data {
             else {
                 double moistureX0Y0 = Averaging.WeightedAverage(mMin, p00.RelativeHumdity, mMax, p10.RelativeHumdity, moisture);
                 double moistureX1Y0 = Averaging.WeightedAverage(mMin, p01.RelativeHumdity, mMax, p11.RelativeHumdity, moisture);
-                double temperatureX0Y0 = Averaging.WeightedAverage(tMin, p00.RelativeHumdity, tMax, p01.RelativeHumdity, temperature);
-                double temperatureX1Y0 = Averaging.WeightedAverage(tMin, p10.RelativeHumdity, tMax, p11.RelativeHumdity, temperature);
-                var retVal = moistureX0Y0 * moistureX1Y0 * temperatureX0Y0 * temperatureX1Y0;
-                return Math.Exp(Math.Log(retVal) / 4.0);
+                return Averaging.WeightedAverage(tMin, moistureX0Y0, tMax, moistureX1Y0, temperature);
             }
         }
 

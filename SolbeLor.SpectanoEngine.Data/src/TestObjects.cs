@@ -3,6 +3,7 @@ namespace SolbeLor.SpectanoEngine.Data
     using System;
     using System.Xml;
     using System.Xml.Serialization;
+    using SolbeLor.SpectanoEngine.Common.Data;
 
     /// <summary>
     /// Contains the <see cref="TestObject"/> structure.
@@ -161,7 +162,9 @@ namespace SolbeLor.SpectanoEngine.Data
         #region Clone
         protected void CopyBaseData(TestObject copy) {
             copy.Name = this.Name;
-            copy.ChildTestObjects = this.ChildTestObjects;
+            // The copy keeps its own collections and gets copies of the children and tests.
+            foreach (TestObject child in this.ChildTestObjects)
+                copy.ChildTestObjects.Add((TestObject)child.Clone());
             copy.Comment = this.Comment;
             copy.Location = this.Location;
             copy.ManufactureYear = this.ManufactureYear;
@@ -169,7 +172,8 @@ namespace SolbeLor.SpectanoEngine.Data
             copy.Number = this.Number;
             copy.ObjectType = this.ObjectType;
             copy.SerialNumber = this.SerialNumber;
-            copy.Tests = this.Tests;
+            foreach (TestBase test in this.Tests)
+                copy.Tests.Add(ObjectCloner.Clone(test));
             copy.TypeCode = this.TypeCode;
         }
         #endregion Clone

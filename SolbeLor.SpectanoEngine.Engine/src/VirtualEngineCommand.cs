@@ -64,10 +64,8 @@ namespace SolbeLor.SpectanoEngine.Engine
                 return true;
 
             // Simulates a physical device removal. Same could be done with a device watcher.
+            // Device is kept, so the same command can connect again.
             this.Device.IsPoweredOn = false;
-            // After disconnect, Device is null. Reading IsConnected is still safe because the zero
-            // handle is checked first.
-            this.Device = null;
 
             this.DeviceHandle = IntPtr.Zero;
 

@@ -76,13 +76,14 @@ namespace SolbeLor.SpectanoEngine.Common.Data
         }
 
         /// <summary>
-        /// 	Creates a new object in collection and adds it to collection.
+        /// 	Creates a new object in collection and adds it to collection. An array or other
+        /// 	collection without an Add method is replaced by a copy that holds the new item.
         /// </summary>
         /// <param name = "collection">Collection to add new item to it.</param>
         /// <returns>Created item.</returns>
-        public static object AddCollectionMember(object collection)
+        public static object AddCollectionMember(ref object collection)
         {
-            if (collection is IList)
+            if (collection is IList && !(collection as IList).IsFixedSize)
                 return AddCollectionMember(collection as IList);
 
             if (collection is IEnumerable)
@@ -100,13 +101,17 @@ namespace SolbeLor.SpectanoEngine.Common.Data
                     }
                     else
                     {
-                        List<object> copy = (collection as IEnumerable).Cast<object>().ToList();
-                        object newItem = ObjectHelpers.AddCollectionMember(copy as IList);
+                        IList copy = (collection as IEnumerable).CreateGenericList();
+                        object newItem = ObjectHelpers.AddCollectionMember(copy);
 
                         if (collectionType.IsArray)
-                            collection = copy.ToArray();
+                        {
+                            Array array = Array.CreateInstance(memberType, copy.Count);
+                            copy.CopyTo(array, 0);
+                            collection = array;
+                        }
                         else
-                            collection = copy.AsEnumerable();
+                            collection = copy;
 
                         return newItem;
                     }

@@ -2,6 +2,7 @@
 
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
@@ -197,7 +198,8 @@ namespace SolbeLor.SpectanoEngine.Common.Data
         /// <typeparam name = "T">Type of data to return.</typeparam>
         /// <param name = "inputStrean">A stream containing the serialized data.</param>
         /// <param name = "serializationType">A byte indicating the serialization type that can be used to deserialize data.</param>
-        /// <param name="binder">The binder used to find a typeMap to the serialized data</param>
+        /// <param name="binder">The binder used to find a typeMap to the serialized data. Without one,
+        /// only this product's own types and plain framework data are bound.</param>
         public static T DeSerialize<T>(Stream inputStrean, SerializationType serializationType, SerializationBinder binder)
         {
             T deserializedObject = default(T);
@@ -206,12 +208,12 @@ namespace SolbeLor.SpectanoEngine.Common.Data
             {
                 case SerializationType.BinarySerialization:
                     BinaryFormatter bf = new BinaryFormatter();
-                    bf.Binder = binder;
+                    bf.Binder = binder ?? new OwnTypesBinder();
                     deserializedObject = (T)bf.Deserialize(inputStrean);
                     break;
                 case SerializationType.NetDataContractSerialization:
                     NetDataContractSerializer netSerializer = new NetDataContractSerializer();
-                    netSerializer.Binder = binder;
+                    netSerializer.Binder = binder ?? new OwnTypesBinder();
                     deserializedObject = (T)netSerializer.ReadObject(inputStrean);
                     break;
                 case SerializationType.DataContractSerialization:
@@ -448,6 +450,36 @@ namespace SolbeLor.SpectanoEngine.Common.Data
             stream.Position = 0;
 
             return DeSerialize<T>(stream, serializationType, null);
+        }
+
+        /// <summary>
+        ///   Binds the types that data without a binder of its own may name: this product's own types,
+        ///   and primitives, strings, dates, enumerations, arrays, nullables and generic collections
+        ///   of these. Any other type is refused, so the data cannot create it.
+        /// </summary>
+        private sealed class OwnTypesBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException("The type " + typeName + " may not be deserialized.");
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                string assemblyName = type.Assembly.GetName().Name;
+                if (assemblyName.StartsWith("SolbeLor.") || assemblyName.StartsWith("SpectanoAnalyzerSuite"))
+                    return true;
+                if (type.IsGenericType)
+                    return (type.Namespace == "System.Collections.Generic" || type.GetGenericTypeDefinition() == typeof(Nullable<>))
+                           && type.GetGenericArguments().All(IsAllowed);
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
+                       || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid);
+            }
         }
 
         /// <summary>

@@ -119,9 +119,9 @@ namespace SolbeLor.SpectanoEngine.Common.Types
         {
 			// Get information from the object
 			this.upperBoundary = info.GetDouble("upperBoundary");
-			// Only the two boundaries are read, so the inclusion flags keep their field defaults
-			// of true.
 			this.lowerBoundary = info.GetDouble("lowerBoundary");
+			this.includingLower = info.GetBoolean("includingLower");
+			this.includingUpper = info.GetBoolean("includingUpper");
         }
 		#endregion
 
@@ -661,6 +661,8 @@ namespace SolbeLor.SpectanoEngine.Common.Types
 			// These keys must match the names read by the deserializing constructor.
 			info.AddValue("lowerBoundary", lowerBoundary);
 			info.AddValue("upperBoundary", upperBoundary);
+			info.AddValue("includingLower", includingLower);
+			info.AddValue("includingUpper", includingUpper);
 		}
 
 		#endregion

@@ -927,7 +927,7 @@ namespace SolbeLor.SpectanoEngine.Common.Units
                 if (property.PropertyType == typeof(UnitInfo))
                 {
                     UnitInfo unitInfo = (UnitInfo)property.GetValue(null, null);
-                    if (unitInfo.HasThisUnit(unitSymbol))
+                    if (unitInfo.Symbols != null && unitInfo.Symbols.Contains(unitSymbol))
                     {
                         // The dimension match is exact and case-sensitive; an empty or null
                         // dimension accepts any unit.

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using SolbeLor.SpectanoEngine.Engine;
+using SolbeLor.SpectanoEngine.Engine.Messages.New;
 
 namespace SolbeLor.SpectanoEngine.Engine.CalibrationData
 {
@@ -144,10 +145,9 @@ namespace SolbeLor.SpectanoEngine.Engine.CalibrationData
         }
 
         /// <summary>
-        /// Hands over the same block instances, not copies. Afterwards source and target share each
-        /// block and both stay subscribed to it, so one edit raises a notification on both objects.
-        /// The target's previous blocks are detached. Returns false and changes nothing when data
-        /// is null or another calibration type.
+        /// Hands over a copy of each block, so an edit to a block through either object does not
+        /// show in the other. The target's previous blocks are detached. Returns false and changes
+        /// nothing when data is null or another calibration type.
         /// </summary>
         public bool CopyTo(ICalibrationData data)
         {
@@ -155,10 +155,10 @@ namespace SolbeLor.SpectanoEngine.Engine.CalibrationData
             if (targetData == null)
                 return false;
 
-            targetData.RangeCalibrationBlock0_50mA_7mA = this.RangeCalibrationBlock0_50mA_7mA;
-            targetData.RangeCalibrationBlock1_1mA_140uA = this.RangeCalibrationBlock1_1mA_140uA;
-            targetData.RangeCalibrationBlock2_20uA_28uA = this.RangeCalibrationBlock2_20uA_28uA;
-            targetData.RangeCalibrationBlock3_400nA_57nA = this.RangeCalibrationBlock3_400nA_57nA;
+            targetData.RangeCalibrationBlock0_50mA_7mA = new FdsRangeCalibrationStruct(this.RangeCalibrationBlock0_50mA_7mA).GetData();
+            targetData.RangeCalibrationBlock1_1mA_140uA = new FdsRangeCalibrationStruct(this.RangeCalibrationBlock1_1mA_140uA).GetData();
+            targetData.RangeCalibrationBlock2_20uA_28uA = new FdsRangeCalibrationStruct(this.RangeCalibrationBlock2_20uA_28uA).GetData();
+            targetData.RangeCalibrationBlock3_400nA_57nA = new FdsRangeCalibrationStruct(this.RangeCalibrationBlock3_400nA_57nA).GetData();
 
             return true;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using SolbeLor.SpectanoEngine.Engine;
+using SolbeLor.SpectanoEngine.Engine.Messages.New;
 
 namespace SolbeLor.SpectanoEngine.Engine.CalibrationData
 {
@@ -45,9 +46,9 @@ namespace SolbeLor.SpectanoEngine.Engine.CalibrationData
         }
 
         /// <summary>
-        /// The three float values are copied, but the four range objects are shared. Afterwards an
-        /// edit to a range through either object shows in both. Returns false for null or another
-        /// type.
+        /// The three float values are copied, and each range is copied into a new object, so an edit
+        /// to a range through either object does not show in the other. Returns false for null or
+        /// another type.
         /// </summary>
         public bool CopyTo(ICalibrationData data)
         {
@@ -58,10 +59,10 @@ namespace SolbeLor.SpectanoEngine.Engine.CalibrationData
             targetData.PdcInputResistance = this.PdcInputResistance;
             targetData.DynamicGainFactor0_1uA = this.DynamicGainFactor0_1uA;
             targetData.DynamicGainFactor1_10nA = this.DynamicGainFactor1_10nA;
-            targetData.RangeCalibration0_20mA = this.RangeCalibration0_20mA;
-            targetData.RangeCalibration1_100uA = this.RangeCalibration1_100uA;
-            targetData.RangeCalibration2_1uA = this.RangeCalibration2_1uA;
-            targetData.RangeCalibration3_10nA = this.RangeCalibration3_10nA;
+            targetData.RangeCalibration0_20mA = new PdcRangeCalibrationStruct(this.RangeCalibration0_20mA).GetData();
+            targetData.RangeCalibration1_100uA = new PdcRangeCalibrationStruct(this.RangeCalibration1_100uA).GetData();
+            targetData.RangeCalibration2_1uA = new PdcRangeCalibrationStruct(this.RangeCalibration2_1uA).GetData();
+            targetData.RangeCalibration3_10nA = new PdcRangeCalibrationStruct(this.RangeCalibration3_10nA).GetData();
 
             return true;
         }

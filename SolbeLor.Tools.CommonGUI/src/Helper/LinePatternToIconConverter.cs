@@ -29,7 +29,7 @@ namespace SolbeLor.Tools.CommonGUI.Helper
 			// 4-unit dashes with 2-unit gaps. Solid's zero gap draws an unbroken line.
 			DoubleCollection strokeDashArray;
 
-			// Only these four patterns have an icon. SmallDot, or any other value, throws.
+			// Every pattern of the enumeration has an icon. Any other value throws.
 			switch (pattern)
 			{
 				case LinePattern.Solid:
@@ -43,6 +43,12 @@ namespace SolbeLor.Tools.CommonGUI.Helper
 					break;
 				case LinePattern.DashDot:
 					strokeDashArray = new DoubleCollection { 1.5, 1, 1, 1 };
+					break;
+				case LinePattern.SmallDot:
+					strokeDashArray = new DoubleCollection { 0.5, 0.5 };
+					break;
+				case LinePattern.Dash_Dot_Dot_Dash_Dot_7px_7px_2px_1px_2px_1px_7px:
+					strokeDashArray = new DoubleCollection { 3.5, 3.5, 1, 0.5, 1, 0.5, 3.5, 2.5 };
 					break;
 				default:
 					throw new ArgumentOutOfRangeException(nameof(pattern), pattern, null);

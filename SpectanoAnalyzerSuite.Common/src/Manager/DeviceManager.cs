@@ -147,11 +147,12 @@ namespace SpectanoAnalyzerSuite.Common.Manager
 
 		private void UpdateFirmware()
 		{
+			// Re-entry guard, because an online-state change arriving during an update would
+			// call back into this method. It returns before the try, so its finally does not
+			// clear the flag of the update that is running.
+			if (updatingFirmware) return;
 			try
 			{
-				// Re-entry guard, because an online-state change arriving during an update would
-				// call back into this method.
-				if (updatingFirmware) return;
 				updatingFirmware = true;
 				if (SpectanoDevice.IsConnected(MeasurementTaskHandler))
 				{

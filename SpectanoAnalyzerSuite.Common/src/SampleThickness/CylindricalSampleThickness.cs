@@ -49,8 +49,8 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness
         }
 
         /// <summary>
-        /// SampleThicknessCount is not copied, so a clone always starts at 1.
+        /// SampleThicknessCount is copied with the thickness.
         /// </summary>
-        public override SampleThicknessBase Clone() => new CylindricalSampleThickness { SampleThickness = SampleThickness, RelatedTestCellSettingsId = RelatedTestCellSettingsId };
+        public override SampleThicknessBase Clone() => new CylindricalSampleThickness { SampleThickness = SampleThickness, SampleThicknessCount = SampleThicknessCount, RelatedTestCellSettingsId = RelatedTestCellSettingsId };
     }
 }

@@ -78,7 +78,7 @@ namespace SpectanoAnalyzerSuite.Common.SampleThickness {
         /// </summary>
         /// <returns>returns the clone.</returns>
         public override SampleThicknessBase Clone() {
-            OtherSampleThickness clone = new OtherSampleThickness { SampleThickness = SampleThickness, RelatedTestCellSettingsId = RelatedTestCellSettingsId};
+            OtherSampleThickness clone = new OtherSampleThickness { SampleThickness = SampleThickness, SampleThicknessCount = SampleThicknessCount, RelatedTestCellSettingsId = RelatedTestCellSettingsId};
             // Initialize is called with this instance's manager so the clone is wired to the same
             // TestCellsManager as the source.
             clone.Initialize(TestCellsManager);

@@ -25,5 +25,21 @@ namespace SpectanoAnalyzerSuiteTest.AppCore
             thickness.PositionA = thickness.PositionC = thickness.PositionE = null;
             Assert.Null(thickness.SampleThickness);
         }
+
+        [Fact]
+        public void ClonesOfCylindricalAndOtherSamplesKeepTheSampleCount()
+        {
+            SampleThicknessBase[] samples = { new CylindricalSampleThickness(), new OtherSampleThickness() };
+            foreach (var sample in samples)
+            {
+                sample.SampleThickness = 0.002;
+                sample.SampleThicknessCount = 3;
+
+                var clone = sample.Clone();
+
+                Assert.Equal(0.002, clone.SampleThickness);
+                Assert.Equal(3, clone.SampleThicknessCount);
+            }
+        }
     }
 }

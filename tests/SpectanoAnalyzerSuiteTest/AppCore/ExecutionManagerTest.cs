@@ -154,6 +154,35 @@ namespace SpectanoAnalyzerSuiteTest.AppCore
             Assert.Empty(second.Trace.RawValues.FdsValues);
         }
 
+        [Fact]
+        public async Task SuiteRunsASingleConfiguredTest()
+        {
+            var measurement = new Measurement { Trace = new DataTrace() };
+            var results = new TaskCompletionSource<double[]>();
+            suite.NewResultAvailable += (s, e) =>
+            {
+                var curve = e.Value.FirstOrDefault(m => m?.CurveData?.Count == 2)?.CurveData;
+                if (curve != null) results.TrySetResult(curve.Select(v => v.Frequency).ToArray());
+            };
+            suite.ConfigureMeasurement(ExecutionManager.CreateTest(Sweep(TestMode.FdsOnly, 1000, 100), measurement, id => { }), null, false, false, false);
+
+            await suite.ExecuteAllAsync(false).ConfigureAwait(false);
+
+            Assert.Same(results.Task, await Task.WhenAny(results.Task, Task.Delay(30000)).ConfigureAwait(false));
+            Assert.Equal(new[] { 100.0, 1000.0 }, results.Task.Result.OrderBy(f => f));
+        }
+
+        [Fact]
+        public async Task QualityCheckThatThrowsFailsTheChecks()
+        {
+            var setup = ExecutionManager.CreateTest(Sweep(TestMode.FdsOnly, 1000), new Measurement(), id => { }).MeasurementSetup;
+            var checks = new SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements.PreMeasurementSignalQualityChecks(setup, handler);
+
+            var result = await checks.PerformChecksAsync(null, null, (total, completed) => throw new InvalidOperationException("device")).ConfigureAwait(false);
+
+            Assert.Equal(SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements.Enumerations.PreMeasurementCheckResult.Failed, result);
+        }
+
         private static double PolarisationCurrent(int time) => 3e-9 / (time + 1);
 
         private static void AssertPlayed(double frequency, FdsValue value)

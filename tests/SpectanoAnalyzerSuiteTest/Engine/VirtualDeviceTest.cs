@@ -50,6 +50,22 @@ namespace SpectanoAnalyzerSuiteTest.Engine
         }
 
         [Fact]
+        public void VirtualCommandConnectsAgainAfterADisconnect()
+        {
+            var device = new VirtualDiranaDevice(0);
+            var command = new VirtualEngineCommand(device);
+            Assert.True(command.Connect("VirtualDirana0"));
+            Assert.True(command.IsConnected);
+            Assert.True(command.Disconnect());
+            Assert.False(command.IsConnected);
+
+            Assert.True(command.Connect("VirtualDirana0"));
+            // The disconnect powered the device off, as a removal does; powered on, it answers.
+            device.IsPoweredOn = true;
+            Assert.True(command.IsConnected);
+        }
+
+        [Fact]
         public void DeviceFileWithoutStatusAndResultsStillGivesItsVersion()
         {
             var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualDirana000.ddconf"));

@@ -177,11 +177,15 @@ namespace SolbeLor.MaterialAnalyzer.MidLayer.PreMeasurements
         /// <returns>Overall result of the pre-measurement checks.</returns>
         public async Task<CheckResult> PerformChecksAsync(CheckPresenter checkPresenter, CheckResultPresenter checkResultPresenter, PreMeasurementCheckStep.ProgressReporter progressReporter)
         {
-            // ContinueWith only logs the outcome, so an exception thrown inside the check loop is
-            // not rethrown to the caller here.
+            // ContinueWith logs the outcome and is not rethrown to the caller here; an exception
+            // thrown inside the check loop counts as a failure.
             await RunChecksAsync(checkPresenter, checkResultPresenter, progressReporter).ContinueWith((t) =>
             {
                 EngineLogging.WriteInformation($"PerformChecksAsync: completed after calling RunChecksAsync => t.IsFaulted = {t.IsFaulted}; t.IsCompleted = {t.IsCompleted} ");
+                if (t.IsFaulted)
+                {
+                    Failures++;
+                }
             }).ConfigureAwait(false);
 
             // CheckRunning is cleared in the worker's finally block after the device is powered
